@@ -1,0 +1,27 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class BlockLayer : MonoBehaviour {
+
+	static List<BlockLayer> blocks = new List<BlockLayer>();
+
+	void Awake(){
+		blocks.Add (this);
+	}
+
+	public static void Show(string name = "Prefabs/BlockLayer2"){
+		Instantiate (Resources.Load<BlockLayer>(name));
+	}
+
+	public static void Remove(float delay = 0){
+		if (blocks.Count > 0) {
+			BlockLayer block = blocks [blocks.Count - 1];
+			blocks.RemoveAt (blocks.Count-1);
+			if (delay > 0) {
+				Destroy (block.gameObject, delay);
+			} else {
+				Destroy (block.gameObject);
+			}
+		}
+	}
+}

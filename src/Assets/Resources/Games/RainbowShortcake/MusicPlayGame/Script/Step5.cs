@@ -1,0 +1,313 @@
+using UnityEngine;
+using System;
+using DG.Tweening;
+
+namespace RainbowShortcake
+{
+    public class Step5 : StepBaseRainbowShortcake //Mix color to dough
+    {
+        public GameObject bowl;
+        public GameObject spoon1;
+        public GameObject spoon2;
+        public GameObject mixtureInBowl;
+        public GameObject[] colorInBowl;
+        private Vector3 spoonToPos;
+        //
+        private float time = 0;
+        private float deltaTime = 0.1f;
+        private int nextStep = 1;
+        private int xSign = 1;
+        //
+        protected override void Start()
+        {
+            base.Start();
+            //
+            for (int i = 0; i < colorInBowl.Length; i++)
+            {
+                colorInBowl[i].GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "coloring_bowl/" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + ".png";
+            }
+            spoonToPos = new Vector3(bowl.transform.position.x + 0.7f, bowl.transform.position.y + 1.0f + 0.75f, 0);
+            //
+            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"));
+            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Try automatic food mixer to mix your food even quicker.mp3"));
+            UIManager.instance.LockScreen(2.0f);
+            spoon1.transform.DOLocalMoveX(2, enterTime).OnComplete(() =>
+            {
+                //spoonDrag
+                EnableDragAndCollider(spoon1);
+                FingerScript.doJumpFinger(finger.transform, spoon1.transform.position, spoonToPos, 1.4f);
+            });
+            spoon2.transform.DOLocalMoveX(2, enterTime).OnComplete(() =>
+            {
+                //spoonDrag
+                EnableDragAndCollider(spoon2);
+            });
+            //
+            spoon1.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            spoon1.GetComponent<SpriteDrag>().OnDragAction += OnDragAction;
+            spoon1.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
+            //
+            spoon2.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            spoon2.GetComponent<SpriteDrag>().OnDragAction += OnDragAction;
+            spoon2.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
+        }
+
+        // 添加指定类型接口
+        private bool lockItem(GameObject go, ItemType type, int idx)
+        {
+            SpriteTouchClickHandle eggBreakTouchHandle;
+            eggBreakTouchHandle = go.transform.GetComponent<SpriteTouchClickHandle>();
+            if (eggBreakTouchHandle == null)
+            {
+                eggBreakTouchHandle = go.AddComponent<SpriteTouchClickHandle>();
+            }
+            Transform popCanvas = GameObject.Find("Canvas/ShopCanvas").transform;
+            eggBreakTouchHandle.popCanvas = popCanvas.transform;
+            //setter method injection
+            eggBreakTouchHandle.OnClick = OnClickSingle;
+            if (eggBreakTouchHandle.InitLock(type, idx))
+            {
+                eggBreakTouchHandle.ShowLock("Prefabs/LockGame");
+                eggBreakTouchHandle.SetLockPostion(Vector3.zero);
+                return true;
+            }
+            return false;
+        }
+
+        void Update()
+        {
+        }
+
+        public void OnManualSpoonBegin()
+        {
+            Debug.Log("OnManualSpoonBegin");
+            spoon2.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "blender1_2.png";
+            AudioManager.Instance.PlayMusic(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"), loop: true);
+            InvokeRepeating("mix", 0f, deltaTime);
+        }
+
+        public void OnManualSpoonEnd()
+        {
+            Debug.Log("OnManualSpoonEnd");
+            spoon2.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "blender1_1.png";
+            AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
+            CancelInvoke("mix");
+        }
+
+        public void OnMachineMixBegin()
+        {
+            Debug.Log("OnManualSpoonBegin");
+            spoon1.transform.Find("Spoon1_Normal").gameObject.SetActive(false);
+            spoon1.transform.Find("Spoon1_Working").gameObject.SetActive(true);
+            spoon1.GetComponentInChildren<Animator>().SetTrigger("Spooning1Start");
+            AudioManager.Instance.PlayMusic(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"), loop: true);
+            InvokeRepeating("mix", 0f, deltaTime);
+        }
+
+        public void OnMachineMixEnd()
+        {
+            Debug.Log("OnManualSpoonEnd");
+            spoon1.GetComponentInChildren<Animator>().SetTrigger("Spooning1Stop");
+            spoon1.transform.Find("Spoon1_Normal").gameObject.SetActive(true);
+            spoon1.transform.Find("Spoon1_Working").gameObject.SetActive(false);
+            AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
+            CancelInvoke("mix");
+        }
+
+        public void OnClickSingle(GameObject go)
+        {
+            FingerScript.HideFinger(finger);
+            switch (go.name)
+            {
+                case "Spoon1":
+                    DisableTouchAndCollider(spoon1);
+                    EnableDragAndCollider(spoon1);
+                    break;
+                case "Spoon2":
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        private void OnDragBeginAction(SpriteDrag spriteDrag)
+        {
+            FingerScript.HideFinger(finger);
+            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Drag corn.mp3"));
+            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(voices5));
+            transform.Find("Progress").gameObject.SetActive(true);
+            switch (spriteDrag.gameObject.name)
+            {
+                case "Spoon1":
+                    spoon1Action();
+                    break;
+                case "Spoon2":
+                    spoon2Action();
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        protected override void OnDragAction(SpriteDrag spriteDrag)
+        {
+            FingerScript.HideFinger(finger);
+            switch (spriteDrag.gameObject.name)
+            {
+                case "Spoon1":
+                    break;
+                case "Spoon2":
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        private void OnDragEndAction(SpriteDrag spriteDrag)
+        {
+            FingerScript.HideFinger(finger);
+            switch (spriteDrag.gameObject.name)
+            {
+                case "Spoon1":
+                    break;
+                case "Spoon2":
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        private void spoon1Action()
+        {
+            spoon1.transform.rotation = Quaternion.Euler(Vector3.zero);
+            spoon2.transform.DOBlendableMoveBy(new Vector3(4, 0, 0), 1f);
+        }
+
+        private void spoon2Action()
+        {
+            spoon1.transform.DOBlendableMoveBy(new Vector3(4, 0, 0), 1f);
+        }
+
+        private void mix()
+        {
+            xSign = -xSign;
+            time += deltaTime;
+            Debug.Log("mix time: " + time);
+            if ((int)(time / deltaTime) % 3 == 0)
+            {
+                mixtureInBowl.transform.localScale = new Vector3(xSign, 1.0f, 1.0f);
+                for (int i = 0; i != bowl.transform.childCount; ++i)
+                {
+                    var childItem = bowl.transform.GetChild(i).gameObject;
+                    if (childItem.GetComponent<SpriteRenderer>() != null)
+                    {
+                        childItem.transform.localScale = new Vector3(xSign, 1.0f, 1.0f);
+                    }
+                }
+            }
+            switch ((int)(time / 4f)) //toMix
+            {
+                case 1:
+                    if (nextStep == 1)
+                    {
+                        nextStep = 2;
+                        for (int i = 0; i < bowl.transform.childCount; i++)
+                        {
+                            var childItem = bowl.transform.GetChild(i).gameObject;
+                            if (childItem.GetComponent<SpriteRenderer>() != null)
+                            {
+                                childItem.GetComponent<SpriteRenderer>().enabled = false;
+                            }
+                        }
+                        mixtureInBowl.SetActive(true);
+                        mixtureInBowl.GetComponent<SpriteRenderer>().enabled = true;
+                        mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "bowl_coloring_mix/" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_0.png";
+                        transform.Find("Progress/Star1").gameObject.SetActive(true);
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Magic effect.mp3"));
+                    }
+                    break;
+                case 2:
+                    if (nextStep == 2)
+                    {
+                        nextStep = 3;
+                        mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "bowl_coloring_mix/" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_1.png";
+                        transform.Find("Progress/Star2").gameObject.SetActive(true);
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Magic effect.mp3"));
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Keep stirring until its even.mp3"));
+                    }
+                    break;
+                case 3:
+                    if (nextStep == 3)
+                    {
+                        nextStep = 4;
+                        mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "bowl_coloring_mix/" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_2.png";
+                        transform.Find("Progress/Star3").gameObject.SetActive(true);
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Magic effect.mp3"));
+                    }
+                    break;
+                case 4:
+                    if (nextStep == 4)
+                    {
+                        mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "bowl_coloring_mix/" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_3.png";
+                        transform.Find("Progress/Star4").gameObject.SetActive(true);
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Magic effect.mp3"));
+                        ShowNextButton();
+                        ScheduleManager.Schedule(() =>
+                        {
+                            transform.Find("Progress").gameObject.SetActive(false);
+                        }, 0.1f);
+                        DisableDragAndCollider(spoon1);
+                        ExitScene(spoon1, Direction.Right);
+                        DisableDragAndCollider(spoon2);
+                        ExitScene(spoon2, Direction.Right);
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3"));
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Well done.mp3"));
+                        AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
+                        nextStep = 5;
+                    }
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        protected override void OnNextButtonClick()
+        {
+            //Finish
+            GoStep(7, true, true);
+        }
+
+        private void spooning1()
+        {
+            spoon1.transform.Find("Spoon1_Normal").gameObject.SetActive(false);
+            spoon1.transform.Find("Spoon1_Working").gameObject.SetActive(true);
+            spoon1.GetComponentInChildren<Animator>().SetTrigger("Spooning1Start");
+            Sequence sequence = DOTween.Sequence();
+            sequence.AppendInterval(16f);
+            sequence.AppendCallback(() =>
+            {
+                spoon1.GetComponentInChildren<Animator>().SetTrigger("Spooning1Stop");
+                spoon1.transform.Find("Spoon1_Normal").gameObject.SetActive(true);
+                spoon1.transform.Find("Spoon1_Working").gameObject.SetActive(false);
+                AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
+                spoon1.transform.DOBlendableMoveBy(new Vector3(8, 0, 0), 1f);
+            });
+            mix();
+        }
+
+        private void spooning2()
+        {
+            spoon2.GetComponent<EllipseLinearAction>().enabled = true;
+            Sequence sequence = DOTween.Sequence();
+            sequence.AppendInterval(17f);
+            sequence.AppendCallback(() =>
+            {
+                spoon2.GetComponent<EllipseLinearAction>().enabled = false;
+                AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
+                spoon2.GetComponent<DynamicAsset>().url = "pie/1-4/blende2.png";
+                spoon2.transform.DOBlendableMoveBy(new Vector3(8, 0, 0), 1f);
+            });
+            mix();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ModuleBase : MonoBehaviour
+{
+	public string modulePath = string.Empty;
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+}
