@@ -10,7 +10,6 @@ using DG.Tweening.Plugins.Options;
 
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DG.DemiLib;
 
 namespace RainbowShortcake
 {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using MirrorCake.Constant;
 
 namespace MirrorCake
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using MirrorCake.Constant;
 
 
 namespace MirrorCake

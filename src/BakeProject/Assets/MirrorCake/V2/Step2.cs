@@ -1,9 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using Spine.Unity;
-using Spine;
-using AnimationState = Spine.AnimationState;
-using Event = Spine.Event;
 using UnityEngine.UI;
 
 namespace MirrorCake

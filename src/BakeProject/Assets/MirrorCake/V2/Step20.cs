@@ -1,10 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
-using Spine.Unity;
-using Spine;
-using AnimationState = Spine.AnimationState;
-using Event = Spine.Event;
 using UnityEngine.UI;
 
 namespace MirrorCake

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using com.ootii.Messages;
-using Evnovo.Audio;
 
 public class IapPopUp : BasePopUp
 {

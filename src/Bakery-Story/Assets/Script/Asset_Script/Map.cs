@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.EventSystems;
-using Evnovo.Audio;
-using Evnovo.General;
 
 public class Map : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Tallania.Cake;
 
 namespace StrawberryWatermelonCake
 {

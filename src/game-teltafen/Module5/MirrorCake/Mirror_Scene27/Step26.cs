@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Spine;
-using Spine.Unity;
 using Object = UnityEngine.Object;
 using System;
 using DG.Tweening;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Evnovo.Audio;
 using System;
-using Evnovo.General;
 using UnityEngine.UI;
 using DG.Tweening;
 namespace RainbowShortcake

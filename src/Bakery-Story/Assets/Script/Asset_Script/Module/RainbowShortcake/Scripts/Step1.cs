@@ -1,5 +1,4 @@
 using UnityEngine;
-using Evnovo.Audio;
 using DG.Tweening;
 using Random = System.Random;
 namespace RainbowShortcake

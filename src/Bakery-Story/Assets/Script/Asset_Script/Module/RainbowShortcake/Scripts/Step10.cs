@@ -1,5 +1,4 @@
 using UnityEngine;
-using Evnovo.Audio;
 using DG.Tweening;
 
 namespace RainbowShortcake

@@ -1,0 +1,198 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Base of every test: a fresh engine, time, saved preferences and singletons; builds scenes from a
+    /// compact description and plays the player's part (taps, drags, holds).
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "cake-tests-" + Guid.NewGuid().ToString("N"));
+        static readonly Assembly game = typeof(GameManager).Assembly;
+
+        protected GameTest()
+        {
+            ResetStatics();
+            Engine.Reset(dataPath);
+        }
+
+        public virtual void Dispose()
+        {
+            Engine.Reset(dataPath);
+            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+        }
+
+        // singletons, listeners and object lists kept in static fields of the game's classes
+        static void ResetStatics()
+        {
+            foreach (var t in game.GetTypes())
+                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (f.IsLiteral || t.IsGenericTypeDefinition) continue;
+                    if (!f.IsInitOnly && !f.FieldType.IsValueType && f.FieldType.IsAssignableFrom(t)) f.SetValue(null, null);
+                    else if (HoldsObjectsOrListeners(f.FieldType))
+                    {
+                        if (f.GetValue(null) is IList l) l.Clear();
+                        else if (f.GetValue(null) is IDictionary d) d.Clear();
+                    }
+                }
+        }
+
+        static bool HoldsObjectsOrListeners(Type t) =>
+            t.IsGenericType && t.GetGenericArguments().Any(a => typeof(UnityEngine.Object).IsAssignableFrom(a) || typeof(Delegate).IsAssignableFrom(a));
+
+        /// <summary>
+        /// Builds objects from lines "path [Component ...] [@x,y[,z]] [-] [field=path[,path...] ...]":
+        /// the path's parents are made as needed; '-' leaves the object inactive; field=... sets a field of
+        /// one of its components to objects found by path (relative to the object, or absolute with '/').
+        /// Public object fields left empty are then filled with a descendant of the same name.
+        /// Components get Awake/OnEnable only once everything is built and wired, as in a loaded scene.
+        /// </summary>
+        protected GameObject Build(string description, string ns = null)
+        {
+            var made = new List<GameObject>();
+            var inactive = new HashSet<GameObject>();
+            var fields = new List<(GameObject, string, string)>();
+            GameObject first = null;
+            foreach (var raw in description.Split('\n'))
+            {
+                var line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var go = Make(parts[0], made);
+                first = first ?? go;
+                foreach (var p in parts.Skip(1))
+                {
+                    if (p == "-") inactive.Add(go);
+                    else if (p.StartsWith("@"))
+                    {
+                        var v = p.Substring(1).Split(',').Select(float.Parse).ToArray();
+                        go.transform.localPosition = new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
+                    }
+                    else if (p.Contains('=')) fields.Add((go, p.Substring(0, p.IndexOf('=')), p.Substring(p.IndexOf('=') + 1)));
+                    else go.AddComponent(FindType(p, ns));
+                }
+            }
+            foreach (var (go, field, value) in fields) SetField(go, field, value);
+            foreach (var go in made) AutoWire(go);
+            foreach (var go in made) if (inactive.Contains(go)) go.SetActive(false);
+            foreach (var go in made.Where(g => g.transform.parent == null && !inactive.Contains(g))) go.SetActive(true);
+            return first;
+        }
+
+        GameObject Make(string path, List<GameObject> made)
+        {
+            Transform parent = null;
+            foreach (var name in path.Trim('/').Split('/'))
+            {
+                Transform t = parent == null ? Roots().FirstOrDefault(r => r.name == name)?.transform : parent.Find(name);
+                if (t == null)
+                {
+                    var go = new GameObject(name);
+                    if (parent == null) go.SetActive(false);
+                    else go.transform.SetParent(parent, false);
+                    made.Add(go);
+                    t = go.transform;
+                }
+                parent = t;
+            }
+            return parent.gameObject;
+        }
+
+        protected static IEnumerable<GameObject> Roots() =>
+            typeof(Engine).GetField("roots", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) is List<GameObject> l ? l.ToList() : new List<GameObject>();
+
+        static Type FindType(string name, string ns)
+        {
+            foreach (var asm in new[] { game, typeof(GameObject).Assembly })
+            {
+                var t = (ns != null ? asm.GetType(ns + "." + name) : null) ?? asm.GetType(name)
+                    ?? asm.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+                if (t != null) return t;
+            }
+            throw new ArgumentException("no component type " + name);
+        }
+
+        void SetField(GameObject go, string field, string value)
+        {
+            foreach (var c in go.GetComponents<Component>())
+            {
+                var f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f == null) continue;
+                f.SetValue(c, Value(go, f.FieldType, value));
+                return;
+            }
+            throw new ArgumentException("no field " + field + " on " + go.name);
+        }
+
+        static object Value(GameObject from, Type type, string value)
+        {
+            if (type.IsArray)
+            {
+                var items = value.Split(',');
+                var a = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) a.SetValue(Value(from, type.GetElementType(), items[i]), i);
+                return a;
+            }
+            if (type == typeof(string)) return value;
+            if (type.IsPrimitive) return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+            var target = value.StartsWith("/") ? Find(value) : from.transform.Find(value);
+            if (target == null) throw new ArgumentException("no object " + value + " from " + from.name);
+            if (type == typeof(GameObject)) return target.gameObject;
+            return type == typeof(Transform) ? target : (object)target.GetComponent(type);
+        }
+
+        static void AutoWire(GameObject go)
+        {
+            foreach (var c in go.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == game))
+                foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (!typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || (f.GetValue(c) as UnityEngine.Object) != null) continue;
+                    var t = Descendant(go.transform, f.Name);
+                    if (t == null) continue;
+                    if (f.FieldType == typeof(GameObject)) f.SetValue(c, t.gameObject);
+                    else if (f.FieldType == typeof(Transform)) f.SetValue(c, t);
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && t.GetComponent(f.FieldType) is Component comp) f.SetValue(c, comp);
+                }
+        }
+
+        static Transform Descendant(Transform t, string name)
+        {
+            var queue = new Queue<Transform>(t.Cast<Transform>());
+            while (queue.Count > 0)
+            {
+                var c = queue.Dequeue();
+                if (string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase)) return c;
+                foreach (Transform g in c) queue.Enqueue(g);
+            }
+            return null;
+        }
+
+        /// <summary>An object by its full path from a root, active or not.</summary>
+        protected static Transform Find(string path)
+        {
+            var parts = path.Trim('/').Split('/', 2);
+            var root = Roots().FirstOrDefault(r => r.name == parts[0]);
+            return root == null ? null : parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+        }
+
+        protected static T Get<T>(string path) => Find(path).GetComponent<T>();
+
+        // ---- the player's part ----
+        protected static void Run(float seconds) => Engine.Run(seconds);
+        protected static void Tap(string path) => Engine.Tap(Find(path).position);
+        protected static void Tap(Vector3 world) => Engine.Tap(world);
+        protected static void Drag(string path, Vector3 to, int steps = 10) => Engine.Drag(Find(path).position, to, steps);
+        protected static void Hold(string path, float seconds) => Engine.Hold(Find(path).position, seconds);
+    }
+}
