@@ -1,0 +1,5 @@
+// 解锁方式
+public enum LockType
+{
+    eVideoLock
+}
