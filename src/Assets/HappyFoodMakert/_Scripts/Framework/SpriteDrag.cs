@@ -1,0 +1,89 @@
+using UnityEngine;
+
+// 拖动精灵：在自己的碰撞体上按下开始拖动，物体跟随手指（保持按下时的偏移），抬起结束
+// 多个可点物体重叠时只有最前面的响应；锁屏或点在 UI 上时不响应
+public class SpriteDrag : MonoBehaviour
+{
+    public delegate void DragAction(SpriteDrag drag);
+
+    public event DragAction OnPrevBeginDragAction;
+    public event DragAction OnBeginDragAction;
+    public event DragAction OnDragAction;
+    public event DragAction OnEndDragAction;
+
+    private bool m_Dragging;
+    private Vector3 m_Offset;
+
+    void Update()
+    {
+        if (!m_Dragging)
+        {
+            if (Input.GetMouseButtonDown(0) && CanDrag())
+            {
+                m_Dragging = true;
+                if (OnPrevBeginDragAction != null)
+                {
+                    OnPrevBeginDragAction(this);
+                }
+                m_Offset = transform.position - PointerPosition();
+                if (OnBeginDragAction != null)
+                {
+                    OnBeginDragAction(this);
+                }
+            }
+        }
+        else if (Input.GetMouseButton(0))
+        {
+            Vector3 pos = PointerPosition() + m_Offset;
+            transform.position = new Vector3(pos.x, pos.y, transform.position.z);
+            if (OnDragAction != null)
+            {
+                OnDragAction(this);
+            }
+        }
+        else
+        {
+            m_Dragging = false;
+            if (OnEndDragAction != null)
+            {
+                OnEndDragAction(this);
+            }
+        }
+    }
+
+    // 拖动中被停用：不再跟随
+    void OnDisable()
+    {
+        m_Dragging = false;
+    }
+
+    private Vector3 PointerPosition()
+    {
+        Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        return new Vector3(point.x, point.y, 0);
+    }
+
+    private bool CanDrag()
+    {
+        if (UIManager.instance.isLocked || InputUtil.CheckMouseOnUI())
+        {
+            return false;
+        }
+        foreach (Collider2D col in Physics2D.OverlapPointAll(PointerPosition()))
+        {
+            if (Touchable(col.gameObject))
+            {
+                return col.gameObject == gameObject;
+            }
+        }
+        return false;
+    }
+
+    // 挂着可用的 SpriteTouch 或 SpriteDrag
+    private static bool Touchable(GameObject go)
+    {
+        SpriteTouch touch = go.GetComponent<SpriteTouch>();
+        SpriteDrag drag = go.GetComponent<SpriteDrag>();
+        return (touch != null && touch.enabled) || (drag != null && drag.enabled);
+    }
+}
