@@ -24,6 +24,16 @@ namespace Game.Tests
         {
             ResetStatics();
             Engine.Reset(dataPath);
+            RegisterCommonPrefabs();
+        }
+
+        // the prefabs that steps load: the hint finger (hidden until a hint shows it), the particles, the shop lock
+        static void RegisterCommonPrefabs()
+        {
+            Engine.Prefab("Prefabs/Finger/finger", go => { go.AddComponent<SpriteRenderer>(); go.SetActive(false); });
+            foreach (var name in new[] { "Dec", "Bit", "Dip", "Smoke2", "Peanuts", "TouchSugar" })
+                Engine.Prefab("Particle/Prefab/" + name, go => go.AddComponent<Particle2DSystem>());
+            Engine.Prefab("Prefabs/ShopLock");
         }
 
         public virtual void Dispose()
