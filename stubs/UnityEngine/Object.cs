@@ -294,6 +294,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform)) return ToRectTransform();
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
@@ -304,6 +305,20 @@ namespace UnityEngine
                 if (mb.enabled_ && !mb.destroyed) { mb.onEnableCalled = true; mb.SendLifecycle("OnEnable"); }
             }
             return c;
+        }
+
+        // as in Unity, a RectTransform takes the place of the plain Transform
+        RectTransform ToRectTransform()
+        {
+            if (transform is RectTransform r) return r;
+            Transform old = transform;
+            var rt = new RectTransform { gameObject = this, parent_ = old.parent_, localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
+            rt.children.AddRange(old.children);
+            foreach (var child in rt.children) child.parent_ = rt;
+            if (old.parent_ != null) old.parent_.children[old.parent_.children.IndexOf(old)] = rt;
+            components[0] = rt;
+            old.destroyed = true;
+            return rt;
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
