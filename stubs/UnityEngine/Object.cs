@@ -80,6 +80,16 @@ namespace UnityEngine
                     if (c is T t && go.activeInHierarchy) return t;
             return null;
         }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var l = new List<T>();
+            foreach (var go in Engine.AllObjects())
+                if (go.activeInHierarchy)
+                    foreach (var c in go.components)
+                        if (c is T t) l.Add(t);
+            return l.ToArray();
+        }
     }
 
     // Unity-like deep copy of a GameObject tree: serialized fields are copied and references
