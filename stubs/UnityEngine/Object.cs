@@ -294,6 +294,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
@@ -304,6 +305,23 @@ namespace UnityEngine
                 if (mb.enabled_ && !mb.destroyed) { mb.onEnableCalled = true; mb.SendLifecycle("OnEnable"); }
             }
             return c;
+        }
+
+        // as in Unity, adding a RectTransform replaces the Transform (place and hierarchy kept)
+        Component ReplaceTransform(Type type)
+        {
+            Transform old = transform;
+            if (type.IsInstanceOfType(old)) return old;
+            var t = (Transform)Activator.CreateInstance(type, true);
+            t.gameObject = this;
+            t.localPosition = old.localPosition; t.localRotation = old.localRotation; t.localScale = old.localScale;
+            t.parent_ = old.parent_;
+            if (old.parent_ != null) old.parent_.children[old.parent_.children.IndexOf(old)] = t;
+            foreach (var child in old.children) { child.parent_ = t; t.children.Add(child); }
+            old.children.Clear();
+            old.destroyed = true;
+            components[0] = t;
+            return t;
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
