@@ -78,4 +78,10 @@ public class UIManager : MonoBehaviour
             Destroy(child.gameObject);
         }
     }
+
+    // 打开商店弹窗
+    public static IapPopUp ShowMainStoreUI(Transform parent)
+    {
+        return BasePopUp.Show<IapPopUp>("IapPopUp", parent);
+    }
 }
