@@ -516,14 +516,14 @@ public class StepBase : MonoBehaviour {
 		par.GetComponent<Particle2DSystem> ().Play ();
 	}
 
-	protected void PlayOKParticles(Transform parent, Vector3 pos){
+	protected void PlayOKParticles(Transform parent, Vector3 pos = default(Vector3)){
 		GameObject par = GameObject.Instantiate (Resources.Load<GameObject> ("Particle/Prefab/Dec"));
 		par.transform.parent = parent;
 		par.transform.localPosition = pos;
 		par.GetComponent<Particle2DSystem>().Play();
 	}
 
-	protected void PlaySmokeParticles(Transform parent, Vector3 pos){
+	protected void PlaySmokeParticles(Transform parent, Vector3 pos = default(Vector3)){
 		GameObject par = GameObject.Instantiate (Resources.Load<GameObject> ("Particle/Prefab/Smoke2"));
 		par.transform.parent = parent;
 		par.transform.localPosition = pos;

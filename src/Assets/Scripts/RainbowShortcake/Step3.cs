@@ -149,7 +149,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(4, enableAnim: true, enableMask: true);
+            GoStep(4);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace RainbowShortcake
             });
 
             GameObject littleBowlCream = bowl.transform.Find("ColorInLittleBowl").gameObject;
-            littleBowlCream.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcakeGame)gameInstance ).mixColor2Index[( (RainbowShortcakeGame)gameInstance ).cakeCounter] + "_mix1.png";
+            littleBowlCream.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix1.png";
 
             _nextButtonClick += nextButtonClick;
         }
@@ -97,13 +97,13 @@ namespace RainbowShortcake
                     }
                     mixtureInBowl.SetActive(true);
                     mixtureInBowl.GetComponent<SpriteRenderer>().enabled = true;
-                    mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcakeGame)gameInstance ).mixColor2Index[( (RainbowShortcakeGame)gameInstance ).cakeCounter] + "_mix" + ( pStep + 1 ) + ".png";
+                    mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix" + ( pStep + 1 ) + ".png";
                     transform.Find("Progress/Star1").gameObject.SetActive(true);
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Magic effect.mp3"));
                 }
                 else
                 {
-                    string mixUrl1 = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcakeGame)gameInstance ).mixColor2Index[( (RainbowShortcakeGame)gameInstance ).cakeCounter] + "_mix";
+                    string mixUrl1 = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix";
                     string mixUrl2 = ".png";
                     string mixUrl = mixUrl1 + pStep + mixUrl2;
                     mixtureInBowl.GetComponent<DynamicAsset>().url = mixUrl;

@@ -87,7 +87,7 @@ namespace RainbowShortcake
             fruit.SetActive(true);
             fruit.name = tousheng;
             _fruit = fruit;
-            (gameInstance as RainbowShortcakeGame).fruit[(gameInstance as RainbowShortcakeGame).cakeCounter] = idx.ToString();
+            (gameInstance as RainbowShortcake).fruit[(gameInstance as RainbowShortcake).cakeCounter] = idx.ToString();
             fruit.transform.DOScale(Vector3.one, enterTime).OnComplete(() =>
             {
                 UIManager.instance.UnlockScreen();

@@ -7,6 +7,7 @@ namespace StrawberryWatermelonCake
     public class StepBaseStrawberryWatermelonCake : StepBase
     {
         public StrawberryWatermelonCake gameInstance;
+        protected string soundslideIntout = "Tools slide in and out.mp3";
 
         public StepBaseStrawberryWatermelonCake()
         {
