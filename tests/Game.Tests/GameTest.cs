@@ -204,5 +204,61 @@ namespace Game.Tests
         protected static void Tap(Vector3 world) => Engine.Tap(world);
         protected static void Drag(string path, Vector3 to, int steps = 10) => Engine.Drag(Find(path).position, to, steps);
         protected static void Hold(string path, float seconds) => Engine.Hold(Find(path).position, seconds);
+    
+        // ---- the cake scenes ----
+
+        /// <summary>
+        /// A cake scene as the game's holds it: "Module" (the module component, modulePath) with its "Steps",
+        /// the HUD (ModuleUI with its Next and Reset buttons wired, on Canvas/ShopCanvas with the menu button)
+        /// and the ingredient menu (tagged "Menu", an inactive "Check" under each ingredient).
+        /// The steps' objects are added under "Module/Steps/StepN" by a further Build.
+        /// </summary>
+        protected T BuildModule<T>(string modulePath = "") where T : ModuleBase
+        {
+            var ingredients = string.Join("\n", Enum.GetNames(typeof(MenuUI.Ingredient)).Select(n => "Menu/bg/" + n + "\nMenu/bg/" + n + "/Check -"));
+            Build($@"
+Module {typeof(T).FullName} modulePath={modulePath}
+Module/Steps
+Canvas/ShopCanvas
+Canvas/ShopCanvas/MenuBtn RectTransform
+Canvas/ShopCanvas/Next RectTransform Image Button @0,-300
+Canvas/ShopCanvas/Reset RectTransform Image Button @200,-300 -
+HUD ModuleUI sceneName={typeof(T).Name} btnNext=/Canvas/ShopCanvas/Next btnReset=/Canvas/ShopCanvas/Reset menu=/Menu
+Menu MenuUI
+Menu/bg -
+{ingredients}");
+            Find("Menu").gameObject.tag = "Menu";
+            var ui = Get<ModuleUI>("HUD");
+            Engine.Wire(ui.btnNext.GetComponent<UnityEngine.UI.Button>().onClick, (UnityEngine.Events.UnityAction)ui.OnNextButtonClick);
+            Engine.Wire(ui.btnReset.GetComponent<UnityEngine.UI.Button>().onClick, (UnityEngine.Events.UnityAction)ui.OnResetButtonClick);
+            return Get<T>("Module");
+        }
+
+        class Entry : StepBase
+        {
+            public Transform Go(string step, bool copy) => GoStep(step, copy);
+        }
+
+        /// <summary>Hands on to "StepN" the way a step does: a sibling calls GoStep(n) (a copy with GoStep(n, true)).</summary>
+        protected Transform EnterStep(string step, bool copy = false)
+        {
+            var entry = new GameObject("Entry");
+            entry.transform.SetParent(Find("Module/Steps"), false);
+            return entry.AddComponent<Entry>().Go(step, copy);
+        }
+
+        /// <summary>The active step object named "StepN" or a copy of it.</summary>
+        protected static Transform ActiveStep(string step) =>
+            Find("Module/Steps").Cast<Transform>().LastOrDefault(t => t.gameObject.activeSelf && (t.name == "Step" + step || t.name == "Step" + step + "(Clone)"));
+
+        /// <summary>Waits for the HUD's Next button to come in, then taps it.</summary>
+        protected static void Next(float maxSeconds = 30)
+        {
+            var next = Find("Canvas/ShopCanvas/Next");
+            Assert.True(Engine.RunUntil(() => next.gameObject.activeInHierarchy && next.GetComponent<UnityEngine.UI.Image>().raycastTarget, maxSeconds), "Next button never showed");
+            Tap(next.position);
+        }
+
+        protected static bool Ticked(MenuUI.Ingredient id) => Find("Menu/bg/" + id + "/Check").gameObject.activeSelf;
     }
 }
