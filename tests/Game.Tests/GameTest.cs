@@ -64,7 +64,8 @@ namespace Game.Tests
         /// <summary>
         /// Builds objects from lines "path [Component ...] [@x,y[,z]] [-] [field=path[,path...] ...]":
         /// the path's parents are made as needed; '-' leaves the object inactive; field=... sets a field of
-        /// one of its components to objects found by path (relative to the object, or absolute with '/').
+        /// one of its components to objects found by path (relative to the object, or absolute with '/'), or to a
+        /// number, text or vector ("2:3").
         /// Public object fields left empty are then filled with a descendant of the same name.
         /// Components get Awake/OnEnable only once everything is built and wired, as in a loaded scene.
         /// </summary>
@@ -155,6 +156,11 @@ namespace Game.Tests
                 return a;
             }
             if (type == typeof(string)) return value;
+            if (type == typeof(Vector2) || type == typeof(Vector3))
+            {
+                var v = value.Split(':').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
+            }
             if (type.IsPrimitive) return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
             var target = value.StartsWith("/") ? Find(value) : from.transform.Find(value);
             if (target == null) throw new ArgumentException("no object " + value + " from " + from.name);
