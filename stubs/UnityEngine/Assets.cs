@@ -33,7 +33,7 @@ namespace UnityEngine
     }
 
     // the blank placeholder art that ships with the game: the paths listed in Resources/placeholders.txt
-    // beside the program
+    // beside the program; a listed folder ("Sounds/") holds a blank clip for every sound in it
     internal static class Placeholders
     {
         static HashSet<string> paths;
@@ -43,11 +43,12 @@ namespace UnityEngine
             if (paths == null)
             {
                 string file = Path.Combine(AppContext.BaseDirectory, "Resources", "placeholders.txt");
-                paths = File.Exists(file) ? new HashSet<string>(File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0)) : new HashSet<string>();
+                paths = File.Exists(file) ? new HashSet<string>(File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"))) : new HashSet<string>();
             }
-            if (!paths.Contains(path)) return null;
             string name = path.Substring(path.LastIndexOf('/') + 1);
-            if (type == typeof(AudioClip)) return new AudioClip(name, 44100, 1, 44100);
+            if (type == typeof(AudioClip))
+                return paths.Contains(path) || paths.Contains(path.Substring(0, path.LastIndexOf('/') + 1)) ? new AudioClip(name, 44100, 1, 44100) : null;
+            if (!paths.Contains(path)) return null;
             var tex = new Texture2D(4, 4) { name = name };
             if (type == typeof(Texture2D) || type == typeof(Texture)) return tex;
             if (type == typeof(Sprite) || type == typeof(Object)) return Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
@@ -55,7 +56,6 @@ namespace UnityEngine
         }
     }
 
-    // files are read, images are not decoded: a found file gives a blank texture
     public class WWW : IDisposable
     {
         readonly byte[] bytes;

@@ -265,6 +265,9 @@ Menu/bg -
             Tap(next.position);
         }
 
+        protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
+            Assert.True((expected - actual).magnitude <= tolerance, $"expected {expected}, was {actual}");
+
         protected static bool Ticked(MenuUI.Ingredient id) => Find("Menu/bg/" + id + "/Check").gameObject.activeSelf;
     }
 }
