@@ -33,7 +33,7 @@ namespace UnityEngine
     }
 
     // the blank placeholder art that ships with the game: the paths listed in Resources/placeholders.txt
-    // beside the program
+    // beside the program; a line ending in "/" is an audio folder: every clip under it is a blank placeholder
     internal static class Placeholders
     {
         static HashSet<string> paths;
@@ -45,7 +45,7 @@ namespace UnityEngine
                 string file = Path.Combine(AppContext.BaseDirectory, "Resources", "placeholders.txt");
                 paths = File.Exists(file) ? new HashSet<string>(File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0)) : new HashSet<string>();
             }
-            if (!paths.Contains(path)) return null;
+            if (!paths.Contains(path) && !(type == typeof(AudioClip) && paths.Any(p => p.EndsWith("/") && path.StartsWith(p)))) return null;
             string name = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(AudioClip)) return new AudioClip(name, 44100, 1, 44100);
             var tex = new Texture2D(4, 4) { name = name };
