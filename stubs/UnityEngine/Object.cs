@@ -518,7 +518,7 @@ namespace UnityEngine
                 IEnumerator top = stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); Finish(); return; }
+                catch (Exception e) { Engine.errors.Add(e); Debug.LogException(e); Finish(); return; }
                 if (!more) { stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
