@@ -13,8 +13,8 @@ public class ScheduleManager : MonoBehaviour
         {
             if (m_Instance == null)
             {
+                // 挂在当前场景里：切换场景时未到期的调用随场景一起取消
                 GameObject go = new GameObject("ScheduleManager");
-                DontDestroyOnLoad(go);
                 m_Instance = go.AddComponent<ScheduleManager>();
             }
             return m_Instance;
