@@ -172,6 +172,10 @@ Map/HomeButton RectTransform Image Button @-7,5 sizeDelta=1:1");
                 Assert.StartsWith("food1.0_core_" + name.ToLower(), ModuleManager.Instance.currentModule);
                 Get<ModuleUI>("HUD").OnHomeBtnClick();
             }
+            Run(1f);
+            Tap("Map/scrollRect/content/itemsParent/MirrorCake");
+            Run(6f);
+            Assert.Equal("MirrorCake", Scene);
             Assert.Empty(Engine.errors);
         }
 
