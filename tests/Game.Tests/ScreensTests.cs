@@ -169,7 +169,7 @@ Map/HomeButton RectTransform Image Button @-7,5 sizeDelta=1:1");
                 Assert.True(loading.activeSelf);
                 Engine.Tick();
                 Assert.Equal(i + 1, UIManager.instance.playCount);
-                Assert.StartsWith("food1.0_core_" + name.ToLower(), ModuleManager.Instance.currentModule);
+                Assert.Equal("food1.0_core_" + name.ToLower(), ModuleManager.Instance.currentModule);
                 Get<ModuleUI>("HUD").OnHomeBtnClick();
             }
             Run(1f);
