@@ -35,7 +35,8 @@ namespace UnityEngine
         /// <summary>Empties the scene and resets time, input, audio devices and the saved preferences' location.</summary>
         public static void Reset(string persistentDataPath = null)
         {
-            foreach (var go in roots.ToArray()) go.DestroyNow();
+            // an OnDestroy may make new objects: destroy until none is left
+            for (int i = 0; i < 10 && roots.Count > 0; i++) foreach (var go in roots.ToArray()) go.DestroyNow();
             roots.Clear(); pendingDestroys.Clear(); invokes.Clear(); scenes.Clear(); assets.Clear();
             errors.Clear(); openedUrls.Clear();
             quitRequested = false; pendingScene = null; pressedUI = null; microphoneLevel = 0; frameCount = 0;

@@ -71,6 +71,11 @@ namespace Game.Tests
         /// </summary>
         protected GameObject Build(string description, string ns = null)
         {
+            // objects new under an active parent wait in an inactive holder until they are wired
+            building = new Dictionary<string, GameObject>();
+            staged = new List<(GameObject, Transform)>();
+            holder = new GameObject("[build]");
+            holder.SetActive(false);
             var made = new List<GameObject>();
             var inactive = new HashSet<GameObject>();
             var fields = new List<(GameObject, string, string)>();
@@ -97,24 +102,36 @@ namespace Game.Tests
             foreach (var (go, field, value) in fields) SetField(go, field, value);
             foreach (var go in made) AutoWire(go);
             foreach (var go in made) if (inactive.Contains(go)) go.SetActive(false);
+            foreach (var (child, parent) in staged) child.transform.SetParent(parent, false);
             foreach (var go in made.Where(g => g.transform.parent == null && !inactive.Contains(g))) go.SetActive(true);
+            UnityEngine.Object.DestroyImmediate(holder);
+            building = null;
             return first;
         }
+
+        Dictionary<string, GameObject> building;
+        List<(GameObject, Transform)> staged;
+        GameObject holder;
 
         GameObject Make(string path, List<GameObject> made)
         {
             Transform parent = null;
+            string prefix = "";
             foreach (var name in path.Trim('/').Split('/'))
             {
-                Transform t = parent == null ? Roots().FirstOrDefault(r => r.name == name)?.transform : parent.Find(name);
+                prefix += "/" + name;
+                var t = building.TryGetValue(prefix, out var known) ? known.transform
+                    : parent == null ? Roots().FirstOrDefault(r => r.name == name)?.transform : parent.Find(name);
                 if (t == null)
                 {
                     var go = new GameObject(name);
                     if (parent == null) go.SetActive(false);
-                    else go.transform.SetParent(parent, false);
+                    else if (made.Contains(parent.gameObject) || !parent.gameObject.activeInHierarchy) go.transform.SetParent(parent, false);
+                    else { go.transform.SetParent(holder.transform, false); staged.Add((go, parent)); }
                     made.Add(go);
                     t = go.transform;
                 }
+                building[prefix] = t.gameObject;
                 parent = t;
             }
             return parent.gameObject;
@@ -146,7 +163,7 @@ namespace Game.Tests
             throw new ArgumentException("no field " + field + " on " + go.name);
         }
 
-        static object Value(GameObject from, Type type, string value)
+        object Value(GameObject from, Type type, string value)
         {
             if (type.IsArray)
             {
@@ -162,7 +179,7 @@ namespace Game.Tests
                 return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
             }
             if (type.IsPrimitive) return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
-            var target = value.StartsWith("/") ? Find(value) : from.transform.Find(value);
+            var target = value.StartsWith("/") ? (building.TryGetValue(value, out var b) ? b.transform : Find(value)) : from.transform.Find(value);
             if (target == null) throw new ArgumentException("no object " + value + " from " + from.name);
             if (type == typeof(GameObject)) return target.gameObject;
             return type == typeof(Transform) ? target : (object)target.GetComponent(type);
@@ -227,7 +244,7 @@ Module {typeof(T).FullName} modulePath={modulePath}
 Module/Steps
 Canvas/ShopCanvas
 Canvas/ShopCanvas/MenuBtn RectTransform
-Canvas/ShopCanvas/Next RectTransform Image Button @0,-300
+Canvas/ShopCanvas/Next RectTransform Image Button @0,-300 raycastTarget=false
 Canvas/ShopCanvas/Reset RectTransform Image Button @200,-300 -
 HUD ModuleUI sceneName={typeof(T).Name} btnNext=/Canvas/ShopCanvas/Next btnReset=/Canvas/ShopCanvas/Reset menu=/Menu
 Menu MenuUI
