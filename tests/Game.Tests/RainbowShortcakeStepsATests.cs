@@ -1,0 +1,68 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Rainbow = RainbowShortcake.RainbowShortcake;
+using Ing = MenuUI.Ingredient;
+
+namespace Game.Tests
+{
+    // RainbowShortcake Step2 to Step12: each step entered as its predecessor enters it, played with the child's input
+    public class RainbowShortcakeStepsATests : GameTest
+    {
+        Rainbow Module() => BuildModule<Rainbow>("rainbow/");
+        // the steps are built under an inactive root and then moved in, so that they wake only when a step enters them
+        void Scene(string lines)
+        {
+            Build("Stage -\n" + lines.Replace("S/", "Stage/"), "RainbowShortcake");
+            foreach (var t in Find("Stage").Cast<Transform>().ToList()) t.SetParent(Find("Module/Steps"), false);
+            Object.Destroy(Find("Stage").gameObject);
+        }
+        static Transform In(string step, string child) => ActiveStep(step).Find(child);
+        static void DragTo(string step, string child, Vector3 to) => Engine.Drag(In(step, child).position, to);
+        static void TapOn(string step, string child) => Engine.Tap(In(step, child).position);
+        static float X(string step, string child) => In(step, child).localPosition.x;
+
+        [Fact]
+        public void Step2PoursMilkSpoonsYeastShakesSaltThenCopiesStep2_1()
+        {
+            Module();
+            Scene(@"
+S/Step2 Step2 sugarSpoon=yeastSpoon -
+S/Step2/bowl @0,-2
+S/Step2/milkInBowl SpriteRenderer @0,-2 -
+S/Step2/sugarInBowl @0,-2 -
+S/Step2/saltInBowl @0,-2 -
+S/Step2/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-10,2
+S/Step2/MilkBox/milkInBox -
+S/Step2/sugar1 @10,-4
+S/Step2/yeastSpoon SpriteDrag BoxCollider2D @10,-2
+S/Step2/yeastSpoon/sugarInSpoon -
+S/Step2/Salt SpriteDrag BoxCollider2D @10,2
+S/Step2/Salt/PourSalt Particle2DSystem
+S/Step2_1 -");
+            EnterStep("2", copy: true);
+            Run(2.1f);
+            Assert.Equal(new[] { -2.42f, 0.51f, 2.42f }, new[] { X("2", "MilkBox"), X("2", "yeastSpoon"), X("2", "Salt") });
+            DragTo("2", "MilkBox", new Vector3(0, 0));
+            Run(1.1f);
+            Assert.Equal(new Vector3(1, -0.5f), In("2", "MilkBox").position);
+            TapOn("2", "MilkBox");
+            Run(2f);
+            var milk = In("2", "milkInBowl");
+            Assert.True(milk.gameObject.activeSelf && milk.GetComponent<SpriteRenderer>().color.a == 1f);
+            Assert.True(Ticked(Ing.milk_500ml));
+            DragTo("2", "yeastSpoon", new Vector3(0, 0));
+            Run(2f);
+            Assert.True(In("2", "sugarInBowl").gameObject.activeSelf && !In("2", "yeastSpoon").gameObject.activeSelf);
+            Assert.True(Ticked(Ing.yeast2drops));
+            DragTo("2", "Salt", new Vector3(0, 0));
+            Run(2.5f);
+            Assert.True(In("2", "Salt/PourSalt").GetComponent<Particle2DSystem>().isPlaying);
+            Run(3f);
+            Assert.True(Ticked(Ing.salt5g));
+            Assert.Equal("Step2_1(Clone)", ActiveStep("2_1").name);
+            Assert.Null(ActiveStep("2"));
+            Assert.Empty(Engine.errors);
+        }
+    }
+}
