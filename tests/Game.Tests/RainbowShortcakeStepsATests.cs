@@ -64,5 +64,62 @@ S/Step2_1 -");
             Assert.Null(ActiveStep("2"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step2_1PoursSugarCutsButterCracksThreeEggsThenStep3()
+        {
+            Module();
+            Scene(@"
+S/Step2_1 Step2_1 -
+S/Step2_1/bowl @0,-2
+S/Step2_1/bowl/ButterInBowl1 -
+S/Step2_1/bowl/ButterInBowl2 -
+S/Step2_1/bowl/ButterInBowl3 -
+S/Step2_1/bowl/ButterInBowl4 -
+S/Step2_1/sugar SpriteDrag BoxCollider2D @-10,2
+S/Step2_1/sugarInBowl SpriteRenderer @0,-2 enabled=false
+S/Step2_1/pourFlour Particle2DSystem
+S/Step2_1/Butter SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,-4.5
+S/Step2_1/Egg1 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @10,3
+S/Step2_1/Egg2 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @10,1.5
+S/Step2_1/Egg3 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @10,0
+S/Step2_1/eggInBowl -
+S/Step2_1/eggInBowl2 -
+S/Step2_1/eggInBowl3 -
+S/Step3 -");
+            EnterStep("2_1", copy: true);
+            Run(2.1f);
+            Assert.Equal(new[] { -2.42f, 0f, 2.33f, 2.51f, 2.9f }, new[] { "sugar", "Butter", "Egg1", "Egg2", "Egg3" }.Select(n => X("2_1", n)));
+            DragTo("2_1", "sugar", new Vector3(0, 0));
+            Run(1.5f);
+            Assert.True(In("2_1", "pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Run(3f);
+            var sugar = In("2_1", "sugarInBowl").GetComponent<SpriteRenderer>();
+            Assert.True(sugar.enabled && sugar.color.a == 1f && Ticked(Ing.sugar5g));
+            Assert.False(In("2_1", "pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            DragTo("2_1", "Butter", new Vector3(0, -1));
+            Run(1.1f);
+            Assert.Equal(new Vector3(0, 0), In("2_1", "Butter").position);
+            for (int i = 1; i <= 4; i++)
+            {
+                TapOn("2_1", "Butter");
+                Assert.True(In("2_1", "bowl/ButterInBowl" + i).gameObject.activeSelf);
+            }
+            Assert.False(In("2_1", "Butter").gameObject.activeSelf);
+            Assert.Equal("rainbow/1_3/butter5.png", In("2_1", "Butter").GetComponent<DynamicAsset>().url);
+            Assert.True(Ticked(Ing.butter50g));
+            foreach (var egg in new[] { "Egg2", "Egg1", "Egg3" })
+            {
+                DragTo("2_1", egg, new Vector3(0, 0));
+                Run(4.2f);
+            }
+            Assert.True(new[] { "eggInBowl", "eggInBowl2", "eggInBowl3" }.All(n => In("2_1", n).gameObject.activeSelf));
+            Assert.Equal("rainbow/1_3/egg3.png", In("2_1", "Egg3").GetComponent<DynamicAsset>().url);
+            Run(1f);
+            Assert.True(Ticked(Ing.egg3));
+            Assert.NotNull(ActiveStep("3"));
+            Assert.Null(ActiveStep("2_1"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
