@@ -9,7 +9,13 @@ namespace Game.Tests
     // RainbowShortcake Step2 to Step12: each step entered as its predecessor enters it, played with the child's input
     public class RainbowShortcakeStepsATests : GameTest
     {
-        Rainbow Module() => BuildModule<Rainbow>("rainbow/");
+        // the Next button waits hidden (not tappable) until a step shows it
+        Rainbow Module()
+        {
+            var m = BuildModule<Rainbow>("rainbow/");
+            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
+            return m;
+        }
         // the steps are built under an inactive root and then moved in, so that they wake only when a step enters them
         void Scene(string lines)
         {
@@ -119,6 +125,45 @@ S/Step3 -");
             Assert.True(Ticked(Ing.egg3));
             Assert.NotNull(ActiveStep("3"));
             Assert.Null(ActiveStep("2_1"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step3ScoopsFlourIntoTheSieveSiftsItThenStep4()
+        {
+            Module();
+            Scene(@"
+S/Step3 Step3 -
+S/Step3/bowl @0,-3
+S/Step3/flourInBowl SpriteRenderer @0,-3 -
+S/Step3/Griddle EllipseLinearAction SpriteTouch BoxCollider2D @-10,1 enabled_=false
+S/Step3/Griddle/ShakeFlour Particle2DSystem
+S/Step3/Griddle/flourInGriddle SpriteRenderer -
+S/Step3/Griddle/flourOutGriddle -
+S/Step3/flourBag @10,3
+S/Step3/Scoop SpriteDrag BoxCollider2D @10,-1
+S/Step3/Scoop/flourInScoop -
+S/Step4 -");
+            EnterStep("3");
+            Run(2.1f);
+            Assert.Equal(new[] { 0.35f, 2f, 3f }, new[] { "Griddle", "flourBag", "Scoop" }.Select(n => X("3", n)));
+            Engine.PointerDown(In("3", "Scoop").position);
+            Run(0.1f);
+            Assert.True(In("3", "Scoop/flourInScoop").gameObject.activeSelf);
+            Engine.PointerMove(new Vector3(0.35f, 1));
+            Run(0.1f);
+            Engine.PointerUp();
+            Run(3.2f);
+            Assert.True(In("3", "Griddle/flourInGriddle").gameObject.activeSelf && !In("3", "Scoop/flourInScoop").gameObject.activeSelf);
+            TapOn("3", "Griddle");
+            Run(1f);
+            Assert.True(In("3", "Griddle").GetComponent<EllipseLinearAction>().enabled && In("3", "Griddle/ShakeFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Run(4.5f);
+            Assert.Equal(1f, In("3", "flourInBowl").GetComponent<SpriteRenderer>().color.a);
+            Assert.False(In("3", "Griddle/ShakeFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Next();
+            Assert.True(Ticked(Ing.flour1kg));
+            Assert.NotNull(ActiveStep("4"));
             Assert.Empty(Engine.errors);
         }
     }
