@@ -166,5 +166,49 @@ S/Step4 -");
             Assert.NotNull(ActiveStep("4"));
             Assert.Empty(Engine.errors);
         }
+
+        // the colour items of Step4 and Step12: UI buttons named by index (0..3; the last one is locked)
+        const string Items = @"
+S/StepN/scrollRect RectTransform
+S/StepN/scrollRect/itemsParent RectTransform
+S/StepN/scrollRect/itemsParent/0 RectTransform Image Button @-6,-4 sizeDelta=1:1
+S/StepN/scrollRect/itemsParent/1 RectTransform Image Button @-4,-4 sizeDelta=1:1
+S/StepN/scrollRect/itemsParent/2 RectTransform Image Button @-2,-4 sizeDelta=1:1
+S/StepN/scrollRect/itemsParent/3 RectTransform Image Button @0,-4 sizeDelta=1:1
+S/StepN/ColorBottle SpriteTouch BoxCollider2D RectTransform Image Button DynamicAsset @10,0 sizeDelta=1:1 -
+S/StepN/ColorBottle/BottleCap @0,0.5";
+
+        [Fact]
+        public void Step4PicksAColourDripsItAndWritesMixColorIndexThenCopiesStep5()
+        {
+            var m = Module();
+            Scene(@"
+S/Step4 Step4 stepPath=4_5/ itemParent=scrollRect/itemsParent -
+S/Step4/bowl @0,-2
+S/Step4/bowl/ColorInLittleBowl DynamicAsset -
+S/Step4/bowl/ColorInLittleBowl2 DynamicAsset @0.5,0 -
+S/Step4/colorInBottle DynamicAsset @1,0.5 -" + Items.Replace("StepN", "Step4") + @"
+S/Step5 -");
+            EnterStep("4");
+            var bottle = In("4", "ColorBottle");
+            Engine.Wire(bottle.GetComponent<UnityEngine.UI.Button>().onClick, (UnityEngine.Events.UnityAction)ActiveStep("4").GetComponent<RainbowShortcake.Step4>().OnColorBottleAction);
+            Run(2f);
+            TapOn("4", "scrollRect/itemsParent/2");
+            Run(1.1f);
+            Assert.True(bottle.gameObject.activeSelf && bottle.position == new Vector3(1, 0.5f));
+            Assert.False(In("4", "scrollRect/itemsParent/2").GetComponent<UnityEngine.UI.Image>().enabled);
+            Assert.Equal("rainbow/4_5/coloring_bottle/2.png", bottle.GetComponent<DynamicAsset>().url);
+            Engine.Tap(bottle.position);
+            Run(3.5f);
+            var drops = In("4", "bowl/ColorInLittleBowl");
+            Assert.True(drops.gameObject.activeSelf && In("4", "bowl/ColorInLittleBowl2").gameObject.activeSelf);
+            Assert.Equal("rainbow/4_5/coloring_bowl/2.png", drops.GetComponent<DynamicAsset>().url);
+            Next();
+            Assert.True(Ticked(Ing.food_coloring2x3));
+            Assert.Equal("2", m.mixColorIndex[0]);
+            Assert.Equal("Step5(Clone)", ActiveStep("5").name);
+            Assert.Null(Find("Module/Steps/Step4"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
