@@ -210,5 +210,52 @@ S/Step5 -");
             Assert.Null(Find("Module/Steps/Step4"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step5WhisksTheChosenColourInFourStagesThenCopiesStep7()
+        {
+            var m = Module();
+            m.mixColorIndex[0] = "3";
+            Scene(@"
+S/Step5 Step5 stepPath=4_5/ colorInBowl=bowl/c1,bowl/c2 -
+S/Step5/bowl @0,-2
+S/Step5/bowl/c1 SpriteRenderer DynamicAsset
+S/Step5/bowl/c2 SpriteRenderer DynamicAsset
+S/Step5/mixtureInBowl SpriteRenderer DynamicAsset @0,-2 -
+S/Step5/Spoon1 SpriteDrag SpriteTouch BoxCollider2D @10,1.5
+S/Step5/Spoon1/Spoon1_Normal Animator
+S/Step5/Spoon1/Spoon1_Working -
+S/Step5/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,-1
+S/Step5/Progress -
+S/Step5/Progress/Star1 -
+S/Step5/Progress/Star2 -
+S/Step5/Progress/Star3 -
+S/Step5/Progress/Star4 -
+S/Step7 -");
+            EnterStep("5", copy: true);
+            var step = ActiveStep("5").GetComponent<RainbowShortcake.Step5>();
+            Run(2.1f);
+            Assert.Equal(new[] { 2f, 2f }, new[] { X("5", "Spoon1"), X("5", "Spoon2") });
+            Assert.Equal("rainbow/4_5/coloring_bowl/3.png", In("5", "bowl/c2").GetComponent<DynamicAsset>().url);
+            Engine.PointerDown(In("5", "Spoon2").position);
+            Run(0.1f);
+            Engine.PointerMove(new Vector3(0.7f, -0.2f));
+            Run(1.1f);
+            Assert.True(In("5", "Progress").gameObject.activeSelf);
+            Assert.Equal(6f, X("5", "Spoon1"));
+            step.OnManualSpoonBegin();   // the scene's event: the whisk is working in the bowl
+            Assert.Equal("rainbow/4_5/blender1_2.png", In("5", "Spoon2").GetComponent<DynamicAsset>().url);
+            Run(16.2f);
+            step.OnManualSpoonEnd();
+            Engine.PointerUp();
+            Run(0.2f);
+            Assert.True(new[] { 1, 2, 3, 4 }.All(i => In("5", "Progress/Star" + i).gameObject.activeSelf));
+            Assert.False(In("5", "Progress").gameObject.activeSelf || In("5", "bowl/c1").GetComponent<SpriteRenderer>().enabled);
+            Assert.Equal("rainbow/4_5/bowl_coloring_mix/3_3.png", In("5", "mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Next();
+            Assert.Equal("Step7(Clone)", ActiveStep("7").name);
+            Assert.Null(ActiveStep("5"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
