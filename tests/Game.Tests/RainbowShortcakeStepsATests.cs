@@ -257,5 +257,36 @@ S/Step7 -");
             Assert.Null(ActiveStep("5"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step7ButtersTheMouldAndSendsTheSprayAwayThenStep8()
+        {
+            Module();
+            Scene(@"
+S/Step7 Step7 -
+S/Step7/bowl @0,-2
+S/Step7/bowl/ButterInBowl1 SpriteRenderer DynamicAsset TextureSwitch -
+S/Step7/butterInBowl DynamicAsset @0,-2
+S/Step7/colorInBottle SpriteRenderer -
+S/Step7/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,1.5
+S/Step7/ColorBottle/colorBottleCap SpriteTouch BoxCollider2D @0,0.6
+S/Step7/Butter SpriteDrag SpriteTouch BoxCollider2D @-10,-1
+S/Step8 -");
+            EnterStep("7", copy: true);
+            Run(1.1f);
+            Assert.Equal(new[] { -1.5f, 1.5f }, new[] { X("7", "Butter"), X("7", "ColorBottle") });
+            DragTo("7", "Butter", new Vector3(0, 0));
+            Run(1.1f);
+            Assert.Equal(new Vector3(0, 0), In("7", "Butter").position);
+            Assert.True(X("7", "ColorBottle") > 7.68f);
+            Assert.Equal("rainbow/butter0.png", In("7", "butterInBowl").GetComponent<DynamicAsset>().url);
+            TapOn("7", "Butter");
+            Assert.True(In("7", "bowl/ButterInBowl1").gameObject.activeSelf && !In("7", "Butter").gameObject.activeSelf);
+            Assert.True(Ticked(Ing.butter50g));
+            Next();
+            Assert.NotNull(ActiveStep("8"));
+            Assert.Null(ActiveStep("7"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
