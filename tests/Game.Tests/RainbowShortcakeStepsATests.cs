@@ -288,5 +288,36 @@ S/Step8 -");
             Assert.Null(ActiveStep("7"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step8PoursTheColouredBatterIntoTheMouldThenStep9()
+        {
+            var m = Module();
+            m.mixColorIndex[0] = "3";
+            Scene(@"
+S/Step8 Step8 -
+S/Step8/box SpriteTouch BoxCollider2D @10,1
+S/Step8/box/Icon DynamicAsset
+S/Step8/sugarInPot SpriteRenderer DynamicAsset @0,-2
+S/Step8/pourFlour Particle2DSystem
+S/Step9 -");
+            EnterStep("8");
+            Run(1.1f);
+            Assert.Equal(2f, X("8", "box"));
+            Assert.Equal("rainbow/4_5/bowl_coloring_mix/3_3.png", In("8", "box/Icon").GetComponent<DynamicAsset>().url);
+            Assert.Equal("rainbow/mod/mod_batter3.png", In("8", "sugarInPot").GetComponent<DynamicAsset>().url);
+            TapOn("8", "box");
+            Run(1f);
+            var pour = In("8", "pourFlour").GetComponent<Particle2DSystem>();
+            Assert.True(pour.isPlaying);
+            Assert.Equal(new Color(220 / 255f, 146 / 255f, 72 / 255f), pour.configValues.startColor);
+            Run(2.2f);
+            Assert.False(pour.isPlaying);
+            Assert.Equal(1f, In("8", "sugarInPot").GetComponent<SpriteRenderer>().color.a);
+            Next();
+            Assert.NotNull(ActiveStep("9"));
+            Assert.Null(ActiveStep("8"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
