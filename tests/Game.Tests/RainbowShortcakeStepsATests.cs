@@ -319,5 +319,44 @@ S/Step9 -");
             Assert.Null(ActiveStep("8"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step9SetsTemperatureAndTimerBakesSixteenSecondsThenStep10()
+        {
+            var m = Module();
+            m.mixColorIndex[0] = "3";
+            Scene(@"
+S/Step9 Step9 -
+S/Step9/mold @0,-3
+S/Step9/mold/mixInMold DynamicAsset
+S/Step9/machineDoor @1,0.5
+S/Step9/machineDoor/Fire -
+S/Step9/machinePanel -
+S/Step9/machinePanel/MachineTempBtn SpriteTouch BoxCollider2D @-1.5,3
+S/Step9/machinePanel/MachineTimeBtn SpriteTouch BoxCollider2D @1.5,3
+S/Step9/machineTemp
+S/Step9/machineTime
+S/Step10 -");
+            EnterStep("9");
+            Run(2.6f);
+            Assert.Equal("rainbow/mod/mod_batter3.png", In("9", "mold/mixInMold").GetComponent<DynamicAsset>().url);
+            Assert.Equal(0.58f, In("9", "mold").position.y);
+            TapOn("9", "machinePanel/MachineTempBtn");
+            Run(1.1f);
+            TapOn("9", "machinePanel/MachineTimeBtn");
+            Run(3.5f);
+            Assert.False(In("9", "machinePanel").gameObject.activeSelf);
+            Assert.Equal(-0.65f, X("9", "machineDoor"));
+            Assert.Equal(-150f, In("9", "machineTemp").eulerAngles.z - 360, 1);
+            Assert.True(In("9", "machineDoor/Fire").gameObject.activeSelf);
+            Run(17f);
+            Assert.Equal("rainbow/cake3.png", In("9", "mold/mixInMold").GetComponent<DynamicAsset>().url);
+            Assert.False(In("9", "machineDoor/Fire").gameObject.activeSelf);
+            Next();
+            Assert.Equal(new Vector3(1, 0.5f), Find("Module/Steps/Step9/machineDoor").position);
+            Assert.Equal(-3f, Find("Module/Steps/Step9/mold").position.y);
+            Assert.NotNull(ActiveStep("10"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
