@@ -358,5 +358,41 @@ S/Step10 -");
             Assert.NotNull(ActiveStep("10"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step10StacksTheSecondLayerOnTheFirstThenCopiesStep11()
+        {
+            var m = Module();
+            m.cakeCounter = 1;   // the layer arrays as the scene holds them, one entry per layer
+            m.mixColorIndex = new[] { "2", "3" };
+            m.mixColor2Index = new[] { "4", "1" };
+            m.fruit = new[] { "2", "1" };
+            Scene(@"
+S/Step10 Step10 mix=Mold/MixInMold -
+S/Step10/Mold SpriteDrag BoxCollider2D @-3,0
+S/Step10/Mold/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset
+S/Step10/plate @2,-3
+S/Step10/cake DynamicAsset @2,-2.5
+S/Step10/cake/SugarInBowl SpriteRenderer DynamicAsset
+S/Step10/cake/fruits/fruit1 SpriteRenderer -
+S/Step10/cake/fruits/fruit2 SpriteRenderer -
+S/Step11 -");
+            EnterStep("10");
+            Run(0.1f);
+            var layer = ActiveStep("10").Find("cake(Clone)");
+            Assert.Equal(new Vector3(2, -2.5f), layer.position);
+            Assert.Equal("rainbow/6_9/cake2.png", layer.GetComponent<DynamicAsset>().url);
+            Assert.Equal("rainbow/11_13/cream/cream4.png", layer.Find("SugarInBowl").GetComponent<DynamicAsset>().url);
+            Assert.True(layer.Find("fruits/fruit2").gameObject.activeSelf && !layer.Find("fruits/fruit1").gameObject.activeSelf);
+            Assert.False(In("10", "cake").gameObject.activeSelf);
+            Assert.Equal("rainbow/6_9/cake3.png", In("10", "Mold/MixInMold").GetComponent<DynamicAsset>().url);
+            DragTo("10", "Mold/MixInMold", new Vector3(2, -1));
+            Run(1.1f);
+            Assert.Equal(new Vector3(2, -1.5f), In("10", "Mold/MixInMold").position);
+            Next();
+            Assert.Equal("Step11(Clone)", ActiveStep("11").name);
+            Assert.Null(Find("Module/Steps/Step10"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
