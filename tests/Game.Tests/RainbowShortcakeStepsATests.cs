@@ -394,5 +394,49 @@ S/Step11 -");
             Assert.Null(Find("Module/Steps/Step10"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step11PoursCreamIcingSugarAndVanillaThenStep12()
+        {
+            Module();
+            Scene(@"
+S/Step11 Step11 -
+S/Step11/bowl @0,-2
+S/Step11/bowl/ColorInLittleBowl -
+S/Step11/bowl/ColorInLittleBowl2 @0.5,0 -
+S/Step11/milkInBowl SpriteRenderer @0,-2 -
+S/Step11/sugarInBowl SpriteRenderer @0,-2 enabled=false
+S/Step11/pourFlour Particle2DSystem
+S/Step11/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-10,2
+S/Step11/MilkBox/milkInBox -
+S/Step11/sugar SpriteDrag BoxCollider2D @10,2
+S/Step11/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,-1
+S/Step11/ColorBottle/colorInBottle -
+S/Step12 -");
+            EnterStep("11", copy: true);
+            Run(2.1f);
+            Assert.Equal(new[] { -2.42f, 0.33f, 2.42f }, new[] { "MilkBox", "sugar", "ColorBottle" }.Select(n => X("11", n)));
+            DragTo("11", "MilkBox", new Vector3(0, 0));
+            Run(1.1f);
+            TapOn("11", "MilkBox");
+            Run(2f);
+            Assert.Equal(1f, In("11", "milkInBowl").GetComponent<SpriteRenderer>().color.a);
+            Assert.True(In("11", "milkInBowl").gameObject.activeSelf && Ticked(Ing.cream300ml));
+            DragTo("11", "sugar", new Vector3(0, 0));
+            Run(4.2f);
+            var sugar = In("11", "sugarInBowl").GetComponent<SpriteRenderer>();
+            Assert.True(sugar.enabled && sugar.color.a == 1f && Ticked(Ing.icing_sugar_5g));
+            DragTo("11", "ColorBottle", new Vector3(1, 0));
+            Run(1.1f);
+            Assert.Equal(new Vector3(1, 0.5f), In("11", "ColorBottle").position);
+            TapOn("11", "ColorBottle");
+            Run(3.2f);
+            Assert.True(In("11", "bowl/ColorInLittleBowl").gameObject.activeSelf && In("11", "bowl/ColorInLittleBowl2").gameObject.activeSelf);
+            Next();
+            Assert.True(Ticked(Ing.vanilla2drops));
+            Assert.NotNull(ActiveStep("12"));
+            Assert.Null(ActiveStep("11"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
