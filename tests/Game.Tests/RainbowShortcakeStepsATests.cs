@@ -167,16 +167,23 @@ S/Step4 -");
             Assert.Empty(Engine.errors);
         }
 
-        // the colour items of Step4 and Step12: UI buttons named by index (0..3; the last one is locked)
+        // the colour items of Step4 and Step12: UI buttons named by colour number (1, 2 free; 3 locked)
         const string Items = @"
 S/StepN/scrollRect RectTransform
 S/StepN/scrollRect/itemsParent RectTransform
-S/StepN/scrollRect/itemsParent/0 RectTransform Image Button @-6,-4 sizeDelta=1:1
 S/StepN/scrollRect/itemsParent/1 RectTransform Image Button @-4,-4 sizeDelta=1:1
 S/StepN/scrollRect/itemsParent/2 RectTransform Image Button @-2,-4 sizeDelta=1:1
 S/StepN/scrollRect/itemsParent/3 RectTransform Image Button @0,-4 sizeDelta=1:1
 S/StepN/ColorBottle SpriteTouch BoxCollider2D RectTransform Image Button DynamicAsset @10,0 sizeDelta=1:1 -
 S/StepN/ColorBottle/BottleCap @0,0.5";
+
+        // the bottle is a button whose click the scene joins to the step's OnColorBottleAction
+        static Transform WireBottle(string step, UnityEngine.Events.UnityAction action)
+        {
+            var bottle = In(step, "ColorBottle");
+            Engine.Wire(bottle.GetComponent<UnityEngine.UI.Button>().onClick, action);
+            return bottle;
+        }
 
         [Fact]
         public void Step4PicksAColourDripsItAndWritesMixColorIndexThenCopiesStep5()
@@ -190,8 +197,7 @@ S/Step4/bowl/ColorInLittleBowl2 DynamicAsset @0.5,0 -
 S/Step4/colorInBottle DynamicAsset @1,0.5 -" + Items.Replace("StepN", "Step4") + @"
 S/Step5 -");
             EnterStep("4");
-            var bottle = In("4", "ColorBottle");
-            Engine.Wire(bottle.GetComponent<UnityEngine.UI.Button>().onClick, (UnityEngine.Events.UnityAction)ActiveStep("4").GetComponent<RainbowShortcake.Step4>().OnColorBottleAction);
+            var bottle = WireBottle("4", ActiveStep("4").GetComponent<RainbowShortcake.Step4>().OnColorBottleAction);
             Run(2f);
             TapOn("4", "scrollRect/itemsParent/2");
             Run(1.1f);
@@ -436,6 +442,38 @@ S/Step12 -");
             Assert.True(Ticked(Ing.vanilla2drops));
             Assert.NotNull(ActiveStep("12"));
             Assert.Null(ActiveStep("11"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step12PicksTheCreamColourAndWritesMixColor2IndexThenStep13()
+        {
+            var m = Module();
+            Scene(@"
+S/Step12 Step12 stepPath=11_13/ itemParent=scrollRect/itemsParent -
+S/Step12/bowl @0,-2
+S/Step12/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset -
+S/Step12/pourFlour Particle2DSystem" + Items.Replace("StepN", "Step12") + @"
+S/Step13 -");
+            EnterStep("12");
+            var bottle = WireBottle("12", ActiveStep("12").GetComponent<RainbowShortcake.Step12>().OnColorBottleAction);
+            Run(2f);
+            TapOn("12", "scrollRect/itemsParent/2");
+            Assert.Equal("2", m.mixColor2Index[0]);
+            Run(1.1f);
+            Assert.Equal(new Vector3(1, 0.5f), bottle.position);
+            Assert.Equal("rainbow/11_13/bottle_jam/bottle_jam2.png", bottle.GetComponent<DynamicAsset>().url);
+            Assert.Equal("rainbow/11_13/mix_cream/cream2_mix1.png", In("12", "bowl/ColorInLittleBowl").GetComponent<DynamicAsset>().url);
+            Engine.Tap(bottle.position);
+            Run(1f);
+            var pour = In("12", "pourFlour").GetComponent<Particle2DSystem>();
+            Assert.True(pour.isPlaying && pour.configValues.startColor == new Color(0, 246 / 255f, 53 / 255f));
+            Assert.True(In("12", "bowl/ColorInLittleBowl").gameObject.activeSelf);
+            Next();
+            Assert.False(pour.isPlaying);
+            Assert.True(Ticked(Ing.food_coloring2x3));
+            Assert.NotNull(ActiveStep("13"));
+            Assert.Null(ActiveStep("12"));
             Assert.Empty(Engine.errors);
         }
     }
