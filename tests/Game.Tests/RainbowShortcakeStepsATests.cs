@@ -228,9 +228,7 @@ S/Step5/bowl @0,-2
 S/Step5/bowl/c1 SpriteRenderer DynamicAsset
 S/Step5/bowl/c2 SpriteRenderer DynamicAsset
 S/Step5/mixtureInBowl SpriteRenderer DynamicAsset @0,-2 -
-S/Step5/Spoon1 SpriteDrag SpriteTouch BoxCollider2D @10,1.5
-S/Step5/Spoon1/Spoon1_Normal Animator
-S/Step5/Spoon1/Spoon1_Working -
+S/Step5/Spoon1 SpriteDrag BoxCollider2D @10,1.5
 S/Step5/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,-1
 S/Step5/Progress -
 S/Step5/Progress/Star1 -
