@@ -15,8 +15,18 @@ namespace Game.Tests
             m.cakeCounter = counter;
             m.mixColorIndex = new[] { "1", "2", "3", "4", "5", "6" };
             m.mixColor2Index = new[] { "2", "3", "4", "5", "6", "7" };
-            m.fruit = new[] { "1", "2", "3", "1", "2", "3" };
+            m.fruit = new[] { "3", "1", "2", "3", "1", "2" };
             return m;
+        }
+
+        // the steps' objects under Module/Steps; built while Steps is off so that, as in a loaded scene,
+        // no component wakes before its fields are set (Build wakes components under an active parent at once)
+        void Steps(string description)
+        {
+            var steps = Find("Module/Steps").gameObject;
+            steps.SetActive(false);
+            Build(description);
+            steps.SetActive(true);
         }
 
         static string Url(string path) => Get<DynamicAsset>(path).url;
@@ -26,7 +36,7 @@ namespace Game.Tests
         {
             Cake();
             const string S = "Module/Steps/Step13";
-            Build(@"
+            Steps(@"
 Module/Steps/Step13 RainbowShortcake.Step13 stepPath=13/ -
 Module/Steps/Step13/bowl @-8,-2
 Module/Steps/Step13/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset
@@ -72,7 +82,7 @@ Module/Steps/{step}/cake/fruits/fruit3 SpriteRenderer -";
         {
             Cake();
             const string S = "Module/Steps/Step15";
-            Build(Layer("Step15") + @"
+            Steps(Layer("Step15") + @"
 Module/Steps/Step15 RainbowShortcake.Step15 stepPath=15/ -
 Module/Steps/Step15/bowl @0,-1
 Module/Steps/Step15/sugar SpriteRenderer DynamicAsset
@@ -110,7 +120,7 @@ Module/Steps/Step16 -");
             var m = Cake();
             m.fruit[0] = null;
             const string S = "Module/Steps/Step16";
-            Build(@"
+            Steps(@"
 Module/Steps/Step16 RainbowShortcake.Step16 -
 Module/Steps/Step16/fruits
 Module/Steps/Step16/fruits/fruit1 SpriteRenderer -
@@ -130,6 +140,93 @@ Module/Steps/Step17 -");
             Assert.Equal("1", m.fruit[0]);
             Next();
             Assert.Same(Find("Module/Steps/Step17"), ActiveStep("17"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step17CutsTheChosenFruitAlongItsLinesAndTipsItIntoTheBowlThenGoesToACopyOf18()
+        {
+            Cake();
+            const string S = "Module/Steps/Step17", F = S + "/fruitInBoard/fruit3";
+            Steps(@"
+Module/Steps/Step17 RainbowShortcake.Step17 stepPath=17/ -
+Module/Steps/Step17/Knife SpriteRenderer DynamicAsset SpriteDrag BoxCollider2D @6,-3
+Module/Steps/Step17/board
+Module/Steps/Step17/board/fruits/fruit1 SpriteRenderer DynamicAsset -
+Module/Steps/Step17/board/fruits/fruit3 SpriteRenderer DynamicAsset -
+Module/Steps/Step17/board/fruits/fruit3/Line/line1 @-0.5,0
+Module/Steps/Step17/board/fruits/fruit3/Line/line2 @0.5,0
+Module/Steps/Step17/board/fruits/fruit3/Cut/1 -
+Module/Steps/Step17/board/fruits/fruit3/Cut/2 -
+Module/Steps/Step17/fruitInBoard
+Module/Steps/Step17/bowl @-8,-2
+Module/Steps/Step17/bowl/fruits/fruit3 -
+Module/Steps/Step18 -");
+            EnterStep("17");
+            for (int cut = 1; cut <= 2; cut++)
+            {
+                Assert.True(Engine.RunUntil(() => Get<SpriteDrag>(S + "/Knife").enabled && !UIManager.instance.isLocked, 5));
+                Drag(S + "/Knife", new Vector3(0, 1, 0));
+                Assert.True(Engine.RunUntil(() => Find(F + "/Cut/" + cut).gameObject.activeSelf, 3));
+            }
+            Assert.Equal("Rainbow/17/fruit/fruit3_2.png", Url(F));
+            Assert.True(Engine.RunUntil(() => Find(S + "/bowl/fruits/fruit3").gameObject.activeSelf, 5));
+            Assert.Equal(0, Find(S + "/bowl").position.x, 3);
+            Next();
+            Assert.Equal("Step18(Clone)", ActiveStep("18").name);
+            Assert.Null(Find(S));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Theory]
+        [InlineData(0, "19", 0)]
+        [InlineData(4, "20", 5)]
+        public void Step18PoursTheFruitOnTheTopLayerThenAsksForAnotherOrDecorates(int layer, string next, int counter)
+        {
+            var m = Cake(layer);
+            Steps(Layer("Step18") + @"
+Module/Steps/Step18 RainbowShortcake.Step18 -
+Module/Steps/Step18/bowl SpriteDrag BoxCollider2D @4,-1
+Module/Steps/Step18/bowl/fruits/fruit3 SpriteRenderer -
+Module/Steps/Step18/bowl/fruits/fruit1 SpriteRenderer -
+Module/Steps/Step19 -
+Module/Steps/Step20 -");
+            var S = EnterStep("18", copy: true);
+            Run(2.1f);
+            var top = S.Cast<Transform>().Last(t => t.name == "cake(Clone)");
+            Assert.Equal(layer + 1, S.Cast<Transform>().Count(t => t.name == "cake(Clone)"));
+            Assert.Equal("Rainbow/6_9/cake" + m.mixColorIndex[layer] + ".png", top.GetComponent<DynamicAsset>().url);
+            Assert.Equal("Rainbow/11_13/cream/cream" + m.mixColor2Index[layer] + ".png", top.Find("SugarInBowl").GetComponent<DynamicAsset>().url);
+            Engine.Drag(S.Find("bowl").position, top.position);
+            Assert.True(Engine.RunUntil(() => top.Find("fruits/fruit" + m.fruit[layer]).gameObject.activeSelf, 5));
+            Assert.True(Ticked(MenuUI.Ingredient.friut200g));
+            Next();
+            Assert.Same(Find("Module/Steps/Step" + next), ActiveStep(next));
+            Assert.Equal(counter, m.cakeCounter);
+            Assert.Empty(Engine.errors);
+        }
+
+        [Theory]
+        [InlineData("Make", "Step2(Clone)")]
+        [InlineData("Skip", "Step20")]
+        public void Step19MakeStartsAnotherLayerAtACopyOfStep2AndSkipDecorates(string button, string next)
+        {
+            var m = Cake();
+            Steps(@"
+Module/Steps/Step19 RainbowShortcake.Step19 -
+Module/Steps/Step19/Make RectTransform Image Button @-200,300
+Module/Steps/Step19/Skip RectTransform Image Button @200,300
+Module/Steps/Step2 -
+Module/Steps/Step20 -");
+            var step = Get<Step19>("Module/Steps/Step19");
+            Engine.Wire(Get<UnityEngine.UI.Button>("Module/Steps/Step19/Make").onClick, (UnityAction)step.OnMakeBtn);
+            Engine.Wire(Get<UnityEngine.UI.Button>("Module/Steps/Step19/Skip").onClick, (UnityAction)step.OnSkipBtn);
+            EnterStep("19");
+            Run(1);
+            Tap("Module/Steps/Step19/" + button);
+            Assert.Equal(next, ActiveStep(next == "Step20" ? "20" : "2").name);
+            Assert.False(step.gameObject.activeSelf);
+            Assert.Equal(1, m.cakeCounter);
             Assert.Empty(Engine.errors);
         }
     }
