@@ -115,6 +115,7 @@ namespace UnityEngine
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
 
-        internal bool ContainsWorld(Vector3 world) => rect.Contains(InverseTransformPoint(world));
+        // scaled to nothing, it covers no point
+        internal bool ContainsWorld(Vector3 world) => lossyScale.x != 0 && lossyScale.y != 0 && rect.Contains(InverseTransformPoint(world));
     }
 }
