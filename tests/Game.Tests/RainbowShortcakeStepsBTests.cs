@@ -2,6 +2,8 @@ using System.Linq;
 using RainbowShortcake;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -68,9 +70,9 @@ Module/Steps/Step15 -");
         }
 
         // a cake layer as Step15/18/20 copy it: the sponge, its cream, the fruits in it
-        static string Layer(string step, string extra = "") => $@"
+        static string Layer(string step, string cream = "") => $@"
 Module/Steps/{step}/cake SpriteRenderer DynamicAsset @0,-2
-Module/Steps/{step}/cake/SugarInBowl SpriteRenderer DynamicAsset BoxCollider2D size=3:1 {extra}
+Module/Steps/{step}/cake/SugarInBowl SpriteRenderer DynamicAsset {cream}
 Module/Steps/{step}/cake/fruits/fruit1 SpriteRenderer -
 Module/Steps/{step}/cake/fruits/fruit2 SpriteRenderer -
 Module/Steps/{step}/cake/fruits/fruit3 SpriteRenderer -";
@@ -82,7 +84,7 @@ Module/Steps/{step}/cake/fruits/fruit3 SpriteRenderer -";
         {
             Cake();
             const string S = "Module/Steps/Step15";
-            Steps(Layer("Step15") + @"
+            Steps(Layer("Step15", "BoxCollider2D size=3:1") + @"
 Module/Steps/Step15 RainbowShortcake.Step15 stepPath=15/ -
 Module/Steps/Step15/bowl @0,-1
 Module/Steps/Step15/sugar SpriteRenderer DynamicAsset
@@ -219,14 +221,221 @@ Module/Steps/Step19/Skip RectTransform Image Button @200,300
 Module/Steps/Step2 -
 Module/Steps/Step20 -");
             var step = Get<Step19>("Module/Steps/Step19");
-            Engine.Wire(Get<UnityEngine.UI.Button>("Module/Steps/Step19/Make").onClick, (UnityAction)step.OnMakeBtn);
-            Engine.Wire(Get<UnityEngine.UI.Button>("Module/Steps/Step19/Skip").onClick, (UnityAction)step.OnSkipBtn);
+            Engine.Wire(Get<Button>("Module/Steps/Step19/Make").onClick, (UnityAction)step.OnMakeBtn);
+            Engine.Wire(Get<Button>("Module/Steps/Step19/Skip").onClick, (UnityAction)step.OnSkipBtn);
             EnterStep("19");
             Run(1);
             Tap("Module/Steps/Step19/" + button);
             Assert.Equal(next, ActiveStep(next == "Step20" ? "20" : "2").name);
             Assert.False(step.gameObject.activeSelf);
             Assert.Equal(1, m.cakeCounter);
+            Assert.Empty(Engine.errors);
+        }
+
+        // art with texels (4x4 units): what the painters paint, erase and capture
+        static Sprite Art()
+        {
+            var t = new Texture2D(64, 64);
+            t.SetPixels(Enumerable.Repeat(Color.white, 64 * 64).ToArray());
+            t.Apply();
+            return Sprite.Create(t, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 16);
+        }
+
+        const string D = "Module/Steps/Step20", E = "Module/Steps/StepEat";
+
+        // StepEat: the base and the decoration are eaten; the four painters receive the captures
+        const string EatScene = E + @" RainbowShortcake.StepEatFood eatItems=base,deco -
+" + E + @"/screenCaptureRect ScreenCaptureRect
+" + E + @"/base SpriteRenderer RenderTexturePainter TapEat isErase=true screenCaptureRect=/" + E + @"/screenCaptureRect
+" + E + @"/deco SpriteRenderer RenderTexturePainter TapEat isErase=true screenCaptureRect=/" + E + @"/screenCaptureRect
+" + E + @"/knifeFork SpriteRenderer RenderTexturePainter
+" + E + @"/candles SpriteRenderer RenderTexturePainter
+" + E + @"/eatAgain RectTransform Image Button @300,0 -
+" + E + @"/tapEat RectTransform -";
+
+        void Eat(string more = "")
+        {
+            Steps(EatScene + more);
+            foreach (var r in Find(E).GetComponentsInChildren<SpriteRenderer>(true)) r.sprite = Art();
+        }
+
+        // the decoration step (Step21 and Step22 on its object) after one layer was made, and StepEat
+        Step20 Decorate()
+        {
+            Cake(1);
+            Engine.Register("ui/decoration/icon/fruit/fruit1", Art());
+            for (int i = 1; i <= 7; i++) Engine.Register("ui/decoration/icon/candles/candles" + i, Art());
+            Engine.Register("Rainbow/6_9/cake1", Art());
+            Engine.Prefab("IapPopUp", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var all = new GameObject("btnAllLevel");
+                all.transform.SetParent(go.transform);
+                go.AddComponent<IapPopUp>().btnAllLevel = all.AddComponent<Button>();
+            });
+            Eat(Layer("Step20/Game/iceBase") + $@"
+{D} RainbowShortcake.Step20 RainbowShortcake.Step21 RainbowShortcake.Step22 AudioSource icePaths=Rainbow/20/ice1.png eatStepBasePainter=/{E}/base eatStepDecorationPainter=/{E}/deco eatStepKnifeForkPainter=/{E}/knifeFork eatStepCandlesPainter=/{E}/candles -
+{D}/Canvas/DragRect RectTransform sizeDelta=12:8
+{D}/Canvas/itemBox/scrollRect RectTransform @0,300 sizeDelta=1000:100
+{D}/Canvas/itemBox/scrollRect/itemsParent RectTransform GridLayoutGroup
+{D}/Canvas/scrollItem RectTransform Image Button -
+{D}/Canvas/scrollItem/Icon RectTransform Image
+{D}/Canvas/decoSortBox/sortParent/Candy RectTransform Image Toggle @-300,-250
+{D}/Canvas/decoSortBox/sortParent/Fruit RectTransform Image Toggle @-150,-250
+{D}/Canvas/candleSortBox -
+{D}/Canvas/candleSortBox/candleSortParent/Candles RectTransform Image Toggle @300,-250
+{D}/Canvas/dark RectTransform Image @0,600 -
+{D}/Canvas/dark2 RectTransform Image @0,600 -
+{D}/hint -
+{D}/decorationCapture ScreenCaptureRect
+{D}/Game Native2DLayerScaler
+{D}/Game/drawSprinkles DrawSprinkle
+{D}/Game/knifeForkBase
+{D}/Game/decorationBase
+{D}/Game/candlesBase
+{D}/Game/Tool/Decorations/Ice1 SpriteRenderer DynamicAsset -
+{D}/Game/Tool/Decorations/fruit SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=Rainbow/20/deco/fruit.png @0,1 -
+{D}/Game/Tool/Decorations/syrup SpriteRenderer DynamicAsset url=Rainbow/20/deco/syrup.png -
+{D}/Game/Tool/Decorations/Deco
+{D}/Game/Tool/Decorations/sprinkles
+{D}/Game/Tool/Candles/candles SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=Rainbow/20/candles/candles.png @0,1 -
+{D}/Game/Tool/Candles/candles/fire SpriteRenderer CapsuleCollider2D enabled=false enabled_=false
+{D}/Game/Tool/Candles/candles/fire/FireParticle2D Particle2DSystem
+{D}/firegun SpriteRenderer SpriteDrag BoxCollider2D @9,-3
+{D}/firegun/fire BoxCollider2D ColliderEvent @-1,1 -");
+            var step = Get<Step20>(D);
+            Get<Step21>(D).enabled = Get<Step22>(D).enabled = false;
+            Engine.Wire(Get<ColliderEvent>(D + "/firegun/fire").onColliderEnter, (UnityAction<GameObject>)Get<Step21>(D).OnFire);
+            return step;
+        }
+
+        // taps item i of the list (laid out as the grid lays them out)
+        static void Item(int i)
+        {
+            var items = Find(D + "/Canvas/itemBox/scrollRect/itemsParent");
+            int k = 0;
+            foreach (Transform t in items) t.localPosition = new Vector3(50 + 100 * k++, 0);
+            Tap(items.GetChild(i).position);
+            Engine.Tick();
+        }
+
+        static Transform[] Candles() => Find(D + "/Game/Tool/Candles").Cast<Transform>().Where(t => t.name == "candles(Clone)").ToArray();
+
+        // decorates with a fruit, then places two candles and moves one aside
+        Step20 PlaceCandles()
+        {
+            var step = Decorate();
+            EnterStep("20");
+            Run(2);
+            Tap(D + "/Canvas/decoSortBox/sortParent/Fruit");
+            Run(2);
+            Item(0);
+            Next();
+            Run(2);
+            Item(0);
+            Item(0);
+            Engine.Drag(Candles()[1].position, new Vector3(-3, 1, 0));
+            return step;
+        }
+
+        // drags the lighter's flame onto each candle's wick
+        static void Light()
+        {
+            var gun = Find(D + "/firegun");
+            foreach (var c in Candles())
+            {
+                Assert.True(Engine.RunUntil(() => gun.GetComponent<SpriteDrag>().enabled, 5));
+                Engine.Drag(gun.position, c.Find("fire").position - (gun.Find("fire").position - gun.position));
+            }
+        }
+
+        [Fact]
+        public void Step20PlacesTheChosenDecorationResetClearsItNextBringsTheCandlesALockedOneOpensTheShop()
+        {
+            Decorate();
+            EnterStep("20");
+            Run(2);
+            Tap(D + "/Canvas/decoSortBox/sortParent/Fruit");
+            Run(2);
+            Item(0);
+            var deco = Find(D + "/Game/Tool/Decorations/Deco");
+            Assert.Equal("Rainbow/20/deco/fruit1.png", deco.GetChild(0).GetComponent<DynamicAsset>().url);
+            Tap("Canvas/ShopCanvas/Reset");
+            Assert.Equal(0, deco.childCount);
+            Item(0);
+            Next();
+            Assert.True(Find(D + "/Canvas/candleSortBox").gameObject.activeSelf);
+            Assert.False(Get<BoxCollider2D>(D + "/Game/Tool/Decorations/Deco/fruit(Clone)").enabled);
+            Run(2);
+            Item(0);
+            Assert.Equal("Rainbow/20/candles/candles1.png", Candles()[0].GetComponent<DynamicAsset>().url);
+            Item(6);
+            Assert.Single(Candles());
+            Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step21DraggingTheLighterOntoEachCandleLightsItThenNextBringsStep22()
+        {
+            PlaceCandles();
+            Next();
+            Light();
+            foreach (var c in Candles())
+            {
+                Assert.True(c.Find("fire").GetComponent<SpriteRenderer>().enabled);
+                Assert.True(c.Find("fire/FireParticle2D").GetComponent<Particle2DSystem>().isPlaying);
+            }
+            Next();
+            Assert.True(Get<Step22>(D).enabled);
+            Assert.False(Get<Step21>(D).enabled);
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step22AfterTheSongBlowingPutsTheCandlesOutThenNextCapturesTheCakeForStepEat()
+        {
+            PlaceCandles();
+            Next();
+            Light();
+            Next();
+            Engine.microphoneLevel = 1;
+            Run(14);
+            Assert.All(Candles(), c => Assert.True(c.Find("fire").gameObject.activeSelf));
+            Assert.True(Engine.RunUntil(() => Candles().All(c => !c.Find("fire").gameObject.activeSelf), 5));
+            Next();
+            Assert.Equal("StepEat", ActiveStep("Eat").name);
+            var eaten = Get<RenderTexturePainter>(E + "/base").texture;
+            Assert.Equal(1, eaten.GetPixel(32, 4).a);
+            Assert.Equal(0, eaten.GetPixel(32, 60).a);
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void StepEatTappingEatsEachItemThenEatAgainRestoresThemAndNextGoesToTheMap()
+        {
+            Cake(1);
+            Engine.RegisterScene("Map", () => { });
+            Eat();
+            var eat = Get<StepEatFood>(E);
+            Engine.Wire(Get<Button>(E + "/eatAgain").onClick, (UnityAction)eat.OnClickEatAgain);
+            EnterStep("Eat");
+            Run(3);
+            var again = Find(E + "/eatAgain").gameObject;
+            for (int round = 0; round < 3 && !again.activeSelf; round++)
+                for (float x = -1.75f; x < 2; x += 0.5f)
+                    for (float y = -1.75f; y < 2; y += 0.5f)
+                        Tap(new Vector3(x, y, 0));
+            float A(string item) => Get<RenderTexturePainter>(E + "/" + item).texture.GetPixel(32, 32).a;
+            Assert.True(again.activeSelf);
+            Assert.Equal(0, A("base") + A("deco"));
+            Run(1);
+            Tap(E + "/eatAgain");
+            Assert.Equal(2, A("base") + A("deco"));
+            Assert.False(again.activeSelf);
+            Next();
+            Engine.Tick();
+            Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.Empty(Engine.errors);
         }
     }

@@ -540,6 +540,7 @@ namespace RainbowShortcake
 
 		public override void OnResetButtonClick()
         {
+            Reset();
         }
 
         private void Reset()
