@@ -1,0 +1,122 @@
+using StrawberryWatermelonCake;
+using UnityEngine;
+using Xunit;
+using MI = MenuUI.Ingredient;
+
+namespace Game.Tests
+{
+    public class StrawberryWatermelonCakeStepsATests : GameTest
+    {
+        const string S = "Module/Steps/";
+
+        // the module and one step's scene (lines "~/..." under StepN), with the step it hands on to; built under
+        // a new root and then moved under Module/Steps, so that the step wakes only when entered, as in a scene
+        Transform Scene(string step, string lines, string next)
+        {
+            BuildModule<StrawberryWatermelonCake.StrawberryWatermelonCake>("cake/");
+            Build(lines.Replace("~", "Scene/Step" + step) + "\nScene/Step" + next + " -", "StrawberryWatermelonCake");
+            foreach (var s in new[] { step, next }) Find("Scene/Step" + s).SetParent(Find("Module/Steps"), false);
+            return Find(S + "Step" + step);
+        }
+
+        static Vector3 At(string path) => Find(path).position;
+
+        // drags an object from its place onto another's
+        static void DragTo(Transform what, Vector3 to) => Engine.Drag(what.position, to);
+
+        static void Ends(string next, float max = 20)
+        {
+            Assert.True(Engine.RunUntil(() => ActiveStep(next) != null, max), "no Step" + next);
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step2PoursMilkSpoonsYeastShakesSaltThenStep2_1()
+        {
+            Scene("2", @"
+~ Step2 sugarSpoon=yeastSpoon -
+~/bowl @0,-2
+~/sugar1 @10,1
+~/yeastSpoon SpriteDrag BoxCollider2D @10,0
+~/yeastSpoon/sugarInSpoon -
+~/sugarInBowl @0,-2 -
+~/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-10,0
+~/MilkBox/milkInBox -
+~/milkInBowl SpriteRenderer @0,-2 -
+~/Salt SpriteDrag BoxCollider2D @12,2
+~/Salt/PourSalt Particle2DSystem
+~/saltInBowl @0,-2 -", "2_1");
+            var step = EnterStep("2", copy: true);
+            Run(2.1f);
+            Assert.Equal(-2.42f, step.Find("MilkBox").localPosition.x, 2);
+            Assert.Equal(0.51f, step.Find("yeastSpoon").localPosition.x, 2);
+            Assert.Equal(2.42f, step.Find("Salt").localPosition.x, 2);
+            DragTo(step.Find("MilkBox"), new Vector3(0, 0));
+            Run(1.1f);
+            Tap(step.Find("MilkBox").position);
+            Run(2);
+            Assert.True(step.Find("milkInBowl").gameObject.activeSelf);
+            Assert.True(Ticked(MI.milk_500ml));
+            DragTo(step.Find("yeastSpoon"), new Vector3(0, 0));
+            Run(2);
+            Assert.True(step.Find("sugarInBowl").gameObject.activeSelf);
+            Assert.True(Ticked(MI.yeast2drops));
+            DragTo(step.Find("Salt"), new Vector3(0, 0));
+            Run(3.2f);
+            Assert.True(step.Find("saltInBowl").gameObject.activeSelf);
+            Ends("2_1");
+            Assert.True(Ticked(MI.salt5g));
+            Assert.Equal("Step2_1(Clone)", ActiveStep("2_1").name);
+        }
+
+        [Fact]
+        public void Step2_1PoursSugarCutsButterCracksEggsThenStep2_2()
+        {
+            Scene("2_1", @"
+~ Step2_1 stepPath=1_3/ -
+~/bowl @0,-2
+~/bowl/ButterInBowl1 -
+~/bowl/ButterInBowl2 -
+~/bowl/ButterInBowl3 -
+~/bowl/ButterInBowl4 -
+~/sugar SpriteDrag BoxCollider2D @-10,2
+~/sugarInBowl SpriteRenderer -
+~/pourFlour Particle2DSystem
+~/Butter SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,2
+~/Egg1 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @12,1
+~/Egg2 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @12,0
+~/Egg3 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @12,-1
+~/eggInBowl -
+~/eggInBowl2 -
+~/eggInBowl3 -", "2_2");
+            var step = EnterStep("2_1", copy: true);
+            Run(2.1f);
+            Assert.Equal(-2.42f, step.Find("sugar").localPosition.x, 2);
+            Assert.Equal(2.91f, step.Find("Egg3").localPosition.x, 2);
+            DragTo(step.Find("sugar"), Vector3.zero);
+            Run(2);
+            Assert.True(step.Find("pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Run(2.5f);
+            Assert.True(Ticked(MI.sugar5g));
+            var butter = step.Find("Butter");
+            DragTo(butter, Vector3.zero);
+            Run(1.1f);
+            Assert.Equal(new Vector3(0, 0), butter.position);
+            for (int i = 0; i < 3; i++) Tap(butter.position);
+            Assert.Equal("cake/1_3/butter4.png", butter.GetComponent<DynamicAsset>().url);
+            Assert.True(step.Find("bowl/ButterInBowl3").gameObject.activeSelf);
+            Tap(butter.position);
+            Assert.False(butter.gameObject.activeSelf);
+            Assert.True(Ticked(MI.butter50g));
+            foreach (var egg in new[] { "Egg1", "Egg2", "Egg3" })
+            {
+                DragTo(step.Find(egg), Vector3.zero);
+                Run(4.1f);
+                Assert.Equal("cake/1_3/egg3.png", step.Find(egg).GetComponent<DynamicAsset>().url);
+            }
+            Assert.True(step.Find("eggInBowl3").gameObject.activeSelf);
+            Ends("2_2");
+            Assert.True(Ticked(MI.egg3));
+        }
+    }
+}
