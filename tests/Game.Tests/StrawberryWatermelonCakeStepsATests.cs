@@ -14,6 +14,7 @@ namespace Game.Tests
         Transform Scene(string step, string lines, string next)
         {
             BuildModule<StrawberryWatermelonCake.StrawberryWatermelonCake>("cake/");
+            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false; // Next is out until a step shows it
             Build(lines.Replace("~", "Scene/Step" + step) + "\nScene/Step" + next + " -", "StrawberryWatermelonCake");
             foreach (var s in new[] { step, next }) Find("Scene/Step" + s).SetParent(Find("Module/Steps"), false);
             return Find(S + "Step" + step);
@@ -117,6 +118,40 @@ namespace Game.Tests
             Assert.True(step.Find("eggInBowl3").gameObject.activeSelf);
             Ends("2_2");
             Assert.True(Ticked(MI.egg3));
+        }
+
+        [Fact]
+        public void Step2_2ScoopsFlourSiftsItThenNextStep3()
+        {
+            Scene("2_2", @"
+~ Step2_2 -
+~/bowl @0,-2
+~/Griddle EllipseLinearAction SpriteTouch BoxCollider2D @-10,1 enabled_=false
+~/Griddle/ShakeFlour Particle2DSystem
+~/flourBag @10,2
+~/Scoop SpriteDrag BoxCollider2D @10,-1
+~/Scoop/flourInScoop -
+~/flourInBowl SpriteRenderer -
+~/flourInGriddle SpriteRenderer -
+~/flourOutGriddle -", "3");
+            var step = EnterStep("2_2", copy: true);
+            Run(2.1f);
+            var griddle = step.Find("Griddle");
+            Assert.Equal(0.35f, griddle.position.x, 2);
+            Assert.Equal(3f, step.Find("Scoop").localPosition.x, 2);
+            DragTo(step.Find("Scoop"), griddle.position);
+            Run(3.1f);
+            Assert.True(step.Find("flourInGriddle").gameObject.activeSelf);
+            Tap(griddle.position);
+            Run(1);
+            Assert.True(griddle.GetComponent<EllipseLinearAction>().enabled);
+            Assert.True(griddle.Find("ShakeFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Run(4.1f);
+            Assert.Equal(1f, step.Find("flourInBowl").GetComponent<SpriteRenderer>().color.a, 2);
+            Next(2);
+            Assert.True(Ticked(MI.flour1kg));
+            Ends("3");
+            Assert.Equal("Step3(Clone)", ActiveStep("3").name);
         }
     }
 }
