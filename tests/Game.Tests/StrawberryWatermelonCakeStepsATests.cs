@@ -1,5 +1,6 @@
 using StrawberryWatermelonCake;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 using MI = MenuUI.Ingredient;
 
@@ -20,7 +21,32 @@ namespace Game.Tests
             return Find(S + "Step" + step);
         }
 
-        static Vector3 At(string path) => Find(path).position;
+        // what the scene wires in the inspector: a tool's drag begin/end raise the step's handlers (copies keep it)
+        public class Relay : MonoBehaviour
+        {
+            public UnityEvent begin = new UnityEvent(), end = new UnityEvent();
+            void Start()
+            {
+                var d = GetComponent<SpriteDrag>();
+                d.OnBeginDragAction += _ => begin.Invoke();
+                d.OnEndDragAction += _ => end.Invoke();
+            }
+        }
+
+        static void Wire(Transform tool, UnityAction begin, UnityAction end)
+        {
+            var r = tool.gameObject.AddComponent<Relay>();
+            Engine.Wire(r.begin, begin);
+            Engine.Wire(r.end, end);
+        }
+
+        // presses a tool, brings it to a point and keeps it there
+        static void Stir(Transform tool, Vector3 to, float seconds)
+        {
+            Engine.PointerDown(tool.position); Engine.Tick();
+            Engine.PointerMove(to); Run(seconds);
+            Engine.PointerUp(); Engine.Tick();
+        }
 
         // drags an object from its place onto another's
         static void DragTo(Transform what, Vector3 to) => Engine.Drag(what.position, to);
@@ -152,6 +178,42 @@ namespace Game.Tests
             Assert.True(Ticked(MI.flour1kg));
             Ends("3");
             Assert.Equal("Step3(Clone)", ActiveStep("3").name);
+        }
+
+        [Fact]
+        public void Step3WhisksTheBatterThenNextStep5()
+        {
+            var step = Scene("3", @"
+~ Step3 stepPath=3/ -
+~/bowl @0,-2
+~/bowl/flour SpriteRenderer
+~/mixtureInBowl SpriteRenderer DynamicAsset @0,-2 -
+~/Spoon1 SpriteDrag BoxCollider2D @10,2
+~/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,-1
+~/Progress -
+~/Progress/Star1 -
+~/Progress/Star2 -
+~/Progress/Star3 -
+~/Progress/Star4 -", "5");
+            var s3 = step.GetComponent<Step3>();
+            Wire(step.Find("Spoon2"), s3.OnManualSpoonBegin, s3.OnManualSpoonEnd);
+            step = EnterStep("3", copy: true);
+            Run(2.1f);
+            Assert.Equal(2f, step.Find("Spoon1").localPosition.x, 2);
+            Assert.Equal(2f, step.Find("Spoon2").localPosition.x, 2);
+            var spoon2 = step.Find("Spoon2");
+            Stir(spoon2, new Vector3(0.7f, -0.5f), 8.1f);
+            Assert.Equal(6f, step.Find("Spoon1").localPosition.x, 2);
+            Assert.Equal("cake/3/blender1_1.png", spoon2.GetComponent<DynamicAsset>().url);
+            Assert.Equal("cake/3/mixture3.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Assert.False(step.Find("bowl/flour").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(step.Find("Progress/Star2").gameObject.activeSelf);
+            Stir(spoon2, new Vector3(0.7f, -0.5f), 8.1f);
+            Assert.Equal("cake/3/mixture7.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Assert.True(step.Find("Progress/Star4").gameObject.activeSelf);
+            Next(2);
+            Ends("5");
+            Assert.Equal("Step5", ActiveStep("5").name);
         }
     }
 }
