@@ -24,20 +24,22 @@ namespace Game.Tests
         // what the scene wires in the inspector: a tool's drag begin/end raise the step's handlers (copies keep it)
         public class Relay : MonoBehaviour
         {
-            public UnityEvent begin = new UnityEvent(), end = new UnityEvent();
+            public UnityEvent begin = new UnityEvent(), end = new UnityEvent(), tap = new UnityEvent();
             void Start()
             {
                 var d = GetComponent<SpriteDrag>();
                 d.OnBeginDragAction += _ => begin.Invoke();
                 d.OnEndDragAction += _ => end.Invoke();
             }
+            void OnClickSingle(GameObject go) => tap.Invoke();
         }
 
-        static void Wire(Transform tool, UnityAction begin, UnityAction end)
+        static Relay Wire(Transform tool, UnityAction begin = null, UnityAction end = null)
         {
             var r = tool.gameObject.AddComponent<Relay>();
-            Engine.Wire(r.begin, begin);
-            Engine.Wire(r.end, end);
+            if (begin != null) Engine.Wire(r.begin, begin);
+            if (end != null) Engine.Wire(r.end, end);
+            return r;
         }
 
         // presses a tool, brings it to a point and keeps it there
@@ -214,6 +216,69 @@ namespace Game.Tests
             Next(2);
             Ends("5");
             Assert.Equal("Step5", ActiveStep("5").name);
+        }
+
+        const string Pans = @"
+~/Pan1 @-2,-2
+~/Pan1/ButterInBowl1 SpriteRenderer DynamicAsset TextureSwitch -
+~/Pan2 @2,-2
+~/Pan2/ButterInBowl1 SpriteRenderer DynamicAsset TextureSwitch -
+~/Layer Native2DLayerScaler referenceCanvas=/UICanvas
+~/Butter SpriteDrag SpriteTouch BoxCollider2D @-10,0
+~/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,0
+~/ColorBottle/colorInBottle SpriteRenderer -
+~/ColorBottle/colorBottleCap SpriteTouch BoxCollider2D @0,1
+UICanvas";
+
+        [Fact]
+        public void Step5GreasesBothPansWithButterThenNextStep6()
+        {
+            var step = Scene("5", "~ Step5 stepPath=5/ bowls=Pan1,Pan2 -" + Pans, "6");
+            EnterStep("5");
+            Run(1.1f);
+            var butter = step.Find("Butter");
+            Assert.Equal(-1.5f, butter.localPosition.x, 2);
+            Assert.Equal(1.5f, step.Find("ColorBottle").localPosition.x, 2);
+            DragTo(butter, Vector3.zero);
+            Run(1.1f);
+            Assert.Equal(1.5f + 7.68f, step.Find("ColorBottle").localPosition.x, 2);
+            Assert.Equal(new Vector3(-2, 0), butter.position);
+            Tap(butter.position);
+            Assert.True(step.Find("Pan1/ButterInBowl1").gameObject.activeSelf);
+            Assert.False(Ticked(MI.butter50g));
+            Run(1.1f);
+            Assert.Equal(2f, butter.position.x, 2);
+            Tap(butter.position);
+            Assert.True(step.Find("Pan2/ButterInBowl1").gameObject.activeSelf);
+            Assert.True(Ticked(MI.butter50g));
+            Next(2);
+            Ends("6");
+            Assert.Equal("Step6", ActiveStep("6").name);
+        }
+
+        [Fact]
+        public void Step5SpraysBothPansWithTheWiredBottleThenNext()
+        {
+            var step = Scene("5", "~ Step5 stepPath=5/ bowls=Pan1,Pan2 -" + Pans, "6");
+            var bottle = step.Find("ColorBottle");
+            Engine.Wire(Wire(bottle).tap, (UnityAction)step.GetComponent<Step5>().OnColorBottleAction);
+            Find("UICanvas").localScale = Vector3.one * 0.01f;
+            EnterStep("5");
+            Run(1.1f);
+            DragTo(bottle, Vector3.zero);
+            Run(1.1f);
+            Assert.Equal(new Vector3(-0.5f, -2), bottle.position);
+            Tap(bottle.position);
+            Run(3.1f);
+            Assert.Equal("cake/5/plate2_butter.png", step.Find("Pan1/ButterInBowl1").GetComponent<DynamicAsset>().url);
+            Assert.Equal(1f, step.Find("Pan1/ButterInBowl1").GetComponent<SpriteRenderer>().color.a, 2);
+            Run(1.1f);
+            Tap(bottle.position);
+            Run(3.1f);
+            Assert.True(step.Find("Pan2/ButterInBowl1").gameObject.activeSelf);
+            Assert.True(Ticked(MI.butter50g));
+            Next(2);
+            Ends("6");
         }
     }
 }
