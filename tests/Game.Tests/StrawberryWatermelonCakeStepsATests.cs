@@ -280,5 +280,33 @@ UICanvas";
             Next(2);
             Ends("6");
         }
+
+        [Fact]
+        public void Step6PoursIntoBothPansThenNextStep7()
+        {
+            var step = Scene("6", @"
+~ Step6 sugarInPots=Pot1,Pot2 -
+~/Pot1 SpriteRenderer @-2,-2
+~/Pot2 SpriteRenderer @2,-2
+~/box SpriteTouch BoxCollider2D @10,1
+~/pourFlour Particle2DSystem", "7");
+            Get<StrawberryWatermelonCake.StrawberryWatermelonCake>("Module").mixColorIndex = new[] { "2" };
+            EnterStep("6");
+            Run(1.1f);
+            var box = step.Find("box");
+            Assert.Equal(-1f, box.position.x, 2);
+            Tap(box.position);
+            Run(1);
+            Assert.True(step.Find("pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Run(3.6f);
+            Assert.Equal(1f, step.Find("Pot1").GetComponent<SpriteRenderer>().color.a, 2);
+            Assert.Equal(3f, box.position.x, 2);
+            Tap(box.position);
+            Run(3.6f);
+            Assert.Equal(1f, step.Find("Pot2").GetComponent<SpriteRenderer>().color.a, 2);
+            Next(2);
+            Ends("7");
+            Assert.Equal("Step7", ActiveStep("7").name);
+        }
     }
 }
