@@ -308,5 +308,41 @@ UICanvas";
             Ends("7");
             Assert.Equal("Step7", ActiveStep("7").name);
         }
+
+        [Fact]
+        public void Step7SetsTemperatureAndTimerBakesThenNextStep8()
+        {
+            var step = Scene("7", @"
+~ Step7 stepPath=7/ mixInMold=mold/Mix1,mold/Mix2 -
+~/mold @0,-3
+~/mold/Mix1 DynamicAsset
+~/mold/Mix2 DynamicAsset
+~/machineDoor @3,0
+~/machineDoor/Fire -
+~/machinePanel @0,3 -
+~/machinePanel/MachineTempBtn SpriteTouch BoxCollider2D @-1,0
+~/machinePanel/MachineTimeBtn SpriteTouch BoxCollider2D @1,0
+~/machinePanel/machineTemp
+~/machinePanel/machineTime", "8");
+            EnterStep("7");
+            Run(2.6f);
+            Assert.Equal(0.1f, step.Find("mold").position.y, 2);
+            Tap(step.Find("machinePanel/MachineTempBtn").position);
+            Run(1.1f);
+            Assert.Equal(-0.65f, step.Find("machineDoor").localPosition.x, 2);
+            Tap(step.Find("machinePanel/MachineTimeBtn").position);
+            Run(3.1f);
+            Assert.Equal(210f, step.Find("machinePanel/machineTemp").eulerAngles.z, 1);
+            Assert.False(step.Find("machinePanel").gameObject.activeSelf);
+            Assert.True(step.Find("machineDoor/Fire").gameObject.activeSelf);
+            Run(8.1f);
+            Assert.Equal("cake/7/plate3_cake2.png", step.Find("mold/Mix2").GetComponent<DynamicAsset>().url);
+            Next(12);
+            Assert.Equal("cake/7/plate3_cake3.png", step.Find("mold/Mix1").GetComponent<DynamicAsset>().url);
+            Assert.False(step.Find("machineDoor/Fire").gameObject.activeSelf);
+            Assert.Equal(-3f, step.Find("mold").position.y, 2);
+            Assert.Equal(3f, step.Find("machineDoor").position.x, 2);
+            Ends("8");
+        }
     }
 }
