@@ -344,5 +344,26 @@ UICanvas";
             Assert.Equal(3f, step.Find("machineDoor").position.x, 2);
             Ends("8");
         }
+
+        [Fact]
+        public void Step8DragsTheCakeOutOfTheMoldOntoThePlateThenNextStep9()
+        {
+            var step = Scene("8", @"
+~ Step8 mix=MixInMold -
+~/Mold SpriteDrag BoxCollider2D @0,0
+~/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @0,0,-1
+~/plate @3,-2
+~/cake @3,-1.5", "9");
+            EnterStep("8");
+            Run(0.1f);
+            var mix = step.Find("MixInMold");
+            DragTo(mix, new Vector3(2, -1));
+            Run(1.1f);
+            Assert.Equal(new Vector3(3, -1.5f), mix.position);
+            Assert.Equal("cake2/5_8/plate1_cake.png", mix.GetComponent<DynamicAsset>().url);
+            Assert.Equal(101, mix.GetComponent<SpriteRenderer>().sortingOrder);
+            Next(1);
+            Ends("9");
+        }
     }
 }
