@@ -365,5 +365,64 @@ UICanvas";
             Next(1);
             Ends("9");
         }
+
+        [Fact]
+        public void Step9MakesTheRoseCreamThenNextStep10()
+        {
+            var step = Scene("9", @"
+~ Step9 -
+~/bowl @0,-2
+~/bowl/ColorInLittleBowl @0,0.5 -
+~/bowl/ColorInLittleBowl2 @0,0.3 -
+~/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-10,1
+~/MilkBox/milkInBox -
+~/milkInBowl SpriteRenderer @0,-2 -
+~/sugar SpriteDrag BoxCollider2D @-10,-1
+~/sugarInBowl SpriteRenderer @0,-2 -
+~/sugarInBowl2 SpriteRenderer @0,-2
+~/pourFlour Particle2DSystem
+~/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,1
+~/ColorBottle/colorInBottle -
+~/SugarBox SpriteDrag BoxCollider2D @10,-1
+~/SugarBox/Cap SpriteTouch BoxCollider2D @0,1,-1
+~/SugarSpoon SpriteDrag BoxCollider2D @10,3
+~/SugarSpoon/sugarInSpoon TextureSwitch -
+~/Layer Native2DLayerScaler referenceCanvas=/UICanvas
+UICanvas", "10");
+            Find("UICanvas").localScale = Vector3.one * 0.01f;
+            EnterStep("9");
+            Run(2.1f);
+            Assert.Equal(-2.71f, step.Find("MilkBox").localPosition.x, 2);
+            Assert.Equal(2.76f, step.Find("SugarBox").localPosition.x, 2);
+            DragTo(step.Find("MilkBox"), Vector3.zero);
+            Run(1.1f);
+            Tap(step.Find("MilkBox").position);
+            Run(1.6f);
+            Assert.Equal(1f, step.Find("milkInBowl").GetComponent<SpriteRenderer>().color.a, 2);
+            Assert.True(Ticked(MI.cream300ml));
+            DragTo(step.Find("sugar"), Vector3.zero);
+            Run(4.1f);
+            Assert.True(Ticked(MI.icing_sugar_5g));
+            var bottle = step.Find("ColorBottle");
+            DragTo(bottle, Vector3.zero);
+            Run(1.1f);
+            Assert.Equal(new Vector3(1, 0.5f), bottle.position);
+            Tap(bottle.position);
+            Run(4.1f);
+            Assert.True(step.Find("bowl/ColorInLittleBowl").gameObject.activeSelf);
+            Assert.True(step.Find("bowl/ColorInLittleBowl2").gameObject.activeSelf);
+            Assert.True(Ticked(MI.vanilla2drops));
+            DragTo(step.Find("SugarBox"), new Vector3(1, 0));
+            Run(1.1f);
+            Assert.Equal(new Vector3(2.18f, -0.16f), step.Find("SugarBox").position);
+            Tap(step.Find("SugarBox/Cap").position);
+            Run(1.1f);
+            DragTo(step.Find("SugarSpoon"), new Vector3(0, -1));
+            Assert.True(step.Find("SugarSpoon/sugarInSpoon").gameObject.activeSelf);
+            Next(3);
+            Assert.True(step.Find("sugarInBowl").gameObject.activeSelf);
+            Assert.True(Ticked(MI.rose_jam_50g));
+            Ends("10");
+        }
     }
 }
