@@ -424,5 +424,44 @@ UICanvas", "10");
             Assert.True(Ticked(MI.rose_jam_50g));
             Ends("10");
         }
+
+        [Fact]
+        public void Step10TurnsTheBlenderOnMixesThenNextStep11()
+        {
+            var step = Scene("10", @"
+~ Step10 stepPath=10/ -
+~/bowl @0,-6
+~/bowl/flour SpriteRenderer
+~/bowl/BowlFront SpriteRenderer
+~/mixtureInBowl SpriteRenderer DynamicAsset -
+~/spoon1 @2,1
+~/spoon1/TurnButton SpriteTouch BoxCollider2D DynamicAsset @0,-1
+~/spoon1/Spoon
+~/spoon1/Spoon1_Working Animator - enabled_=false
+~/Progress -
+~/Progress/Star1 -
+~/Progress/Star2 -
+~/Progress/Star3 -
+~/Progress/Star4 -", "11");
+            EnterStep("10");
+            Run(2.1f);
+            Assert.Equal(new Vector3(0.62f, -2.15f), step.Find("bowl").position);
+            var button = step.Find("spoon1/TurnButton");
+            Tap(button.position);
+            Assert.Equal("cake/10/blender_btn_off.png", button.GetComponent<DynamicAsset>().url);
+            Assert.True(step.Find("spoon1/Spoon1_Working").GetComponent<Animator>().enabled);
+            Run(6.1f);
+            Assert.Equal("cake/10/blender_bowl_mix2.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Assert.False(step.Find("bowl/flour").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(step.Find("bowl/BowlFront").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(step.Find("Progress/Star2").gameObject.activeSelf);
+            Run(6.1f);
+            Assert.Equal("cake/10/blender_bowl_mix4.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Assert.Equal("cake/10/blender_btn_on.png", button.GetComponent<DynamicAsset>().url);
+            Assert.False(step.Find("Progress").gameObject.activeSelf);
+            Next(5);
+            Ends("11");
+            Assert.Equal("Step11(Clone)", ActiveStep("11").name);
+        }
     }
 }
