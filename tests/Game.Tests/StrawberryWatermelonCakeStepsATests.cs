@@ -463,5 +463,38 @@ UICanvas", "10");
             Ends("11");
             Assert.Equal("Step11(Clone)", ActiveStep("11").name);
         }
+
+        [Fact]
+        public void Step11SpoonsTheCreamIntoTheBowlThenNextStep12()
+        {
+            var step = Scene("11", @"
+~ Step11 -
+~/bowl @0,-2
+~/sugar1 @10,0
+~/SugarSpoon SpriteDrag BoxCollider2D @10,1
+~/SugarSpoon/sugarInSpoon -
+~/sugarInBowl SpriteRenderer @0,-2 -
+~/hint SpriteRenderer -
+~/cake @0,-2", "12");
+            var s11 = step.GetComponent<Step11>();
+            Wire(step.Find("SugarSpoon"), s11.OnManualSpoonBegin, s11.OnManualSpoonEnd);
+            step = EnterStep("11", copy: true);
+            Run(2.1f);
+            var spoon = step.Find("SugarSpoon");
+            Assert.Equal(2.18f, step.Find("sugar1").localPosition.x, 2);
+            Assert.Equal(3.2f, spoon.localPosition.x, 2);
+            Stir(spoon, new Vector3(0, -0.5f), 2.6f);
+            Assert.True(spoon.Find("sugarInSpoon").gameObject.activeSelf);
+            Assert.Equal(0.5f, step.Find("sugarInBowl").GetComponent<SpriteRenderer>().color.a, 1);
+            Stir(spoon, new Vector3(0, -0.5f), 4f);
+            Assert.Equal(1f, step.Find("sugarInBowl").GetComponent<SpriteRenderer>().color.a, 1);
+            Assert.Equal(7.68f, spoon.position.x, 1);
+            var ok = step.Find("cake").GetComponentsInChildren<Particle2DSystem>();
+            Assert.Single(ok);
+            Assert.True(ok[0].isPlaying);
+            Next(2);
+            Ends("12");
+            Assert.Equal("Step12(Clone)", ActiveStep("12").name);
+        }
     }
 }

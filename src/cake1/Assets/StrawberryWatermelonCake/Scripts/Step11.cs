@@ -122,6 +122,7 @@ namespace StrawberryWatermelonCake
             sugarInBowl.GetComponent<SpriteRenderer>().DOFade(time / maxTime, 0);
             if (time >= maxTime)
             {
+                CancelInvoke("mix");
                 DisableDragAndCollider(sugarSpoon);
 
                 ExitScene(sugarSpoon, Direction.Right);
