@@ -50,7 +50,7 @@ namespace Game.Tests
             Engine.PointerUp(); Engine.Tick();
         }
 
-        // drags an object from its place onto another's
+        // drags an object from its place to a point
         static void DragTo(Transform what, Vector3 to) => Engine.Drag(what.position, to);
 
         static void Ends(string next, float max = 20)
@@ -182,21 +182,25 @@ namespace Game.Tests
             Assert.Equal("Step3(Clone)", ActiveStep("3").name);
         }
 
-        [Fact]
-        public void Step3WhisksTheBatterThenNextStep5()
-        {
-            var step = Scene("3", @"
+        const string Step3Scene = @"
 ~ Step3 stepPath=3/ -
 ~/bowl @0,-2
 ~/bowl/flour SpriteRenderer
 ~/mixtureInBowl SpriteRenderer DynamicAsset @0,-2 -
 ~/Spoon1 SpriteDrag BoxCollider2D @10,2
+~/Spoon1/Spoon1_Normal
+~/Spoon1/Spoon1_Working Animator -
 ~/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,-1
 ~/Progress -
 ~/Progress/Star1 -
 ~/Progress/Star2 -
 ~/Progress/Star3 -
-~/Progress/Star4 -", "5");
+~/Progress/Star4 -";
+
+        [Fact]
+        public void Step3WhisksTheBatterThenNextStep5()
+        {
+            var step = Scene("3", Step3Scene, "5");
             var s3 = step.GetComponent<Step3>();
             Wire(step.Find("Spoon2"), s3.OnManualSpoonBegin, s3.OnManualSpoonEnd);
             step = EnterStep("3", copy: true);
@@ -216,6 +220,32 @@ namespace Game.Tests
             Next(2);
             Ends("5");
             Assert.Equal("Step5", ActiveStep("5").name);
+        }
+
+        // the electric mixer: it works only while held (mixing pauses when let go) and the whisk is sent away
+        [Fact]
+        public void Step3MixerMixesWhileHeldThenNextStep5()
+        {
+            var step = Scene("3", Step3Scene, "5");
+            var s3 = step.GetComponent<Step3>();
+            Wire(step.Find("Spoon1"), s3.OnMachineMixBegin, s3.OnMachineMixEnd);
+            step = EnterStep("3", copy: true);
+            Run(2.1f);
+            var spoon1 = step.Find("Spoon1");
+            Engine.PointerDown(spoon1.position); Engine.Tick();
+            Assert.True(spoon1.Find("Spoon1_Working").gameObject.activeSelf);
+            Assert.False(spoon1.Find("Spoon1_Normal").gameObject.activeSelf);
+            Engine.PointerMove(new Vector3(0.7f, -0.5f)); Run(4.1f);
+            Engine.PointerUp(); Engine.Tick();
+            Assert.True(spoon1.Find("Spoon1_Normal").gameObject.activeSelf);
+            Assert.Equal(new[] { "Spooning1Start", "Spooning1Stop" }, spoon1.Find("Spoon1_Working").GetComponent<Animator>().triggers);
+            Assert.Equal(6f, step.Find("Spoon2").localPosition.x, 2);
+            Run(5);
+            Assert.Equal("cake/3/mixture1.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Stir(spoon1, new Vector3(0.7f, -0.5f), 12.1f);
+            Assert.Equal("cake/3/mixture7.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Next(2);
+            Ends("5");
         }
 
         const string Pans = @"
