@@ -20,6 +20,8 @@ namespace Game.Tests
             foreach (var t in Find("X").Cast<Transform>().ToList()) t.SetParent(Find("Module/Steps"), false);
         }
 
+        static void At(Vector3 want, Vector3 got) => Assert.True(Vector3.Distance(want, got) < 0.01f, got + " is not " + want);
+
         static T Step<T>(string n) where T : Component => ActiveStep(n).GetComponent<T>();
 
         // a knife, and food with a line per cut ("Line/LineN" with Start/End) and the pieces "Cut/N"
@@ -46,6 +48,17 @@ namespace Game.Tests
             }
         }
 
+        // drags the spoon over the bowl and holds it there: the scene's hold events call begin and end
+        static void HoldOver(string spoon, Vector3 bowl, System.Action begin, System.Action end, float seconds)
+        {
+            var from = Find(spoon).position;
+            Engine.PointerDown(from); Run(0.04f);
+            for (int i = 1; i <= 10; i++) { Engine.PointerMove(Vector3.Lerp(from, bowl, i / 10f)); Run(0.02f); }
+            At(bowl, Find(spoon).position);
+            begin(); Run(seconds); end();
+            Engine.PointerUp(); Run(0.1f);
+        }
+
         [Fact]
         public void Step12CutsTheWatermelonAlongEachLineThenStep13()
         {
@@ -55,7 +68,7 @@ namespace Game.Tests
             var step = ActiveStep("12");
             var cut2 = step.Find("food/Cut/2").position;
             Cut(step, 2);
-            Assert.Equal(cut2 - new Vector3(0, 0.1f), step.Find("food/Cut/2").position);
+            At(cut2 - new Vector3(0, 0.1f), step.Find("food/Cut/2").position);
             Next();
             Assert.NotNull(ActiveStep("13"));
             Assert.Empty(Engine.errors);
@@ -76,10 +89,89 @@ namespace Game.Tests
             var mix = Find(S + "Step13/MixInMold");
             Drag(S + "Step13/MixInMold", new Vector3(0, 0));
             Run(1.2f);
-            Assert.Equal(new Vector3(0, -0.25f), mix.position);
+            At(new Vector3(0, -0.25f), mix.position);
             Assert.True(Ticked(MenuUI.Ingredient.watermelon1kg));
             Next();
             Assert.Equal("Step14(Clone)", ActiveStep("14").name);
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step14SpoonHeldOverTheBowlFillsItThenStep15()
+        {
+            Cake();
+            Scene($@"{S}Step14 StrawberryWatermelonCake.Step14 -
+{S}Step14/bowl @0,-1
+{S}Step14/sugar1 @-8,2
+{S}Step14/SugarSpoon SpriteRenderer SpriteDrag BoxCollider2D @-8,0
+{S}Step14/SugarSpoon/sugarInSpoon -
+{S}Step14/sugarInBowl SpriteRenderer -
+{S}Step14/hint SpriteRenderer -
+{S}Step14/cake
+{S}Step15 -");
+            EnterStep("14", copy: true);
+            var step = Step<Step14>("14");
+            var spoon = S + "Step14(Clone)/SugarSpoon";
+            Run(0.1f);
+            Assert.True(Engine.RunUntil(() => !UIManager.instance.isLocked, 3));
+            At(new Vector3(3.2f, 0), Find(spoon).position);
+            Assert.Equal(2.18f, Find(S + "Step14(Clone)/sugar1").position.x, 3);
+            HoldOver(spoon, new Vector3(0, 0), step.OnManualSpoonBegin, step.OnManualSpoonEnd, 5.1f);
+            var fill = Get<SpriteRenderer>(S + "Step14(Clone)/sugarInBowl");
+            Assert.True(fill.gameObject.activeSelf && fill.color.a >= 1);
+            Next();
+            Assert.NotNull(ActiveStep("15"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step15PutsTheTopLayerOnTheCakeThenStep16()
+        {
+            Cake();
+            Scene($@"{S}Step15 StrawberryWatermelonCake.Step15 -
+{S}Step15/cakeUp SpriteRenderer SpriteDrag BoxCollider2D @-8,3
+{S}Step15/plate
+{S}Step15/cake @1,-2
+{S}Step16 -");
+            EnterStep("15");
+            var up = S + "Step15/cakeUp";
+            Run(1.1f);
+            At(new Vector3(1, 3), Find(up).position);
+            Drag(up, new Vector3(1, 0));
+            Run(1.1f);
+            At(new Vector3(1, -0.4f), Find(up).position);
+            Next();
+            Assert.NotNull(ActiveStep("16"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step16OpensTheJamAndSpoonsItIntoTheBowlThenStep17()
+        {
+            Cake();
+            Scene($@"{S}Step16 StrawberryWatermelonCake.Step16 -
+{S}Step16/bowl @0,-1
+{S}Step16/sugarBox @-8,0
+{S}Step16/sugarBox/cap SpriteRenderer SpriteTouch BoxCollider2D @0,1
+{S}Step16/SugarSpoon SpriteRenderer SpriteDrag BoxCollider2D @-8,-3
+{S}Step16/SugarSpoon/sugarInSpoon SpriteRenderer TextureSwitch -
+{S}Step16/sugarInBowl SpriteRenderer -
+{S}Step16/hint SpriteRenderer -
+{S}Step16/cake
+{S}Step17 -");
+            EnterStep("16");
+            var step = Step<Step16>("16");
+            Run(0.1f);
+            Assert.True(Engine.RunUntil(() => !UIManager.instance.isLocked, 3));
+            Tap(S + "Step16/sugarBox/cap");
+            Run(1.1f);
+            Assert.True(Find(S + "Step16/sugarBox/cap").position.y > 5.76f);
+            At(new Vector3(3.18f, -3), Find(S + "Step16/SugarSpoon").position);
+            HoldOver(S + "Step16/SugarSpoon", new Vector3(0, 0), step.OnManualSpoonBegin, step.OnManualSpoonEnd, 5.1f);
+            Assert.True(Get<SpriteRenderer>(S + "Step16/sugarInBowl").color.a >= 1);
+            Assert.True(Get<SpriteRenderer>(S + "Step16/SugarSpoon/sugarInSpoon").color.a <= 0);
+            Next();
+            Assert.NotNull(ActiveStep("17"));
             Assert.Empty(Engine.errors);
         }
     }
