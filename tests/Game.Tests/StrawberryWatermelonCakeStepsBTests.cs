@@ -174,5 +174,49 @@ namespace Game.Tests
             Assert.NotNull(ActiveStep("17"));
             Assert.Empty(Engine.errors);
         }
+
+        static string Strawberries(string step) => Cutting(step, step, 2, $@"{S}{step}/board SpriteRenderer
+{S}{step}/plate @8,-2
+{S}{step}/fruitParticle Particle2DSystem
+{S}{step}/fruitInCake -
+{S}{step}/fruitInCake/1 SpriteRenderer
+");
+
+        // cuts the strawberries; they drop onto the cake that comes in on its plate
+        static void CutStrawberries(string step)
+        {
+            var s = ActiveStep(step);
+            Cut(s, 2);
+            Assert.True(Engine.RunUntil(() => s.Find("fruitParticle").GetComponent<Particle2DSystem>().isPlaying, 7));
+            Assert.Equal(0, s.Find("plate").position.x, 3);
+            Assert.True(Engine.RunUntil(() => Ticked(MenuUI.Ingredient.friut200g), 3));
+            Assert.True(s.Find("fruitInCake").gameObject.activeSelf && s.Find("fruitInCake/1").GetComponent<SpriteRenderer>().color.a >= 1);
+            Assert.False(s.Find("fruitParticle").GetComponent<Particle2DSystem>().isPlaying);
+        }
+
+        [Fact]
+        public void Step17CutsStrawberriesOntoTheCakeThenStep18()
+        {
+            Cake();
+            Scene(Strawberries("Step17") + $"{S}Step18 -");
+            EnterStep("17");
+            CutStrawberries("17");
+            Next();
+            Assert.NotNull(ActiveStep("18"));
+            Assert.Empty(Engine.errors);
+        }
+
+        // no class of this cake is a Step19: Step18 hands on to the scene's object of that name
+        [Fact]
+        public void Step18CutsAgainThenTheScenesStep19()
+        {
+            Cake();
+            Scene(Strawberries("Step18") + $"{S}Step19 -");
+            EnterStep("18");
+            CutStrawberries("18");
+            Next();
+            Assert.NotNull(ActiveStep("19"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
