@@ -48,14 +48,12 @@ namespace Game.Tests
             }
         }
 
-        // drags the spoon over the bowl and holds it there: the scene's hold events call begin and end
-        static void HoldOver(string spoon, Vector3 bowl, System.Action begin, System.Action end, float seconds)
+        // presses, drags to a point and holds there (the scene's hold events call begin and end), then lets go
+        static void DragHold(Vector3 from, Vector3 to, float seconds, System.Action begin = null, System.Action end = null)
         {
-            var from = Find(spoon).position;
             Engine.PointerDown(from); Run(0.04f);
-            for (int i = 1; i <= 10; i++) { Engine.PointerMove(Vector3.Lerp(from, bowl, i / 10f)); Run(0.02f); }
-            At(bowl, Find(spoon).position);
-            begin(); Run(seconds); end();
+            for (int i = 1; i <= 10; i++) { Engine.PointerMove(Vector3.Lerp(from, to, i / 10f)); Run(0.02f); }
+            begin?.Invoke(); Run(seconds); end?.Invoke();
             Engine.PointerUp(); Run(0.1f);
         }
 
@@ -116,7 +114,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => !UIManager.instance.isLocked, 3));
             At(new Vector3(3.2f, 0), Find(spoon).position);
             Assert.Equal(2.18f, Find(S + "Step14(Clone)/sugar1").position.x, 3);
-            HoldOver(spoon, new Vector3(0, 0), step.OnManualSpoonBegin, step.OnManualSpoonEnd, 5.1f);
+            DragHold(Find(spoon).position, Vector3.zero, 5.1f, step.OnManualSpoonBegin, step.OnManualSpoonEnd);
             var fill = Get<SpriteRenderer>(S + "Step14(Clone)/sugarInBowl");
             Assert.True(fill.gameObject.activeSelf && fill.color.a >= 1);
             Next();
@@ -167,7 +165,7 @@ namespace Game.Tests
             Run(1.1f);
             Assert.True(Find(S + "Step16/sugarBox/cap").position.y > 5.76f);
             At(new Vector3(3.18f, -3), Find(S + "Step16/SugarSpoon").position);
-            HoldOver(S + "Step16/SugarSpoon", new Vector3(0, 0), step.OnManualSpoonBegin, step.OnManualSpoonEnd, 5.1f);
+            DragHold(Find(S + "Step16/SugarSpoon").position, Vector3.zero, 5.1f, step.OnManualSpoonBegin, step.OnManualSpoonEnd);
             Assert.True(Get<SpriteRenderer>(S + "Step16/sugarInBowl").color.a >= 1);
             Assert.True(Get<SpriteRenderer>(S + "Step16/SugarSpoon/sugarInSpoon").color.a <= 0);
             Next();
@@ -216,6 +214,130 @@ namespace Game.Tests
             CutStrawberries("18");
             Next();
             Assert.NotNull(ActiveStep("19"));
+            Assert.Empty(Engine.errors);
+        }
+
+        // ---- the decoration (Step20 with Step21 and Step22 on the same object) and the eat step ----
+
+        const string D = S + "Step20/", Items = D + "Canvas/itemBox/scrollRect/itemsParent";
+
+        static Sprite Solid(Color c)
+        {
+            var tex = new Texture2D(32, 32);
+            tex.SetPixels(Enumerable.Repeat(c, 32 * 32).ToArray());
+            tex.Apply();
+            return Sprite.Create(tex, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 16);
+        }
+
+        // the cake is at (0,-2.5); the bars and items are UI far above; a candle comes in at (-3,2)
+        void Decoration()
+        {
+            Cake();
+            foreach (var icon in new[] { "plate1", "plate2", "flower1" }.Concat(Enumerable.Range(1, 6).Select(i => "candles" + i)))
+                Engine.Register("ui/decoration/icon/" + icon.TrimEnd('1', '2', '3', '4', '5', '6') + "/" + icon, Solid(Color.white));
+            Engine.Prefab("Prefabs/LockGame", go => go.AddComponent<RectTransform>());
+            Engine.Prefab("IapPopUp", go => { go.AddComponent<RectTransform>(); go.AddComponent<IapPopUp>().btnAllLevel = new GameObject("b").AddComponent<UnityEngine.UI.Button>(); });
+            Scene($@"{S}Step20 StrawberryWatermelonCake.Step20 StrawberryWatermelonCake.Step21 StrawberryWatermelonCake.Step22 AudioSource - icePaths=cake1/deco/ice1.png deco=Game/Tool/Decorations candlesBase=Game/Tool/Candles
+{D}Canvas/DragRect RectTransform
+{D}Canvas/decoSortBox/sortParent/Plate RectTransform Image Toggle @-100,450
+{D}Canvas/decoSortBox/sortParent/Flower RectTransform Image Toggle @100,450
+{D}Canvas/candleSortBox -
+{D}Canvas/candleSortBox/candleSortParent/Candles RectTransform Image Toggle @-100,450
+{D}Canvas/candleSortBox/candleSortParent/SparklingCandles RectTransform Image Toggle @100,450
+{D}Canvas/itemBox/scrollRect RectTransform @0,300 sizeDelta=600:100
+{D}Canvas/itemBox/scrollRect/itemsParent RectTransform GridLayoutGroup
+{D}Canvas/itemBox/scrollItem RectTransform Image Button -
+{D}Canvas/itemBox/scrollItem/Icon RectTransform Image
+{D}Game/Tool/Decorations/Ice1 SpriteRenderer DynamicAsset -
+{D}Game/Tool/Decorations/Deco
+{D}Game/Tool/Decorations/sprinkles DecorationContainer
+{D}Game/Tool/Decorations/syrup SpriteRenderer DynamicAsset url=cake1/deco/syrup1.png -
+{D}Game/Tool/Mold/plate SpriteRenderer DynamicAsset url=cake1/deco/plate0.png @0,-2.5
+{D}Game/Tool/Candles/candles SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=cake1/deco/candles0.png @-3,2 -
+{D}Game/Tool/Candles/candles/fire SpriteRenderer CapsuleCollider2D enabled_=false
+{D}Game/drawSprinkles SpriteRenderer DrawSprinkle PolygonCollider2D @0,-2.5 points=-2:-1.5,2:-1.5,2:1.5,-2:1.5 container=/{D}Game/Tool/Decorations/sprinkles
+{D}Game/iceBase SpriteRenderer @0,-2.5
+{D}Game/knifeForkBase
+{D}Game/decorationBase
+{D}decorationCapture ScreenCaptureRect
+{D}firegun SpriteRenderer SpriteDrag BoxCollider2D @10,3
+{D}firegun/fire ColliderEvent CircleCollider2D @0,1 -
+{D}dark -
+{D}dark2 RectTransform Image -
+{D}hint -
+{S}StepEat StrawberryWatermelonCake.StepEatFood - eatItems=Base,Deco
+{S}StepEat/Base SpriteRenderer RenderTexturePainter TapEat @0,-2.5 isErase=true brushSize=1 screenCaptureRect=/{S}StepEat/screenCaptureRect
+{S}StepEat/Deco SpriteRenderer RenderTexturePainter TapEat @0,-2.5 isErase=true brushSize=1 screenCaptureRect=/{S}StepEat/screenCaptureRect
+{S}StepEat/Candles SpriteRenderer RenderTexturePainter @0,-2.5 isErase=true
+{S}StepEat/KnifeFork SpriteRenderer RenderTexturePainter @0,-2.5 isErase=true
+{S}StepEat/screenCaptureRect ScreenCaptureRect
+{S}StepEat/eatAgain RectTransform Image Button @0,300 -
+{S}StepEat/tapEat RectTransform -
+");
+            var deco = Get<Step20>(D);
+            deco.GetComponent<Step21>().enabled = deco.GetComponent<Step22>().enabled = false;
+            (deco.eatStepBasePainter, deco.eatStepDecorationPainter, deco.eatStepCandlesPainter, deco.eatStepKnifeForkPainter) =
+                (Get<RenderTexturePainter>(S + "StepEat/Base"), Get<RenderTexturePainter>(S + "StepEat/Deco"), Get<RenderTexturePainter>(S + "StepEat/Candles"), Get<RenderTexturePainter>(S + "StepEat/KnifeFork"));
+            foreach (var sr in Find(S + "StepEat").GetComponentsInChildren<SpriteRenderer>(true)) sr.sprite = Solid(Color.white);
+            Get<SpriteRenderer>(D + "Game/iceBase").sprite = Solid(new Color(1, 0, 0, 1));
+            Get<DrawSprinkle>(D + "Game/drawSprinkles").dropSprinklePrefab = Engine.Prefab("Petal", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<DropItem>(); }).transform;
+            var fire = Find(D + "firegun/fire").GetComponent<ColliderEvent>();
+            Engine.Wire(fire.onColliderEnter, (UnityEngine.Events.UnityAction<GameObject>)deco.GetComponent<Step21>().OnFire);
+            Engine.Wire(Get<UnityEngine.UI.Button>(S + "StepEat/eatAgain").onClick, (UnityEngine.Events.UnityAction)Get<StepEatFood>(S + "StepEat").OnClickEatAgain);
+            EnterStep("20");
+        }
+
+        // the items of the shown bar, laid out in a row as the grid does, once the bar has scrolled in
+        static Transform Item(int i)
+        {
+            Run(1.6f);
+            var items = Find(Items).Cast<Transform>().ToList();
+            for (int j = 0; j < items.Count; j++) items[j].localPosition = new Vector3(50 + 100 * j, 0);
+            return items[i];
+        }
+
+        static Transform[] Candles() => Find(D + "Game/Tool/Candles").Cast<Transform>().Skip(1).ToArray();
+
+        // a plate, Next, a candle, drag it aside to (-5,2), another candle
+        static void PlaceTwoCandles()
+        {
+            Tap(Item(1).position);
+            Next();
+            Tap(Item(0).position);
+            DragHold(new Vector3(-3, 2), new Vector3(-5, 2), 0.1f);
+            Tap(Item(0).position);
+        }
+
+        [Fact]
+        public void Step20FlowersResetPlateThenCandlesALockedOneOpensTheShop()
+        {
+            Decoration();
+            Run(0.1f);
+            Tap(D + "Canvas/decoSortBox/sortParent/Flower");
+            Tap(Item(0).position);
+            Assert.True(Ticked(MenuUI.Ingredient.dry_flower_petals_50g));
+            var petals = Find(D + "Game/Tool/Decorations/sprinkles");
+            Tap(new Vector3(0, -2.5f));
+            Run(0.5f);
+            Assert.Equal(10, petals.childCount);
+            Assert.True(Engine.RunUntil(() => Find("Canvas/ShopCanvas/Reset").gameObject.activeSelf, 1));
+            Tap("Canvas/ShopCanvas/Reset");
+            Run(0.1f);
+            Assert.Equal(0, petals.childCount);
+            Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
+
+            Tap(D + "Canvas/decoSortBox/sortParent/Plate");
+            PlaceTwoCandles();
+            Assert.Equal("cake1/deco/plate2.png", Get<DynamicAsset>(D + "Game/Tool/Mold/plate").url);
+            Assert.True(Find(D + "Canvas/candleSortBox").gameObject.activeSelf && !Find(D + "Canvas/decoSortBox").gameObject.activeSelf);
+            var candles = Candles();
+            Assert.Equal(2, candles.Length);
+            Assert.Equal("cake1/deco/candles1.png", candles[0].GetComponent<DynamicAsset>().url);
+            At(new Vector3(-5, 2), candles[0].position);
+            At(new Vector3(-3, 2), candles[1].position);
+            Tap(Item(5).position);
+            Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
+            Assert.Equal(2, Candles().Length);
             Assert.Empty(Engine.errors);
         }
     }

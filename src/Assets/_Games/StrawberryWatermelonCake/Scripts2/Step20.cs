@@ -493,6 +493,7 @@ namespace StrawberryWatermelonCake
 		}
 		public override void OnResetButtonClick()
 		{
+			Reset();
 		}
 
 		void Reset()
