@@ -254,7 +254,7 @@ namespace Game.Tests
 {D}Game/Tool/Decorations/syrup SpriteRenderer DynamicAsset url=cake1/deco/syrup1.png -
 {D}Game/Tool/Mold/plate SpriteRenderer DynamicAsset url=cake1/deco/plate0.png @0,-2.5
 {D}Game/Tool/Candles/candles SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=cake1/deco/candles0.png @-3,2 -
-{D}Game/Tool/Candles/candles/fire SpriteRenderer CapsuleCollider2D enabled_=false
+{D}Game/Tool/Candles/candles/fire SpriteRenderer CapsuleCollider2D enabled=false enabled_=false
 {D}Game/drawSprinkles SpriteRenderer DrawSprinkle PolygonCollider2D @0,-2.5 points=-2:-1.5,2:-1.5,2:1.5,-2:1.5 container=/{D}Game/Tool/Decorations/sprinkles
 {D}Game/iceBase SpriteRenderer @0,-2.5
 {D}Game/knifeForkBase
@@ -266,8 +266,8 @@ namespace Game.Tests
 {D}dark2 RectTransform Image -
 {D}hint -
 {S}StepEat StrawberryWatermelonCake.StepEatFood - eatItems=Base,Deco
-{S}StepEat/Base SpriteRenderer RenderTexturePainter TapEat @0,-2.5 isErase=true brushSize=1 screenCaptureRect=/{S}StepEat/screenCaptureRect
-{S}StepEat/Deco SpriteRenderer RenderTexturePainter TapEat @0,-2.5 isErase=true brushSize=1 screenCaptureRect=/{S}StepEat/screenCaptureRect
+{S}StepEat/Base SpriteRenderer RenderTexturePainter TapEat @0,-2.5 isErase=true screenCaptureRect=/{S}StepEat/screenCaptureRect
+{S}StepEat/Deco SpriteRenderer RenderTexturePainter TapEat @0,-2.5 isErase=true screenCaptureRect=/{S}StepEat/screenCaptureRect
 {S}StepEat/Candles SpriteRenderer RenderTexturePainter @0,-2.5 isErase=true
 {S}StepEat/KnifeFork SpriteRenderer RenderTexturePainter @0,-2.5 isErase=true
 {S}StepEat/screenCaptureRect ScreenCaptureRect
@@ -284,7 +284,6 @@ namespace Game.Tests
             var fire = Find(D + "firegun/fire").GetComponent<ColliderEvent>();
             Engine.Wire(fire.onColliderEnter, (UnityEngine.Events.UnityAction<GameObject>)deco.GetComponent<Step21>().OnFire);
             Engine.Wire(Get<UnityEngine.UI.Button>(S + "StepEat/eatAgain").onClick, (UnityEngine.Events.UnityAction)Get<StepEatFood>(S + "StepEat").OnClickEatAgain);
-            EnterStep("20");
         }
 
         // the items of the shown bar, laid out in a row as the grid does, once the bar has scrolled in
@@ -312,6 +311,7 @@ namespace Game.Tests
         public void Step20FlowersResetPlateThenCandlesALockedOneOpensTheShop()
         {
             Decoration();
+            EnterStep("20");
             Run(0.1f);
             Tap(D + "Canvas/decoSortBox/sortParent/Flower");
             Tap(Item(0).position);
@@ -338,6 +338,70 @@ namespace Game.Tests
             Tap(Item(5).position);
             Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
             Assert.Equal(2, Candles().Length);
+            Assert.Empty(Engine.errors);
+        }
+
+        static bool Lit(Transform candle) => candle.Find("fire").GetComponent<SpriteRenderer>().enabled && candle.Find("fire").GetComponent<SpriteRenderer>().color.a > 0;
+
+        [Fact]
+        public void Step21LighterLightsEachCandleStep22BlowingPutsThemOutThenTheCakeIsCapturedForStepEat()
+        {
+            Decoration();
+            EnterStep("20");
+            PlaceTwoCandles();
+            Next();
+            var gun = Find(D + "firegun");
+            Run(1.1f);
+            At(new Vector3(2, 3), gun.position);
+            var candles = Candles();
+            // the flame (1 above the lighter) onto the candles' fires at (-2.89,2.55) then (-4.89,2.55)
+            DragHold(gun.position, new Vector3(-2.89f, 1.55f), 0.1f);
+            Assert.True(Lit(candles[1]) && !Lit(candles[0]));
+            DragHold(gun.position, new Vector3(-4.89f, 1.55f), 0.1f);
+            Assert.True(Lit(candles[0]));
+            Next();
+
+            Engine.microphoneLevel = 0.5f;
+            Run(14);
+            Assert.True(Find(D + "dark").gameObject.activeSelf && Lit(candles[0]) && Lit(candles[1]));
+            Run(3);
+            Assert.False(Lit(candles[0]) || Lit(candles[1]));
+            Next();
+            Assert.NotNull(ActiveStep("Eat"));
+            Assert.Equal(new Color(1, 0, 0, 1), Get<RenderTexturePainter>(S + "StepEat/Base").texture.GetPixel(16, 16));
+            Assert.Empty(Engine.errors);
+        }
+
+        // taps over the cake until the item that can be eaten now is eaten
+        static void EatOne() { foreach (var x in new[] { -0.5f, 0.5f }) foreach (var y in new[] { -3f, -2f }) Tap(new Vector3(x, y)); Run(0.1f); }
+
+        static float Shown(string item) => Get<RenderTexturePainter>(S + "StepEat/" + item).texture.GetPixel(16, 16).a;
+
+        [Fact]
+        public void StepEatFoodTapsEatEachItemThenEatAgainRestoresThemAndNextGoesToTheMap()
+        {
+            Engine.RegisterScene("Map", () => { });
+            Decoration();
+            EnterStep("Eat");
+            Run(0.1f);
+            EatOne();
+            Assert.Equal(0, Shown("Base"));
+            Assert.Equal(1, Shown("Deco"));
+            var again = Find(S + "StepEat/eatAgain");
+            Assert.False(again.gameObject.activeSelf);
+            EatOne();
+            Assert.Equal(0, Shown("Deco"));
+            Run(1);
+            Assert.True(again.gameObject.activeSelf);
+            Tap(again.position);
+            Assert.False(again.gameObject.activeSelf);
+            Assert.Equal(1, Shown("Base"));
+            Assert.Equal(1, Shown("Deco"));
+            EatOne();
+            Assert.Equal(0, Shown("Base"));
+            Next();
+            Run(0.1f);
+            Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(Engine.errors);
         }
     }
