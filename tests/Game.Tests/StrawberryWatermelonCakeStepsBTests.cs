@@ -25,8 +25,8 @@ namespace Game.Tests
         static T Step<T>(string n) where T : Component => ActiveStep(n).GetComponent<T>();
 
         // a knife, and food with a line per cut ("Line/LineN" with Start/End) and the pieces "Cut/N"
-        static string Cutting(string step, string cls, int cuts, string extra = "") =>
-            $"{S}{step} StrawberryWatermelonCake.{cls} -\n{S}{step}/Knife SpriteRenderer DynamicAsset SpriteDrag BoxCollider2D @-8,-3\n{S}{step}/line -\n" +
+        static string Cutting(string step, int cuts, string extra = "") =>
+            $"{S}{step} StrawberryWatermelonCake.{step} -\n{S}{step}/Knife SpriteRenderer DynamicAsset SpriteDrag BoxCollider2D @-8,-3\n{S}{step}/line -\n" +
             string.Concat(Enumerable.Range(1, cuts).Select(i =>
                 $"{S}{step}/food/Line/Line{i} @0,{i - 1}\n{S}{step}/food/Line/Line{i}/Start @-2,0\n{S}{step}/food/Line/Line{i}/End @2,0\n" +
                 $"{S}{step}/food/Cut/{2 * i - 1}\n{S}{step}/food/Cut/{2 * i}\n")) + extra;
@@ -40,7 +40,8 @@ namespace Game.Tests
             Assert.Equal(0, knife.position.x, 3);
             for (int i = 1; i <= cuts; i++)
             {
-                Engine.PointerDown(knife.position); Run(0.1f);
+                Engine.PointerDown(knife.position); Run(0.04f);
+                Engine.PointerMove(knife.position + Vector3.up); Run(0.04f);
                 Assert.True(step.Find("food/Line/Line" + i).gameObject.activeSelf && step.Find("line").gameObject.activeSelf);
                 Engine.PointerUp(); Run(0.1f);
                 Assert.True(Engine.RunUntil(() => !step.Find("food/Line/Line" + i).gameObject.activeSelf, 3));
@@ -61,7 +62,7 @@ namespace Game.Tests
         public void Step12CutsTheWatermelonAlongEachLineThenStep13()
         {
             Cake();
-            Scene(Cutting("Step12", "Step12", 2) + $"{S}Step13 -");
+            Scene(Cutting("Step12", 2) + $"{S}Step13 -");
             EnterStep("12", copy: true);
             var step = ActiveStep("12");
             var cut2 = step.Find("food/Cut/2").position;
@@ -173,7 +174,7 @@ namespace Game.Tests
             Assert.Empty(Engine.errors);
         }
 
-        static string Strawberries(string step) => Cutting(step, step, 2, $@"{S}{step}/board SpriteRenderer
+        static string Strawberries(string step) => Cutting(step, 2, $@"{S}{step}/board SpriteRenderer
 {S}{step}/plate @8,-2
 {S}{step}/fruitParticle Particle2DSystem
 {S}{step}/fruitInCake -
@@ -236,7 +237,12 @@ namespace Game.Tests
             foreach (var icon in new[] { "plate1", "plate2", "flower1" }.Concat(Enumerable.Range(1, 6).Select(i => "candles" + i)))
                 Engine.Register("ui/decoration/icon/" + icon.TrimEnd('1', '2', '3', '4', '5', '6') + "/" + icon, Solid(Color.white));
             Engine.Prefab("Prefabs/LockGame", go => go.AddComponent<RectTransform>());
-            Engine.Prefab("IapPopUp", go => { go.AddComponent<RectTransform>(); go.AddComponent<IapPopUp>().btnAllLevel = new GameObject("b").AddComponent<UnityEngine.UI.Button>(); });
+            Engine.Prefab("IapPopUp", go =>
+            {
+                var b = new GameObject("btnAllLevel");
+                b.transform.SetParent(go.AddComponent<RectTransform>());
+                go.AddComponent<IapPopUp>().btnAllLevel = b.AddComponent<UnityEngine.UI.Button>();
+            });
             Scene($@"{S}Step20 StrawberryWatermelonCake.Step20 StrawberryWatermelonCake.Step21 StrawberryWatermelonCake.Step22 AudioSource - icePaths=cake1/deco/ice1.png deco=Game/Tool/Decorations candlesBase=Game/Tool/Candles
 {D}Canvas/DragRect RectTransform
 {D}Canvas/decoSortBox/sortParent/Plate RectTransform Image Toggle @-100,450
@@ -336,6 +342,7 @@ namespace Game.Tests
             At(new Vector3(-5, 2), candles[0].position);
             At(new Vector3(-3, 2), candles[1].position);
             Tap(Item(5).position);
+            Run(0.4f);
             Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
             Assert.Equal(2, Candles().Length);
             Assert.Empty(Engine.errors);
