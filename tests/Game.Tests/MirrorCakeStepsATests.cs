@@ -1,0 +1,156 @@
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using MC = MirrorCake;
+using Ing = MenuUI.Ingredient;
+
+namespace Game.Tests
+{
+    /// <summary>MirrorCake Step2 to Step13: each reached as its predecessor hands on, played with injected input.</summary>
+    public class MirrorCakeStepsATests : GameTest
+    {
+        // a scene object's tap, drag begin and drag end, relayed to listeners wired as in the inspector
+        public class Relay : MonoBehaviour
+        {
+            public UnityEvent tap = new UnityEvent(), begin = new UnityEvent(), end = new UnityEvent();
+            void Start()
+            {
+                var d = GetComponent<SpriteDrag>();
+                if (d != null) { d.OnBeginDragAction += _ => begin.Invoke(); d.OnEndDragAction += _ => end.Invoke(); }
+            }
+            void OnClickSingle(GameObject go) { if (go == gameObject) tap.Invoke(); }
+        }
+
+        MC.MirrorCake m;
+        Transform s;
+
+        // the steps are built under an inactive "Module", so that they wake only once wired (as in a loaded scene)
+        void Scene(string lines)
+        {
+            m = BuildModule<MC.MirrorCake>("m/");
+            m.mold[0] = "3";
+            m.gameObject.SetActive(false);
+            Build(lines);
+            m.gameObject.SetActive(true);
+        }
+        void Enter(string n, bool copy = false) { EnterStep(n, copy); s = ActiveStep(n); Assert.NotNull(s); }
+        Transform T(string name) => s.Find(name);
+        Vector3 P(string name) => T(name).position;
+        void DragTo(string name, float x, float y) => Engine.Drag(P(name), new Vector3(x, y));
+        void TapOn(string name) => Tap(P(name));
+        string Url(string name) => T(name).GetComponent<DynamicAsset>().url;
+        bool On(string name) => T(name).gameObject.activeSelf;
+        static void Until(System.Func<bool> c, float max = 10) => Assert.True(Engine.RunUntil(c, max));
+        // press the tool, move it to a point and keep stirring there
+        void Stir(string name, float x, float y, float seconds)
+        {
+            Engine.PointerDown(P(name)); Engine.Tick();
+            Engine.PointerMove(new Vector3(x, y)); Run(seconds);
+            Engine.PointerUp(); Engine.Tick();
+        }
+        static Relay Wire(string path, UnityAction begin, UnityAction end)
+        {
+            var r = Find(path).gameObject.AddComponent<Relay>();
+            Engine.Wire(r.begin, begin); Engine.Wire(r.end, end);
+            return r;
+        }
+        void HandedOn(string next, bool copy)
+        {
+            var n = ActiveStep(next);
+            Assert.NotNull(n);
+            Assert.Equal(copy, n.name.EndsWith("(Clone)"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step2MilkYeastSaltThenCopyOfStep2_1()
+        {
+            Scene(@"
+Module/Steps/Step2 MirrorCake.Step2 sugarSpoon=yeastSpoon -
+Module/Steps/Step2/bowl @0,-2
+Module/Steps/Step2/sugar1 @8,3
+Module/Steps/Step2/yeastSpoon SpriteDrag BoxCollider2D @8,1
+Module/Steps/Step2/yeastSpoon/sugarInSpoon -
+Module/Steps/Step2/sugarInBowl -
+Module/Steps/Step2/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-8,1
+Module/Steps/Step2/milkInBox -
+Module/Steps/Step2/milkInBowl SpriteRenderer @0,-2 -
+Module/Steps/Step2/Salt SpriteDrag BoxCollider2D @8,-2
+Module/Steps/Step2/Salt/PourSalt Particle2DSystem
+Module/Steps/Step2/saltInBowl -
+Module/Steps/Step2_1 -");
+            Enter("2", copy: true);
+            Run(2.1f);
+            Assert.Equal(-2.42f, T("MilkBox").localPosition.x, 2);
+            Assert.Equal(2.42f, T("Salt").localPosition.x, 2);
+            Assert.Equal(0.51f, T("yeastSpoon").localPosition.x, 2);
+            DragTo("MilkBox", 0, 1);
+            Run(1.1f);
+            Assert.Equal(new Vector3(1, -0.5f), P("MilkBox"));
+            TapOn("MilkBox");
+            Run(1.7f);
+            Assert.True(On("milkInBowl") && Ticked(Ing.milk_500ml));
+            Assert.Equal(1f, T("milkInBowl").GetComponent<SpriteRenderer>().color.a, 2);
+            DragTo("yeastSpoon", 0, 1);
+            Assert.True(On("yeastSpoon/sugarInSpoon"));
+            Run(1.7f);
+            Assert.True(On("sugarInBowl") && !On("yeastSpoon") && Ticked(Ing.yeast2drops));
+            DragTo("Salt", 0, 1);
+            Run(2.6f);
+            Assert.True(T("Salt/PourSalt").GetComponent<Particle2DSystem>().isPlaying);
+            Run(1f);
+            Assert.True(On("saltInBowl"));
+            Run(1.5f);
+            Assert.True(Ticked(Ing.salt5g));
+            Assert.Null(ActiveStep("2"));
+            HandedOn("2_1", copy: true);
+        }
+
+        [Fact]
+        public void Step2_1SugarButterThreeEggsThenCopyOfStep3()
+        {
+            Scene(@"
+Module/Steps/Step2_1 MirrorCake.Step2_1 stepPath=2/ -
+Module/Steps/Step2_1/bowl @0,-2
+Module/Steps/Step2_1/bowl/ButterInBowl1 -
+Module/Steps/Step2_1/bowl/ButterInBowl2 -
+Module/Steps/Step2_1/bowl/ButterInBowl3 -
+Module/Steps/Step2_1/bowl/ButterInBowl4 -
+Module/Steps/Step2_1/Egg1 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @8,-2
+Module/Steps/Step2_1/Egg2 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @8,0
+Module/Steps/Step2_1/Egg3 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @8,2
+Module/Steps/Step2_1/sugar SpriteDrag BoxCollider2D @-8,2
+Module/Steps/Step2_1/sugarInBowl SpriteRenderer enabled=false
+Module/Steps/Step2_1/eggInBowl -
+Module/Steps/Step2_1/eggInBowl2 -
+Module/Steps/Step2_1/eggInBowl3 -
+Module/Steps/Step2_1/Butter SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @-8,3
+Module/Steps/Step2_1/pourFlour Particle2DSystem
+Module/Steps/Step3 -");
+            Enter("2_1", copy: true);
+            Run(2.1f);
+            Assert.Equal(-2.42f, T("sugar").localPosition.x, 2);
+            Assert.Equal(2.91f, T("Egg3").localPosition.x, 2);
+            DragTo("sugar", 0, 0);
+            Run(1.5f);
+            Assert.True(T("pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Run(2.7f);
+            Assert.True(T("sugarInBowl").GetComponent<SpriteRenderer>().enabled && Ticked(Ing.sugar5g));
+            DragTo("Butter", 0, 0);
+            Run(1.1f);
+            for (int i = 1; i <= 4; i++) { TapOn("Butter"); Assert.True(On("bowl/ButterInBowl" + i)); }
+            Assert.True(!On("Butter") && Ticked(Ing.butter50g));
+            Assert.Equal("m/2/butter5.png", Url("Butter"));
+            foreach (var egg in new[] { "Egg1", "Egg3", "Egg2" })
+            {
+                DragTo(egg, 0, 0);
+                Run(4.1f);
+                if (egg != "Egg2") Assert.Equal("m/2/egg3.png", Url(egg));
+            }
+            Assert.True(On("eggInBowl") && On("eggInBowl3"));
+            Run(1f);
+            Assert.True(Ticked(Ing.egg3));
+            HandedOn("3", copy: true);
+        }
+    }
+}
