@@ -24,10 +24,12 @@ namespace Game.Tests
         MC.MirrorCake m;
         Transform s;
 
-        // the steps are built under an inactive "Module", so that they wake only once wired (as in a loaded scene)
+        // the steps are built under an inactive "Module", so that they wake only once wired (as in a loaded scene);
+        // the Next button takes no taps until a step shows it
         void Scene(string lines)
         {
             m = BuildModule<MC.MirrorCake>("m/");
+            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
             m.mold[0] = "3";
             m.gameObject.SetActive(false);
             Build(lines);
@@ -151,6 +153,80 @@ Module/Steps/Step3 -");
             Run(1f);
             Assert.True(Ticked(Ing.egg3));
             HandedOn("3", copy: true);
+        }
+
+        [Fact]
+        public void Step3ScoopFlourOntoSieveShakeThenCopyOfStep5()
+        {
+            Scene(@"
+Module/Steps/Step3 MirrorCake.Step3 -
+Module/Steps/Step3/Griddle EllipseLinearAction SpriteTouch BoxCollider2D @-8,1 enabled_=false
+Module/Steps/Step3/Griddle/ShakeFlour Particle2DSystem
+Module/Steps/Step3/Griddle/flourInGriddle SpriteRenderer -
+Module/Steps/Step3/flourBag @8,3
+Module/Steps/Step3/Scoop SpriteDrag BoxCollider2D @8,-1
+Module/Steps/Step3/Scoop/flourInScoop -
+Module/Steps/Step3/bowl @0,-2
+Module/Steps/Step3/flourInBowl SpriteRenderer -
+Module/Steps/Step3/flourOutGriddle -
+Module/Steps/Step5 -");
+            Enter("3", copy: true);
+            Run(2.1f);
+            Assert.Equal(0.35f, P("Griddle").x, 2);
+            Assert.Equal(3f, T("Scoop").localPosition.x, 2);
+            DragTo("Scoop", 0, 2);
+            Assert.True(On("Scoop/flourInScoop"));
+            Run(3.2f);
+            Assert.True(On("Griddle/flourInGriddle") && !On("Scoop/flourInScoop"));
+            TapOn("Griddle");
+            Run(1f);
+            Assert.True(T("Griddle").GetComponent<EllipseLinearAction>().enabled);
+            Assert.True(T("Griddle/ShakeFlour").GetComponent<Particle2DSystem>().isPlaying && On("flourInBowl"));
+            Run(4.1f);
+            Assert.Equal(1f, T("flourInBowl").GetComponent<SpriteRenderer>().color.a, 2);
+            Next();
+            Assert.True(Ticked(Ing.flour1kg));
+            HandedOn("5", copy: true);
+        }
+
+        [Fact]
+        public void Step5StirWithTheWhiskWhileHeldThenStep6()
+        {
+            Scene(@"
+Module/Steps/Step5 MirrorCake.Step5 stepPath=5/ -
+Module/Steps/Step5/bowl @0,-2
+Module/Steps/Step5/bowl/batter SpriteRenderer
+Module/Steps/Step5/Spoon1 SpriteDrag SpriteTouch BoxCollider2D @8,3
+Module/Steps/Step5/Spoon1/Spoon1_Normal
+Module/Steps/Step5/Spoon1/Spoon1_Working Animator -
+Module/Steps/Step5/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @8,-1
+Module/Steps/Step5/mixtureInBowl SpriteRenderer DynamicAsset -
+Module/Steps/Step5/Progress -
+Module/Steps/Step5/Progress/Star1 -
+Module/Steps/Step5/Progress/Star2 -
+Module/Steps/Step5/Progress/Star3 -
+Module/Steps/Step5/Progress/Star4 -
+Module/Steps/Step6 -");
+            var step = Get<MC.Step5>("Module/Steps/Step5");
+            Wire("Module/Steps/Step5/Spoon2", step.OnManualSpoonBegin, step.OnManualSpoonEnd);
+            Enter("5", copy: true);
+            Run(2.1f);
+            Assert.Equal(2f, T("Spoon1").localPosition.x, 2);
+            Assert.Equal(2f, T("Spoon2").localPosition.x, 2);
+            var spoon1 = P("Spoon1");
+            Stir("Spoon2", 0.7f, -0.25f, 9f);
+            Assert.True(On("Progress") && On("Progress/Star2") && !On("Progress/Star3"));
+            Assert.Equal(spoon1.x + 4, P("Spoon1").x, 2);
+            Assert.False(T("bowl/batter").GetComponent<SpriteRenderer>().enabled);
+            Assert.Equal("m/5/mixture3.png", Url("mixtureInBowl"));
+            Assert.Equal("m/5/blender1_1.png", Url("Spoon2"));
+            Run(5f);
+            Assert.False(On("Progress/Star3"));
+            Stir("Spoon2", 0.7f, -0.25f, 8f);
+            Assert.True(On("Progress/Star4"));
+            Assert.Equal("m/5/mixture7.png", Url("mixtureInBowl"));
+            Next();
+            HandedOn("6", copy: false);
         }
     }
 }
