@@ -228,5 +228,40 @@ Module/Steps/Step6 -");
             Next();
             HandedOn("6", copy: false);
         }
+
+        [Fact]
+        public void Step6ChoosesAFreeMouldLockedOneOpensTheShopThenStep7()
+        {
+            Engine.Prefab("IapPopUp", go =>
+            {
+                var b = new GameObject("btnAllLevel");
+                b.transform.SetParent(go.transform, false);
+                go.AddComponent<IapPopUp>().btnAllLevel = b.AddComponent<UnityEngine.UI.Button>();
+            });
+            Scene(@"
+Module/Steps/Step6 MirrorCake.Step6 stepPath=6/ -
+Module/Steps/Step6/scrollRect RectTransform @0,300 sizeDelta=1000:100
+Module/Steps/Step6/scrollRect/itemsParent RectTransform GridLayoutGroup
+Module/Steps/Step6/scrollItem RectTransform Image Button -
+Module/Steps/Step6/scrollItem/Icon RectTransform DynamicAsset
+Module/Steps/Step6/scrollItem/Background/Checkmark -
+Module/Steps/Step7 -");
+            Enter("6");
+            Run(0.6f);
+            // the grid's layout (not done by the stand-in): cells side by side from the left edge
+            var items = T("scrollRect/itemsParent");
+            Assert.Equal(4, items.childCount);
+            for (int i = 0; i < 4; i++) items.GetChild(i).localPosition = new Vector3(50 + 100 * i, 0);
+            Run(2.5f);
+            Assert.Equal(-500f, items.position.x, 1);
+            Assert.Equal("m/6/1.png", items.Find("0/Icon").GetComponent<DynamicAsset>().url);
+            Tap(items.Find("1").position);
+            Assert.Equal("2", m.mold[0]);
+            Tap(items.Find("2").position);
+            Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
+            Assert.Equal("2", m.mold[0]);
+            Next();
+            HandedOn("7", copy: false);
+        }
     }
 }
