@@ -50,11 +50,10 @@ namespace Game.Tests
             Engine.PointerMove(new Vector3(x, y)); Run(seconds);
             Engine.PointerUp(); Engine.Tick();
         }
-        static Relay Wire(string path, UnityAction begin, UnityAction end)
+        static void Wire(string path, UnityAction begin, UnityAction end = null, UnityAction tap = null)
         {
             var r = Find(path).gameObject.AddComponent<Relay>();
-            Engine.Wire(r.begin, begin); Engine.Wire(r.end, end);
-            return r;
+            foreach (var (e, a) in new[] { (r.begin, begin), (r.end, end), (r.tap, tap) }) if (a != null) Engine.Wire(e, a);
         }
         void HandedOn(string next, bool copy)
         {
@@ -262,6 +261,73 @@ Module/Steps/Step7 -");
             Assert.Equal("2", m.mold[0]);
             Next();
             HandedOn("7", copy: false);
+        }
+
+        [Fact]
+        public void Step7SprayGreasesTheChosenMouldThenStep8()
+        {
+            Scene(@"
+Module/Steps/Step7 MirrorCake.Step7 Native2DLayerScaler stepPath=7/ referenceCanvas=/Canvas -
+Module/Steps/Step7/bowl DynamicAsset @0,-2
+Module/Steps/Step7/bowl/Front DynamicAsset
+Module/Steps/Step7/bowl/ButterInBowl1 SpriteRenderer DynamicAsset -
+Module/Steps/Step7/butterInBowl DynamicAsset TextureSwitch @0,-2 path=a,b,c
+Module/Steps/Step7/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @8,0
+Module/Steps/Step7/ColorBottle/colorBottleCap
+Module/Steps/Step7/ColorBottle/colorInBottle SpriteRenderer -
+Module/Steps/Step7/Butter SpriteDrag SpriteTouch BoxCollider2D @-8,0
+Module/Steps/Step8 -");
+            Find("Canvas").localScale = Vector3.one * 0.01f;
+            Wire("Module/Steps/Step7/ColorBottle", null, tap: Get<MC.Step7>("Module/Steps/Step7").OnColorBottleAction);
+            Enter("7");
+            Run(1.2f);
+            Assert.Equal("m/7/3_down.png", Url("bowl"));
+            Assert.Equal("m/7/3_up.png", Url("bowl/Front"));
+            Assert.Equal("m/7/3batter.png", T("butterInBowl").GetComponent<TextureSwitch>().path[2]);
+            Assert.Equal(1.5f, T("ColorBottle").localPosition.x, 2);
+            Assert.Equal(-1.5f, T("Butter").localPosition.x, 2);
+            DragTo("ColorBottle", 0, 0);
+            Run(1.2f);
+            Assert.Equal(new Vector3(2.4f, -1.5f), P("ColorBottle"));
+            Assert.True(P("Butter").x > 5);
+            Assert.Equal("m/7/butter3.png", Url("butterInBowl"));
+            TapOn("ColorBottle");
+            Assert.True(On("ColorBottle/colorInBottle") && On("bowl/ButterInBowl1"));
+            Assert.Equal("m/7/3batter.png", Url("bowl/ButterInBowl1"));
+            Next();
+            Assert.Equal(1f, T("bowl/ButterInBowl1").GetComponent<SpriteRenderer>().color.a, 2);
+            Assert.True(Ticked(Ing.butter50g));
+            HandedOn("8", copy: false);
+        }
+
+        [Fact]
+        public void Step8TapTheBoxPowderIntoTheBatterThenStep9()
+        {
+            Scene(@"
+Module/Steps/Step8 MirrorCake.Step8 stepPath=8/ -
+Module/Steps/Step8/box SpriteTouch BoxCollider2D @8,1
+Module/Steps/Step8/box/Icon SpriteRenderer
+Module/Steps/Step8/sugarInPot SpriteRenderer DynamicAsset enabled=false
+Module/Steps/Step8/pourFlour Particle2DSystem
+Module/Steps/Step8/bowl DynamicAsset @0,-2
+Module/Steps/Step8/bowl/Front DynamicAsset
+Module/Steps/Step8/butterInBowl DynamicAsset
+Module/Steps/Step9 -");
+            Enter("8");
+            Run(1.1f);
+            Assert.Equal(2f, T("box").localPosition.x, 2);
+            Assert.Equal("m/8/3_down.png", Url("bowl"));
+            Assert.Equal("m/8/3batter.png", Url("butterInBowl"));
+            Assert.Equal("m/8/3batter_0.png", Url("sugarInPot"));
+            TapOn("box");
+            Run(1f);
+            Assert.True(T("pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Assert.True(T("sugarInPot").GetComponent<SpriteRenderer>().enabled);
+            Run(2.2f);
+            Assert.False(On("box/Icon") || T("pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Next();
+            Assert.Equal(1f, T("sugarInPot").GetComponent<SpriteRenderer>().color.a, 2);
+            HandedOn("9", copy: false);
         }
     }
 }
