@@ -329,5 +329,62 @@ Module/Steps/Step9 -");
             Assert.Equal(1f, T("sugarInPot").GetComponent<SpriteRenderer>().color.a, 2);
             HandedOn("9", copy: false);
         }
+
+        [Fact]
+        public void Step9TemperatureThenTimerBakesTheMouldThenStep10()
+        {
+            Scene(@"
+Module/Steps/Step9 MirrorCake.Step9 stepPath=9/ -
+Module/Steps/Step9/mold DynamicAsset @0,4
+Module/Steps/Step9/mold/Front DynamicAsset
+Module/Steps/Step9/mold/mixInMold DynamicAsset
+Module/Steps/Step9/machineDoor @2,0
+Module/Steps/Step9/machineDoor/Fire -
+Module/Steps/Step9/machinePanel -
+Module/Steps/Step9/machinePanel/MachineTimeBtn SpriteTouch BoxCollider2D @-1,-3
+Module/Steps/Step9/machinePanel/MachineTempBtn SpriteTouch BoxCollider2D @1,-3
+Module/Steps/Step9/machineTime
+Module/Steps/Step9/machineTemp
+Module/Steps/Step10 -");
+            Enter("9");
+            Until(() => On("machinePanel") && T("machinePanel").localScale == Vector3.one);
+            Assert.Equal("m/9/3_down.png", Url("mold"));
+            Assert.Equal("m/9/3batter_0.png", Url("mold/mixInMold"));
+            Assert.Equal(0.58f, P("mold").y, 2);
+            TapOn("machinePanel/MachineTempBtn");
+            Run(1.1f);
+            TapOn("machinePanel/MachineTimeBtn");
+            Run(3.2f);
+            Assert.True(!On("machinePanel") && On("machineDoor/Fire"));
+            Assert.Equal(210f, T("machineTemp").eulerAngles.z, 1);
+            Run(17.5f);
+            Assert.False(On("machineDoor/Fire"));
+            Assert.Equal("m/9/3batter_1.png", Url("mold/mixInMold"));
+            Next();
+            Assert.Equal(4f, P("mold").y, 2);
+            Assert.True(T("mold").GetComponentInChildren<Particle2DSystem>(true).isPlaying);
+            HandedOn("10", copy: false);
+        }
+
+        [Fact]
+        public void Step10DragTheCakeOutOfTheMouldOntoThePlateThenStep11()
+        {
+            Scene(@"
+Module/Steps/Step10 MirrorCake.Step10 stepPath=10a/ mix=Mold/MixInMold -
+Module/Steps/Step10/Mold SpriteDrag BoxCollider2D DynamicAsset
+Module/Steps/Step10/Mold/Front DynamicAsset
+Module/Steps/Step10/Mold/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset
+Module/Steps/Step10/plate @0,-3
+Module/Steps/Step11 -");
+            Enter("10");
+            Run(0.1f);
+            Assert.Equal("m/10a/3_down.png", Url("Mold"));
+            Assert.Equal("m/10a/3batter_1.png", Url("Mold/MixInMold"));
+            DragTo("Mold/MixInMold", 3, 0);
+            Assert.Equal("m/10/3.png", Url("Mold/MixInMold"));
+            Next();
+            Assert.Equal(new Vector3(0, -2.3f), P("Mold/MixInMold"));
+            HandedOn("11", copy: false);
+        }
     }
 }
