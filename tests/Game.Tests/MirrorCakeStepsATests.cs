@@ -386,5 +386,81 @@ Module/Steps/Step11 -");
             Assert.Equal(new Vector3(0, -2.3f), P("Mold/MixInMold"));
             HandedOn("11", copy: false);
         }
+
+        [Fact]
+        public void Step11MilkIcingSugarVanillaMakeTheCreamThenStep12()
+        {
+            Scene(@"
+Module/Steps/Step11 MirrorCake.Step11 -
+Module/Steps/Step11/bowl @0,-2
+Module/Steps/Step11/bowl/ColorInLittleBowl -
+Module/Steps/Step11/bowl/ColorInLittleBowl2 -
+Module/Steps/Step11/sugar SpriteDrag BoxCollider2D @8,2
+Module/Steps/Step11/sugarInBowl SpriteRenderer enabled=false
+Module/Steps/Step11/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-8,2
+Module/Steps/Step11/milkInBox -
+Module/Steps/Step11/milkInBowl SpriteRenderer -
+Module/Steps/Step11/pourFlour Particle2DSystem
+Module/Steps/Step11/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @8,-1
+Module/Steps/Step11/colorInBottle SpriteRenderer -
+Module/Steps/Step12 -");
+            Enter("11");
+            Run(2.1f);
+            Assert.Equal(-2.42f, T("MilkBox").localPosition.x, 2);
+            Assert.Equal(0.33f, T("sugar").localPosition.x, 2);
+            Assert.Equal(2.42f, T("ColorBottle").localPosition.x, 2);
+            DragTo("MilkBox", 0, 0);
+            Run(1.1f);
+            TapOn("MilkBox");
+            Run(1.7f);
+            Assert.True(On("milkInBowl") && Ticked(Ing.cream300ml));
+            DragTo("sugar", 0, 0);
+            Run(4.2f);
+            Assert.True(T("sugarInBowl").GetComponent<SpriteRenderer>().enabled && Ticked(Ing.icing_sugar_5g));
+            DragTo("ColorBottle", 0, 0);
+            Run(1.1f);
+            Assert.Equal(new Vector3(1, 0.5f), P("ColorBottle"));
+            TapOn("ColorBottle");
+            Next();
+            Assert.True(On("bowl/ColorInLittleBowl") && On("bowl/ColorInLittleBowl2") && Ticked(Ing.vanilla2drops));
+            HandedOn("12", copy: false);
+        }
+
+        [Fact]
+        public void Step12TheMixerButtonWhipsTheCreamThenStep13()
+        {
+            Scene(@"
+Module/Steps/Step12 MirrorCake.Step12 stepPath=12/ -
+Module/Steps/Step12/bowl @8,-2
+Module/Steps/Step12/bowl/cream SpriteRenderer
+Module/Steps/Step12/bowl/BowlFront SpriteRenderer
+Module/Steps/Step12/spoon1 @0,1
+Module/Steps/Step12/spoon1/TurnButton SpriteTouch BoxCollider2D DynamicAsset
+Module/Steps/Step12/spoon1/Spoon
+Module/Steps/Step12/spoon1/Spoon1_Working Animator -
+Module/Steps/Step12/mixtureInBowl SpriteRenderer DynamicAsset -
+Module/Steps/Step12/Progress -
+Module/Steps/Step12/Progress/Star1 -
+Module/Steps/Step12/Progress/Star2 -
+Module/Steps/Step12/Progress/Star3 -
+Module/Steps/Step12/Progress/Star4 -
+Module/Steps/Step13 -");
+            Enter("12");
+            Run(2.1f);
+            Assert.Equal(0.62f, P("bowl").x, 2);
+            TapOn("spoon1/TurnButton");
+            Assert.True(On("spoon1/Spoon1_Working") && !On("spoon1/Spoon") && On("Progress"));
+            Assert.Equal("m/12/blender_btn_off.png", Url("spoon1/TurnButton"));
+            Run(3.1f);
+            Assert.True(On("Progress/Star1") && On("mixtureInBowl"));
+            Assert.False(T("bowl/cream").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(T("bowl/BowlFront").GetComponent<SpriteRenderer>().enabled);
+            Run(9.1f);
+            Assert.Equal("m/12/blender_bowl_mix4.png", Url("mixtureInBowl"));
+            Next();
+            Assert.True(On("spoon1/Spoon") && !On("Progress"));
+            Assert.Equal(Vector3.zero, P("bowl"));
+            HandedOn("13", copy: false);
+        }
     }
 }
