@@ -462,5 +462,36 @@ Module/Steps/Step13 -");
             Assert.Equal(Vector3.zero, P("bowl"));
             HandedOn("13", copy: false);
         }
+
+        [Fact]
+        public void Step13SpreadTheCreamWithTheSpoonThenStep14()
+        {
+            Scene(@"
+Module/Steps/Step13 MirrorCake.Step13 stepPath=13/ -
+Module/Steps/Step13/bowl @0,-2
+Module/Steps/Step13/sugar1 @8,2
+Module/Steps/Step13/SugarSpoon SpriteDrag BoxCollider2D @8,0
+Module/Steps/Step13/SugarSpoon/sugarInSpoon SpriteRenderer -
+Module/Steps/Step13/sugarInBowl SpriteRenderer DynamicAsset -
+Module/Steps/Step13/hint SpriteRenderer -
+Module/Steps/Step13/cake DynamicAsset @0,-2
+Module/Steps/Step14 -");
+            var step = Get<MC.Step13>("Module/Steps/Step13");
+            Wire("Module/Steps/Step13/SugarSpoon", step.OnManualSpoonBegin, step.OnManualSpoonEnd);
+            Enter("13");
+            Run(2.1f);
+            Assert.Equal("m/10/3.png", Url("cake"));
+            Assert.Equal("m/13/3cream_1.png", Url("sugarInBowl"));
+            Assert.Equal(2.38f, T("SugarSpoon").localPosition.x, 2);
+            Stir("SugarSpoon", 0, -1, 2.5f);
+            Assert.True(On("sugarInBowl") && !On("hint"));
+            Assert.Equal(0.5f, T("sugarInBowl").GetComponent<SpriteRenderer>().color.a, 1);
+            Stir("SugarSpoon", 0, -1, 4f);
+            Next();
+            Assert.Equal(1f, T("sugarInBowl").GetComponent<SpriteRenderer>().color.a, 1);
+            Assert.True(P("SugarSpoon").x > 5);
+            Assert.Single(T("cake").GetComponentsInChildren<Particle2DSystem>(true));
+            HandedOn("14", copy: false);
+        }
     }
 }

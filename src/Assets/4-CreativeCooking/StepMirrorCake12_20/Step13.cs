@@ -125,6 +125,7 @@ namespace MirrorCake
 
 			if (time>=maxTime)
 			{
+				CancelInvoke("mix");
 				DisableDragAndCollider(sugarSpoon);
 				ExitScene (sugarSpoon, Direction.Right);
 				ShowNextButton();
