@@ -25,10 +25,11 @@ namespace Game.Tests
         Transform s;
 
         // the steps are built under an inactive "Module", so that they wake only once wired (as in a loaded scene);
-        // the Next button takes no taps until a step shows it
+        // the Next button takes no taps until a step shows it; the canvas is scaled to the camera (100 pixels a unit)
         void Scene(string lines)
         {
             m = BuildModule<MC.MirrorCake>("m/");
+            Find("Canvas").localScale = Vector3.one * 0.01f;
             Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
             m.mold[0] = "3";
             m.gameObject.SetActive(false);
@@ -188,10 +189,7 @@ Module/Steps/Step5 -");
             HandedOn("5", copy: true);
         }
 
-        [Fact]
-        public void Step5StirWithTheWhiskWhileHeldThenStep6()
-        {
-            Scene(@"
+        const string Step5Scene = @"
 Module/Steps/Step5 MirrorCake.Step5 stepPath=5/ -
 Module/Steps/Step5/bowl @0,-2
 Module/Steps/Step5/bowl/batter SpriteRenderer
@@ -205,7 +203,12 @@ Module/Steps/Step5/Progress/Star1 -
 Module/Steps/Step5/Progress/Star2 -
 Module/Steps/Step5/Progress/Star3 -
 Module/Steps/Step5/Progress/Star4 -
-Module/Steps/Step6 -");
+Module/Steps/Step6 -";
+
+        [Fact]
+        public void Step5StirWithTheWhiskWhileHeldThenStep6()
+        {
+            Scene(Step5Scene);
             var step = Get<MC.Step5>("Module/Steps/Step5");
             Wire("Module/Steps/Step5/Spoon2", step.OnManualSpoonBegin, step.OnManualSpoonEnd);
             Enter("5", copy: true);
@@ -237,14 +240,13 @@ Module/Steps/Step6 -");
                 b.transform.SetParent(go.transform, false);
                 go.AddComponent<IapPopUp>().btnAllLevel = b.AddComponent<UnityEngine.UI.Button>();
             });
-            Scene(@"
+            Scene(Step7Scene + @"
 Module/Steps/Step6 MirrorCake.Step6 stepPath=6/ -
 Module/Steps/Step6/scrollRect RectTransform @0,300 sizeDelta=1000:100
 Module/Steps/Step6/scrollRect/itemsParent RectTransform GridLayoutGroup
 Module/Steps/Step6/scrollItem RectTransform Image Button -
 Module/Steps/Step6/scrollItem/Icon RectTransform DynamicAsset
-Module/Steps/Step6/scrollItem/Background/Checkmark -
-Module/Steps/Step7 -");
+Module/Steps/Step6/scrollItem/Background/Checkmark -");
             Enter("6");
             Run(0.6f);
             // the grid's layout (not done by the stand-in): cells side by side from the left edge
@@ -261,23 +263,26 @@ Module/Steps/Step7 -");
             Assert.Equal("2", m.mold[0]);
             Next();
             HandedOn("7", copy: false);
+            Run(0.1f);
+            Assert.Equal("m/7/2_down.png", Get<DynamicAsset>("Module/Steps/Step7/bowl").url);
         }
 
-        [Fact]
-        public void Step7SprayGreasesTheChosenMouldThenStep8()
-        {
-            Scene(@"
+        const string Step7Scene = @"
 Module/Steps/Step7 MirrorCake.Step7 Native2DLayerScaler stepPath=7/ referenceCanvas=/Canvas -
 Module/Steps/Step7/bowl DynamicAsset @0,-2
 Module/Steps/Step7/bowl/Front DynamicAsset
-Module/Steps/Step7/bowl/ButterInBowl1 SpriteRenderer DynamicAsset -
+Module/Steps/Step7/bowl/ButterInBowl1 SpriteRenderer DynamicAsset TextureSwitch -
 Module/Steps/Step7/butterInBowl DynamicAsset TextureSwitch @0,-2 path=a,b,c
 Module/Steps/Step7/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @8,0
 Module/Steps/Step7/ColorBottle/colorBottleCap
 Module/Steps/Step7/ColorBottle/colorInBottle SpriteRenderer -
 Module/Steps/Step7/Butter SpriteDrag SpriteTouch BoxCollider2D @-8,0
-Module/Steps/Step8 -");
-            Find("Canvas").localScale = Vector3.one * 0.01f;
+Module/Steps/Step8 -";
+
+        [Fact]
+        public void Step7SprayGreasesTheChosenMouldThenStep8()
+        {
+            Scene(Step7Scene);
             Wire("Module/Steps/Step7/ColorBottle", null, tap: Get<MC.Step7>("Module/Steps/Step7").OnColorBottleAction);
             Enter("7");
             Run(1.2f);
@@ -492,6 +497,40 @@ Module/Steps/Step14 -");
             Assert.True(P("SugarSpoon").x > 5);
             Assert.Single(T("cake").GetComponentsInChildren<Particle2DSystem>(true));
             HandedOn("14", copy: false);
+        }
+
+        [Fact]
+        public void Step5TheElectricMixerRunsWhileHeld()
+        {
+            Scene(Step5Scene);
+            var step = Get<MC.Step5>("Module/Steps/Step5");
+            Wire("Module/Steps/Step5/Spoon1", step.OnMachineMixBegin, step.OnMachineMixEnd);
+            Enter("5", copy: true);
+            Run(2.1f);
+            Stir("Spoon1", 0.7f, -0.25f, 5f);
+            Assert.Equal(new[] { "Spooning1Start", "Spooning1Stop" }, T("Spoon1").GetComponentInChildren<Animator>(true).triggers);
+            Assert.True(On("Spoon1/Spoon1_Normal") && !On("Spoon1/Spoon1_Working") && On("Progress/Star1"));
+            Assert.True(P("Spoon2").x > 5);
+            Stir("Spoon1", 0.7f, -0.25f, 12f);
+            Assert.True(On("Progress/Star4"));
+            Next();
+            HandedOn("6", copy: false);
+        }
+
+        [Fact]
+        public void Step7ButterIsCutIntoTheMould()
+        {
+            Scene(Step7Scene);
+            Enter("7");
+            Run(1.2f);
+            DragTo("Butter", 0, 0);
+            Run(1.2f);
+            Assert.Equal(Vector3.zero, P("Butter"));
+            Assert.True(P("ColorBottle").x > 5);
+            TapOn("Butter");
+            Assert.True(On("bowl/ButterInBowl1") && !On("Butter") && Ticked(Ing.butter50g));
+            Next();
+            HandedOn("8", copy: false);
         }
     }
 }
