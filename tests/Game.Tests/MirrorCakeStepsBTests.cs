@@ -1,0 +1,81 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using MirrorCake;
+
+namespace Game.Tests
+{
+    public class MirrorCakeStepsBTests : GameTest
+    {
+        const string S = "Module/Steps/";
+
+        MirrorCake.MirrorCake Cake(string lines)
+        {
+            var m = BuildModule<MirrorCake.MirrorCake>("m/");
+            // built under an inactive module, so that the steps wake only once wired, as in a loaded scene;
+            // the HUD's Next button waits off-screen, not tappable, until a step shows it
+            m.gameObject.SetActive(false);
+            Build("Canvas/ShopCanvas/Next raycastTarget=false\n" + lines.Replace("~", S));
+            m.gameObject.SetActive(true);
+            return m;
+        }
+
+        [Fact]
+        public void Step14SieveIcingSugarThenStep15()
+        {
+            Cake(@"
+~Step14 MirrorCake.Step14 stepPath=14/ griddle=Griddle flourBag=sugar -
+~Step14/bowl @0,-2
+~Step14/Griddle EllipseLinearAction SpriteTouch BoxCollider2D @9,0 enabled_=false
+~Step14/Griddle/ShakeFlour Particle2DSystem
+~Step14/Griddle/flourInGriddle SpriteRenderer
+~Step14/Griddle/flourOutGriddle -
+~Step14/flourInBowl SpriteRenderer -
+~Step14/sugar SpriteDrag BoxCollider2D @6,-1
+~Step14/pourFlour Particle2DSystem
+~Step15 -");
+            EnterStep("14");
+            var g = Find(S + "Step14/Griddle");
+            Run(3);
+            Assert.Equal(0.35f, g.position.x, 2);
+            Assert.Equal(3f, Find(S + "Step14/sugar").position.x, 2);
+            Drag(S + "Step14/sugar", g.position);
+            Run(5);
+            Assert.True(Ticked(MenuUI.Ingredient.icing_sugar_5g));
+            Tap(g.position);
+            Run(1);
+            Assert.True(g.GetComponent<EllipseLinearAction>().enabled);
+            Assert.True(g.Find("ShakeFlour").GetComponent<Particle2DSystem>().isPlaying);
+            Assert.True(Find(S + "Step14/flourInBowl").gameObject.activeSelf);
+            Next();
+            Assert.NotNull(ActiveStep("15"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step15PourWaterThenStep16()
+        {
+            Cake(@"
+~Step15 MirrorCake.Step15 stepPath=15/ milkBox=WaterBox -
+~Step15/bowl @0,-2
+~Step15/WaterBox SpriteTouch BoxCollider2D DynamicAsset @9,0
+~Step15/milkInBox SpriteRenderer TextureSwitch path=a,b -
+~Step15/milkInBowl SpriteRenderer -
+~Step16 -");
+            EnterStep("15");
+            var box = Find(S + "Step15/WaterBox");
+            Run(2);
+            Assert.Equal(1f, box.position.x, 2);
+            Tap(box.position);
+            Run(1);
+            Assert.Equal("m/15/water1.png", box.GetComponent<DynamicAsset>().url);
+            Assert.True(Find(S + "Step15/milkInBox").gameObject.activeSelf);
+            Next();
+            Assert.Equal("m/15/water0.png", box.GetComponent<DynamicAsset>().url);
+            Assert.Equal(1f, Get<SpriteRenderer>(S + "Step15/milkInBowl").color.a, 2);
+            Assert.NotNull(ActiveStep("16"));
+            Assert.Empty(Engine.errors);
+        }
+    }
+}
