@@ -77,5 +77,46 @@ namespace Game.Tests
             Assert.NotNull(ActiveStep("16"));
             Assert.Empty(Engine.errors);
         }
+
+        static string Stars(string step) =>
+            $"~{step}/Progress -\n" + string.Concat(Enumerable.Range(1, 4).Select(i => $"~{step}/Progress/Star{i} -\n"));
+
+        // holds a tool at a place (the child keeps the finger down), runs, then lets go
+        static void HoldAt(string path, Vector3 to, float seconds)
+        {
+            Engine.PointerDown(Find(path).position); Run(0.1f);
+            Engine.PointerMove(to); Run(seconds);
+            Engine.PointerUp(); Run(0.1f);
+        }
+
+        [Fact]
+        public void Step16WhiskWithSpoonThenCopyOfStep18()
+        {
+            Cake(@"
+~Step16 MirrorCake.Step16 stepPath=16/ spoon1=Spoon1 spoon2=Spoon2 -
+~Step16/bowl BoxCollider2D ColliderEvent @-2,-1 size=3:2
+~Step16/bowl/batter SpriteRenderer
+~Step16/Spoon1 SpriteTouch SpriteDrag BoxCollider2D @10,1
+~Step16/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,-1
+~Step16/mixtureInBowl SpriteRenderer DynamicAsset -
+" + Stars("Step16") + @"
+~Step18 -");
+            var step = Get<Step16>(S + "Step16");
+            Engine.Wire(Get<ColliderEvent>(S + "Step16/bowl").onColliderEnter, (UnityAction<GameObject>)(go => step.OnManualSpoonBegin()));
+            EnterStep("16");
+            Run(2);
+            Assert.Equal(2f, Find(S + "Step16/Spoon2").position.x, 2);
+            HoldAt(S + "Step16/Spoon2", new Vector3(-2, -1), 17);
+            Assert.Equal("m/16/blender1_2.png", Get<DynamicAsset>(S + "Step16/Spoon2").url);
+            step.OnManualSpoonEnd();
+            Assert.Equal(6f + 7.68f, Find(S + "Step16/Spoon1").position.x, 2);
+            Assert.Equal("m/16/mixture_mix1_3.png", Get<DynamicAsset>(S + "Step16/mixtureInBowl").url);
+            Assert.False(Get<SpriteRenderer>(S + "Step16/bowl/batter").enabled);
+            Assert.True(Find(S + "Step16/Progress/Star4").gameObject.activeSelf);
+            Next();
+            Assert.Equal("Step18(Clone)", ActiveStep("18").name);
+            Assert.Null(Find(S + "Step16"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
