@@ -118,5 +118,33 @@ namespace Game.Tests
             Assert.Null(Find(S + "Step16"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step18PourIntoTwoCupsThenCopyOfStep19()
+        {
+            Cake(@"
+~Step18 MirrorCake.Step18 sugarInPots=pot1,pot2 -
+~Step18/box SpriteTouch BoxCollider2D @10,0
+~Step18/pot1 SpriteRenderer @-3,-2
+~Step18/pot2 SpriteRenderer @1,-2
+~Step18/pourFlour Particle2DSystem
+~Step19 -");
+            var step = EnterStep("18", copy: true);
+            var box = step.Find("box");
+            Run(1.5f);
+            foreach (var pot in new[] { "pot1", "pot2" })
+            {
+                Assert.Equal(step.Find(pot).position.x + 1, box.position.x, 2);
+                Tap(box.position);
+                Run(1.5f);
+                Assert.True(step.Find("pourFlour").GetComponent<Particle2DSystem>().isPlaying);
+                Run(3);
+                Assert.Equal(1f, step.Find(pot).GetComponent<SpriteRenderer>().color.a, 2);
+            }
+            Next();
+            Assert.Equal("Step19(Clone)", ActiveStep("19").name);
+            Assert.True(step == null);
+            Assert.Empty(Engine.errors);
+        }
     }
 }
