@@ -146,5 +146,55 @@ namespace Game.Tests
             Assert.True(step == null);
             Assert.Empty(Engine.errors);
         }
+
+        // Step19/Step21: the cups, the colour list (items "1".."3", locked from idx 4) and the bottle, a button as the scene has it
+        static string ColorScene(string n) => $@"
+~Step{n} MirrorCake.Step{n} stepPath={n}/ itemParent=scrollRect/Items itemsParent=scrollRect/Items -
+~Step{n}/bowl @-4,-2
+~Step{n}/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset @-1,0 -
+~Step{n}/bowl/ColorInLittleBowl2 SpriteRenderer DynamicAsset @1,0 -
+~Step{n}/bowl2 @3,-2
+~Step{n}/bowl2/Mixture DynamicAsset
+~Step{n}/scrollRect RectTransform @0,4 sizeDelta=10:2
+~Step{n}/scrollRect/Items RectTransform sizeDelta=3:1
+~Step{n}/scrollRect/Items/1 RectTransform Image Button @-1,0 sizeDelta=1:1
+~Step{n}/scrollRect/Items/2 RectTransform Image Button @0,0 sizeDelta=1:1
+~Step{n}/scrollRect/Items/3 RectTransform Image Button @1,0 sizeDelta=1:1
+~Step{n}/colorBottle RectTransform Image Button SpriteTouch BoxCollider2D DynamicAsset sizeDelta=1:2 -
+~Step{n}/colorBottle/BottleCap
+~Step{n}/colorInBottle DynamicAsset -";
+
+        // picks colour "1" (index 0), taps the bottle, which pours into both cups
+        static void PickColorAndPour(Transform step)
+        {
+            Run(3);
+            Assert.Equal(-3.5f, step.Find("scrollRect/Items").position.x, 2);
+            Tap(step.Find("scrollRect/Items/1").position);
+            Assert.False(step.Find("scrollRect/Items/1").GetComponent<UnityEngine.UI.Image>().enabled);
+            Run(1.5f);
+            var bottle = step.Find("colorBottle");
+            Assert.Equal(new Vector3(1, 0.5f), bottle.position);
+            Assert.EndsWith("food_coloring_bottle/coloring0.png", bottle.GetComponent<DynamicAsset>().url);
+            Tap(bottle.position);
+            Run(3);
+            foreach (var cup in new[] { "bowl/ColorInLittleBowl", "bowl/ColorInLittleBowl2" })
+                Assert.EndsWith("cup_mix/mix0_1.png", step.Find(cup).GetComponent<DynamicAsset>().url);
+        }
+
+        [Fact]
+        public void Step19ChooseColorPourIntoCupsThenCopyOfStep20()
+        {
+            var cake = Cake(ColorScene("19") + "\n~Step20 -");
+            var step = EnterStep("19", copy: true);
+            Engine.Wire(step.Find("colorBottle").GetComponent<UnityEngine.UI.Button>().onClick, (UnityAction)step.GetComponent<Step19>().OnColorBottleAction);
+            PickColorAndPour(step);
+            Assert.Equal(3 + 7.68f, step.Find("bowl2").position.x, 2);
+            Assert.Equal(0f, step.Find("bowl").position.x, 2);
+            Next();
+            Assert.True(Ticked(MenuUI.Ingredient.food_coloring2x3));
+            Assert.Equal("0", cake.mixColorIndex[0]);
+            Assert.Equal("Step20(Clone)", ActiveStep("20").name);
+            Assert.Empty(Engine.errors);
+        }
     }
 }
