@@ -82,9 +82,9 @@ namespace Game.Tests
             $"~{step}/Progress -\n" + string.Concat(Enumerable.Range(1, 4).Select(i => $"~{step}/Progress/Star{i} -\n"));
 
         // holds a tool at a place (the child keeps the finger down), runs, then lets go
-        static void HoldAt(string path, Vector3 to, float seconds)
+        static void HoldAt(Transform tool, Vector3 to, float seconds)
         {
-            Engine.PointerDown(Find(path).position); Run(0.1f);
+            Engine.PointerDown(tool.position); Run(0.1f);
             Engine.PointerMove(to); Run(seconds);
             Engine.PointerUp(); Run(0.1f);
         }
@@ -106,7 +106,7 @@ namespace Game.Tests
             EnterStep("16");
             Run(2);
             Assert.Equal(2f, Find(S + "Step16/Spoon2").position.x, 2);
-            HoldAt(S + "Step16/Spoon2", new Vector3(-2, -1), 17);
+            HoldAt(Find(S + "Step16/Spoon2"), new Vector3(-2, -1), 17);
             Assert.Equal("m/16/blender1_2.png", Get<DynamicAsset>(S + "Step16/Spoon2").url);
             step.OnManualSpoonEnd();
             Assert.Equal(6f + 7.68f, Find(S + "Step16/Spoon1").position.x, 2);
@@ -194,6 +194,45 @@ namespace Game.Tests
             Assert.True(Ticked(MenuUI.Ingredient.food_coloring2x3));
             Assert.Equal("0", cake.mixColorIndex[0]);
             Assert.Equal("Step20(Clone)", ActiveStep("20").name);
+            Assert.Empty(Engine.errors);
+        }
+
+        // Step20/Step21_1: stir the cup with the stick (the scene starts mixing when the stick reaches the cup)
+        static string StirScene(string n) => $@"
+~Step{n} MirrorCake.Step{n} stepPath={n}/ spoon2=Spoon2 -
+~Step{n}/bowl BoxCollider2D ColliderEvent @-2,-1 size=3:2
+~Step{n}/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset
+~Step{n}/bowl/ColorInLittleBowl2 SpriteRenderer DynamicAsset
+~Step{n}/Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,0
+~Step{n}/mixtureInBowl SpriteRenderer DynamicAsset -
+" + Stars("Step" + n);
+
+        static void Stir(Transform step, UnityAction begin, UnityAction end, string url)
+        {
+            Engine.Wire(step.Find("bowl").GetComponent<ColliderEvent>().onColliderEnter, (UnityAction<GameObject>)(go => begin()));
+            Run(2);
+            var stick = step.Find("Spoon2");
+            Assert.Equal(2f, stick.localPosition.x, 2);
+            Assert.Equal(url + "_1.png", step.Find("bowl/ColorInLittleBowl2").GetComponent<DynamicAsset>().url);
+            HoldAt(stick, step.Find("bowl").position, 17);
+            Assert.EndsWith("stick0.png", stick.GetComponent<DynamicAsset>().url);
+            end();
+            Assert.EndsWith("stick1.png", stick.GetComponent<DynamicAsset>().url);
+            Assert.Equal(url + "_4.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
+            Assert.False(step.Find("bowl/ColorInLittleBowl").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(step.Find("Progress/Star4").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Step20StirCupOfColourOneThenCopyOfStep21()
+        {
+            var cake = Cake(StirScene("20") + "~Step21 -");
+            cake.mixColorIndex[0] = "2";
+            var step = EnterStep("20", copy: true);
+            var s20 = step.GetComponent<Step20>();
+            Stir(step, s20.OnManualSpoonBegin, s20.OnManualSpoonEnd, "m/20/cup_mix/mix2");
+            Next();
+            Assert.Equal("Step21(Clone)", ActiveStep("21").name);
             Assert.Empty(Engine.errors);
         }
     }
