@@ -235,5 +235,36 @@ namespace Game.Tests
             Assert.Equal("Step21(Clone)", ActiveStep("21").name);
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step21ChooseSecondColourThenStep21_1()
+        {
+            var cake = Cake(ColorScene("21") + "\n~Step21_1 -");
+            cake.mixColorIndex[0] = "2";
+            var step = EnterStep("21", copy: true);
+            Engine.Wire(step.Find("colorBottle").GetComponent<UnityEngine.UI.Button>().onClick, (UnityAction)step.GetComponent<Step21>().OnColorBottleAction);
+            PickColorAndPour(step);
+            Assert.Equal("m/21/cup_mix/mix2_4.png", step.Find("bowl2/Mixture").GetComponent<DynamicAsset>().url);
+            Assert.Equal(3 - 7.68f, step.Find("bowl2").position.x, 2);
+            Next();
+            Assert.True(Ticked(MenuUI.Ingredient.vanilla2drops));
+            Assert.Equal("0", cake.mixColor2Index[0]);
+            Assert.Equal("2", cake.mixColorIndex[0]);
+            Assert.Equal("Step21_1", ActiveStep("21_1").name);
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step21_1StirCupOfColourTwoThenStep22()
+        {
+            var cake = Cake(StirScene("21_1") + "~Step22 -");
+            cake.mixColor2Index[0] = "3";
+            var step = EnterStep("21_1");
+            var s21 = step.GetComponent<Step21_1>();
+            Stir(step, s21.OnManualSpoonBegin, s21.OnManualSpoonEnd, "m/21_1/cup_mix/mix3");
+            Next();
+            Assert.NotNull(ActiveStep("22"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
