@@ -266,5 +266,49 @@ namespace Game.Tests
             Assert.NotNull(ActiveStep("22"));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step22PourBothGlazesOntoTheMouldsCakeThenStep23()
+        {
+            var cake = Cake(@"
+~Step22 MirrorCake.Step22 stepPath=22/ sugarInCake=jam1,jam2 cup=Cup1,Cup2 fall=fall1,fall2 -
+~Step22/bowl @0,-1
+~Step22/butterInBowl DynamicAsset
+~Step22/creamInCake DynamicAsset
+~Step22/jam1 SpriteRenderer DynamicAsset TextureSwitch path=a,b,c enabled_=false
+~Step22/jam2 SpriteRenderer DynamicAsset enabled_=false
+~Step22/Cup1 SpriteDrag SpriteTouch BoxCollider2D @-5,-3
+~Step22/Cup1/Mixture DynamicAsset
+~Step22/Cup2 SpriteDrag SpriteTouch BoxCollider2D @5,-3
+~Step22/Cup2/Mixture DynamicAsset
+~Step22/fall1 DynamicAsset TextureSwitch path=a,b -
+~Step22/fall2 DynamicAsset TextureSwitch path=a,b -
+~Step23 -");
+            cake.mold[0] = "2"; cake.mixColorIndex[0] = "1"; cake.mixColor2Index[0] = "3";
+            var step = EnterStep("22");
+            Run(0.1f);
+            string Url(string o) => step.Find(o).GetComponent<DynamicAsset>().url;
+            Assert.Equal("m/10/2.png", Url("butterInBowl"));
+            Assert.Equal("m/13/2cream_1.png", Url("creamInCake"));
+            Assert.Equal("m/18_21/cup_mix/mix3_4.png", Url("Cup2/Mixture"));
+            Assert.Equal("m/22_23/fall_jam/fall_jam1_1.png", Url("fall1"));
+            Assert.Equal("m/22_23/2/jam3_1.png", Url("jam2"));
+            Assert.Equal("m/22_23/2/jam1_3.png", step.Find("jam1").GetComponent<TextureSwitch>().path[2]);
+            foreach (var (cup, jam) in new[] { ("Cup1", "jam1"), ("Cup2", "jam2") })
+            {
+                Drag(S + "Step22/" + cup, new Vector3(0, 0));
+                Run(1.1f);
+                Assert.Equal(new Vector3(0, 0.5f), step.Find(cup).position);
+                Tap(step.Find(cup).position);
+                Run(2);
+                Assert.True(step.Find("fall" + cup.Substring(3)).gameObject.activeSelf);
+                Run(5);
+                Assert.Equal(1f, step.Find(jam).GetComponent<SpriteRenderer>().color.a, 2);
+                Assert.True(step.Find(jam).GetComponent<SpriteRenderer>().enabled);
+            }
+            Next();
+            Assert.NotNull(ActiveStep("23"));
+            Assert.Empty(Engine.errors);
+        }
     }
 }
