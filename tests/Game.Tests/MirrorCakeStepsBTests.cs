@@ -275,8 +275,8 @@ namespace Game.Tests
 ~Step22/bowl @0,-1
 ~Step22/butterInBowl DynamicAsset
 ~Step22/creamInCake DynamicAsset
-~Step22/jam1 SpriteRenderer DynamicAsset TextureSwitch path=a,b,c enabled_=false
-~Step22/jam2 SpriteRenderer DynamicAsset enabled_=false
+~Step22/jam1 SpriteRenderer DynamicAsset TextureSwitch path=a,b,c enabled=false
+~Step22/jam2 SpriteRenderer DynamicAsset enabled=false
 ~Step22/Cup1 SpriteDrag SpriteTouch BoxCollider2D @-5,-3
 ~Step22/Cup1/Mixture DynamicAsset
 ~Step22/Cup2 SpriteDrag SpriteTouch BoxCollider2D @5,-3
@@ -308,6 +308,39 @@ namespace Game.Tests
             }
             Next();
             Assert.NotNull(ActiveStep("23"));
+            Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void Step23RubTheGlazesTogetherThenStep25()
+        {
+            var cake = Cake(@"
+~Step23 MirrorCake.Step23 stepPath=22_23/ sugarInCake=jam1,jam2 -
+~Step23/stick SpriteDrag BoxCollider2D @9,-2
+~Step23/dough SpriteRenderer DynamicAsset
+~Step23/jam1 SpriteRenderer DynamicAsset
+~Step23/jam2 SpriteRenderer DynamicAsset SpriteMask @0,1
+~Step25 -");
+            cake.mold[0] = "2"; cake.mixColorIndex[0] = "1"; cake.mixColor2Index[0] = "3";
+            var mat = new Material();
+            Engine.Register("image/cake3/22_23/2/MoldMat", mat);
+            var step = EnterStep("23");
+            Run(1.1f);
+            string Url(string o) => step.Find(o).GetComponent<DynamicAsset>().url;
+            Assert.Equal("m/22_23/2/jam1_3.png", Url("jam1"));
+            Assert.Equal("m/22_23/2/flower_jam3.png", Url("jam2"));
+            Assert.Equal("m/22_23/2/jam3_1.png", Url("dough"));
+            Assert.Same(mat, step.Find("jam2").GetComponent<SpriteRenderer>().material);
+            Assert.Equal(new Vector4(-2.285f, -0.52f, 2.285f, 2.52f), mat.GetVector("_ClipRect"));
+            var stick = step.Find("stick");
+            Assert.Equal(1.78f, stick.position.x, 2);
+            HoldAt(stick, new Vector3(0, 0), 2.5f);
+            Assert.Equal(0.5f, step.Find("dough").GetComponent<SpriteRenderer>().color.a, 1);
+            Assert.Equal(0.5f, step.Find("jam2").GetComponent<SpriteRenderer>().color.a, 1);
+            HoldAt(stick, new Vector3(1, 0), 3);
+            Assert.Equal(0f, step.Find("dough").GetComponent<SpriteRenderer>().color.a, 2);
+            Next();
+            Assert.NotNull(ActiveStep("25"));
             Assert.Empty(Engine.errors);
         }
     }
