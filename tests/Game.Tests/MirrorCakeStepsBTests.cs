@@ -343,5 +343,120 @@ namespace Game.Tests
             Assert.NotNull(ActiveStep("25"));
             Assert.Empty(Engine.errors);
         }
+
+        const string D = S + "Step25/", E = S + "StepEat/";
+
+        static Sprite Solid()
+        {
+            var tex = new Texture2D(32, 32);
+            tex.SetPixels(Enumerable.Repeat(Color.white, 32 * 32).ToArray());
+            tex.Apply();
+            return Sprite.Create(tex, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 16);
+        }
+
+        // the eating step: the base and the decoration are eaten; candles and knife and fork are only shown
+        const string EatScene = @"
+~StepEat MirrorCake.StepEatFood eatItems=Base,Deco -
+~StepEat/Base SpriteRenderer RenderTexturePainter TapEat @0,-2 isErase=true brushSize=1 screenCaptureRect=/Module/Steps/StepEat/screenCaptureRect
+~StepEat/Deco SpriteRenderer RenderTexturePainter TapEat @0,-2 isErase=true brushSize=1 screenCaptureRect=/Module/Steps/StepEat/screenCaptureRect
+~StepEat/Candles SpriteRenderer RenderTexturePainter @0,-2 isErase=true
+~StepEat/KnifeFork SpriteRenderer RenderTexturePainter @0,-2 isErase=true
+~StepEat/screenCaptureRect ScreenCaptureRect
+~StepEat/eatAgain RectTransform Image Button @0,4 sizeDelta=2:1 -
+~StepEat/tapEat RectTransform -";
+
+        static void EatItemsShow(Sprite sprite)
+        {
+            foreach (var sr in Find(E).GetComponentsInChildren<SpriteRenderer>(true)) sr.sprite = sprite;
+            Engine.Wire(Get<UnityEngine.UI.Button>(E + "eatAgain").onClick, (UnityAction)Get<StepEatFood>(E).OnClickEatAgain);
+        }
+
+        // the decoration object (Step25, with Step26 and Step27 off) at the cake (0,-2); bars and items on the top row;
+        // candle icons 1-6 (the 6th locked), sparkling 1-4 (the 4th locked); a candle comes in at (-3,1)
+        MirrorCake.MirrorCake Decoration()
+        {
+            foreach (var (sort, n) in new[] { ("candles", 6), ("sparklingcandles", 4) })
+                for (int i = 1; i <= n; i++) Engine.Register($"ui/decoration/icon/{sort}/{sort}{i}", Solid());
+            Engine.Prefab("Prefabs/LockGame", go => go.AddComponent<RectTransform>());
+            Engine.Prefab("IapPopUp", go => { go.AddComponent<RectTransform>(); go.AddComponent<IapPopUp>().btnAllLevel = new GameObject("b").AddComponent<UnityEngine.UI.Button>(); });
+            var cake = Cake(@"
+~Step25 MirrorCake.Step25 MirrorCake.Step26 MirrorCake.Step27 AudioSource stepPath=25/ icePaths=m/25/ice1.png, sugarInCake=Game/jam1,Game/jam2 fire=firegun/fire candlesBase=Game/Tool/Candles iceBase=Game/iceBase decorationBase=Game/Tool/Decorations eatStepBasePainter=/Module/Steps/StepEat/Base eatStepDecorationPainter=/Module/Steps/StepEat/Deco eatStepCandlesPainter=/Module/Steps/StepEat/Candles eatStepKnifeForkPainter=/Module/Steps/StepEat/KnifeFork -
+~Step25/Canvas/DragRect RectTransform sizeDelta=14:10
+~Step25/Canvas/decoSortBox -
+~Step25/Canvas/candleSortBox/candleSortParent/Candles RectTransform Image Toggle @-6,5 sizeDelta=1:1
+~Step25/Canvas/candleSortBox/candleSortParent/SparklingCandles RectTransform Image Toggle @-6,4 sizeDelta=1:1
+~Step25/Canvas/itemBox/scrollRect RectTransform @0,4.5 sizeDelta=8:1
+~Step25/Canvas/itemBox/scrollRect/itemsParent RectTransform GridLayoutGroup cellSize=1:1
+~Step25/Canvas/itemBox/scrollItem RectTransform Image Button sizeDelta=1:1 -
+~Step25/Canvas/itemBox/scrollItem/Icon RectTransform Image sizeDelta=1:1
+~Step25/Game/jam1 DynamicAsset
+~Step25/Game/jam2 DynamicAsset
+~Step25/Game/iceBase SpriteRenderer @0,-2
+~Step25/Game/knifeForkBase
+~Step25/Game/drawSprinkles DrawSprinkle
+~Step25/Game/Tool/Decorations/Ice1 SpriteRenderer DynamicAsset -
+~Step25/Game/Tool/Decorations/Ice2 SpriteRenderer DynamicAsset -
+~Step25/Game/Tool/Decorations/Deco
+~Step25/Game/Tool/Decorations/sprinkles
+~Step25/Game/Tool/Decorations/syrup SpriteRenderer DynamicAsset url=m/25/syrup/syrup1.png
+~Step25/Game/Tool/Candles/candles SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=m/25/candles/candles0.png @-3,1 -
+~Step25/Game/Tool/Candles/candles/fire SpriteRenderer CapsuleCollider2D enabled=false enabled_=false
+~Step25/Game/Tool/Candles/candles/fire/FireParticle2D Particle2DSystem
+~Step25/Game/Tool/Candles/sparklingcandles SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=m/25/sparkling/sparklingcandles0.png @-3,1 -
+~Step25/Game/Tool/Candles/sparklingcandles/fire SpriteRenderer CapsuleCollider2D enabled=false enabled_=false
+~Step25/decorationCapture ScreenCaptureRect
+~Step25/firegun SpriteRenderer SpriteDrag BoxCollider2D @10,3
+~Step25/firegun/fire ColliderEvent CircleCollider2D @0,1 -
+~Step25/dark -
+~Step25/dark2 RectTransform Image -
+~Step25/hint -" + EatScene);
+            var deco = Get<Step25>(D);
+            deco.GetComponent<Step26>().enabled = deco.GetComponent<Step27>().enabled = false;
+            Get<SpriteRenderer>(D + "Game/iceBase").sprite = Solid();
+            EatItemsShow(Solid());
+            Engine.Wire(Get<ColliderEvent>(D + "firegun/fire").onColliderEnter, (UnityAction<GameObject>)deco.GetComponent<Step26>().OnFire);
+            cake.mold[0] = "3"; cake.mixColorIndex[0] = "1"; cake.mixColor2Index[0] = "2";
+            EnterStep("25");
+            return cake;
+        }
+
+        // the items of the bar, laid out in a row as the grid lays them out, once the bar has scrolled in
+        static Transform Item(int i)
+        {
+            Run(1.6f);
+            var items = Find(D + "Canvas/itemBox/scrollRect/itemsParent").Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+            for (int j = 0; j < items.Count; j++) items[j].localPosition = new Vector3(0.5f + j, 0);
+            return items[i];
+        }
+
+        static Transform[] Candles() => Find(D + "Game/Tool/Candles").Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray();
+
+        [Fact]
+        public void Step25ChooseCandlesALockedOneOpensTheShopResetClearsTheDecoration()
+        {
+            Decoration();
+            Run(0.1f);
+            Assert.Equal("m/25/3/jam1_3.png", Get<DynamicAsset>(D + "Game/jam1").url);
+            Assert.Equal("m/25/3/flower_jam2.png", Get<DynamicAsset>(D + "Game/jam2").url);
+            Assert.True(Find(D + "Game/Tool/Decorations/Ice1").gameObject.activeSelf);
+            Assert.False(Find(D + "Game/Tool/Decorations/Ice2").gameObject.activeSelf);
+            Tap(Item(2).position);
+            var candle = Assert.Single(Candles());
+            Assert.Equal("m/25/candles/candles3.png", candle.GetComponent<DynamicAsset>().url);
+            Assert.Equal(new Vector3(-2.89f, 1.55f), candle.Find("fire").position);
+            Tap(Item(5).position);
+            Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
+            Assert.Single(Candles());
+            Tap(D + "Canvas/candleSortBox/candleSortParent/SparklingCandles");
+            Tap(Item(0).position);
+            Assert.Equal("m/25/sparkling/sparklingcandles1.png", Candles()[1].GetComponent<DynamicAsset>().url);
+            Tap("Canvas/ShopCanvas/Reset");
+            Run(0.1f);
+            Assert.Equal("m/25/syrup/syrup0.png", Get<DynamicAsset>(D + "Game/Tool/Decorations/syrup").url);
+            Assert.Empty(Candles());
+            Assert.False(Find("Canvas/ShopCanvas/Reset").gameObject.activeSelf);
+            Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
+            Assert.Empty(Engine.errors);
+        }
     }
 }

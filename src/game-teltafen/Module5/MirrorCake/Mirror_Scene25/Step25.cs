@@ -506,6 +506,7 @@ namespace MirrorCake
 
         public override void OnResetButtonClick()
         {
+            Reset();
         }
 
         private void Reset()
@@ -525,6 +526,11 @@ namespace MirrorCake
             foreach (Transform tr in drawPanel.transform)
             {
                 Object.Destroy(tr.gameObject);
+            }
+
+            foreach (GameObject candle in candles)
+            {
+                Object.Destroy(candle);
             }
         }
 
