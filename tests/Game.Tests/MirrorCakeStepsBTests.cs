@@ -346,10 +346,10 @@ namespace Game.Tests
 
         const string D = S + "Step25/", E = S + "StepEat/";
 
-        static Sprite Solid()
+        static Sprite Solid(Color c)
         {
             var tex = new Texture2D(32, 32);
-            tex.SetPixels(Enumerable.Repeat(Color.white, 32 * 32).ToArray());
+            tex.SetPixels(Enumerable.Repeat(c, 32 * 32).ToArray());
             tex.Apply();
             return Sprite.Create(tex, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 16);
         }
@@ -376,7 +376,7 @@ namespace Game.Tests
         MirrorCake.MirrorCake Decoration()
         {
             foreach (var (sort, n) in new[] { ("candles", 6), ("sparklingcandles", 4) })
-                for (int i = 1; i <= n; i++) Engine.Register($"ui/decoration/icon/{sort}/{sort}{i}", Solid());
+                for (int i = 1; i <= n; i++) Engine.Register($"ui/decoration/icon/{sort}/{sort}{i}", Solid(Color.white));
             Engine.Prefab("Prefabs/LockGame", go => go.AddComponent<RectTransform>());
             Engine.Prefab("IapPopUp", go => { go.AddComponent<RectTransform>(); go.AddComponent<IapPopUp>().btnAllLevel = new GameObject("b").AddComponent<UnityEngine.UI.Button>(); });
             var cake = Cake(@"
@@ -412,8 +412,8 @@ namespace Game.Tests
 ~Step25/hint -" + EatScene);
             var deco = Get<Step25>(D);
             deco.GetComponent<Step26>().enabled = deco.GetComponent<Step27>().enabled = false;
-            Get<SpriteRenderer>(D + "Game/iceBase").sprite = Solid();
-            EatItemsShow(Solid());
+            Get<SpriteRenderer>(D + "Game/iceBase").sprite = Solid(new Color(1, 0, 0, 1));
+            EatItemsShow(Solid(Color.white));
             Engine.Wire(Get<ColliderEvent>(D + "firegun/fire").onColliderEnter, (UnityAction<GameObject>)deco.GetComponent<Step26>().OnFire);
             cake.mold[0] = "3"; cake.mixColorIndex[0] = "1"; cake.mixColor2Index[0] = "2";
             EnterStep("25");
@@ -456,6 +456,43 @@ namespace Game.Tests
             Assert.Empty(Candles());
             Assert.False(Find("Canvas/ShopCanvas/Reset").gameObject.activeSelf);
             Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
+            Assert.Empty(Engine.errors);
+        }
+
+        static bool Lit(Transform candle) => candle.Find("fire").gameObject.activeSelf && candle.Find("fire").GetComponent<SpriteRenderer>().enabled;
+
+        [Fact]
+        public void Step26LighterLightsTheCandlesStep27BlowingPutsThemOutThenStepEat()
+        {
+            Decoration();
+            Tap(Item(0).position);
+            HoldAt(Candles()[0], new Vector3(-5, 1), 0.1f);
+            Tap(Item(1).position);
+            var candles = Candles();
+            Assert.Equal(-5f, candles[0].position.x, 2);
+            Next();
+            var gun = Find(D + "firegun");
+            Run(1.1f);
+            Assert.Equal(new Vector3(2, 3), gun.position);
+            // the flame (1 above the lighter) onto each candle's fire, at (0.11,0.55) from the candle
+            HoldAt(gun, new Vector3(-2.89f, 0.55f), 0.1f);
+            Assert.True(Lit(candles[1]) && !Lit(candles[0]));
+            Assert.True(candles[1].Find("fire/FireParticle2D").GetComponent<Particle2DSystem>().isPlaying);
+            HoldAt(gun, new Vector3(-4.89f, 0.55f), 0.1f);
+            Assert.True(Lit(candles[0]));
+            Next();
+            Run(14);
+            Assert.True(Find(D + "dark").gameObject.activeSelf);
+            Run(2);
+            Assert.True(Find(D + "hint").gameObject.activeSelf && Lit(candles[0]) && Lit(candles[1]));
+            Engine.microphoneLevel = 0.5f;
+            Run(2);
+            Assert.False(Lit(candles[0]) || Lit(candles[1]));
+            Assert.False(Find(D + "hint").gameObject.activeSelf);
+            Next();
+            Assert.NotNull(ActiveStep("Eat"));
+            Assert.False(Find(D.TrimEnd('/')).gameObject.activeSelf);
+            Assert.Equal(new Color(1, 0, 0, 1), Get<RenderTexturePainter>(E + "Base").texture.GetPixel(16, 16));
             Assert.Empty(Engine.errors);
         }
     }
