@@ -495,5 +495,46 @@ namespace Game.Tests
             Assert.Equal(new Color(1, 0, 0, 1), Get<RenderTexturePainter>(E + "Base").texture.GetPixel(16, 16));
             Assert.Empty(Engine.errors);
         }
+
+        // bites over the quarters of the cake (2x2 at (0,-2)) until the item is eaten
+        static void Bite(string item)
+        {
+            foreach (var (x, y) in new[] { (-0.5f, -2.5f), (0.5f, -2.5f), (-0.5f, -1.5f), (0.5f, -1.5f) })
+                if (Get<TapEat>(E + item).enableEat) Tap(new Vector3(x, y));
+            Run(0.1f);
+        }
+
+        // the share of the item left
+        static float Left(string item) => Get<RenderTexturePainter>(E + item).texture.GetPixels().Average(c => c.a);
+
+        [Fact]
+        public void StepEatFoodEatsEachItemInTurnEatAgainRestoresThemNextGoesToTheMap()
+        {
+            Engine.RegisterScene("Map", () => { });
+            Cake(EatScene);
+            EatItemsShow(Solid(Color.white));
+            EnterStep("Eat");
+            Run(0.1f);
+            Bite("Base");
+            Assert.Equal(0f, Left("Base"));
+            Assert.Equal(1f, Left("Deco"));
+            Assert.False(Find(E + "eatAgain").gameObject.activeSelf);
+            Bite("Deco");
+            Assert.Equal(0f, Left("Deco"));
+            Run(1);
+            Assert.True(Find(E + "eatAgain").gameObject.activeSelf);
+            Tap(E + "eatAgain");
+            Assert.False(Find(E + "eatAgain").gameObject.activeSelf);
+            Assert.Equal(1f, Left("Base"));
+            Assert.Equal(1f, Left("Deco"));
+            Run(0.1f);
+            Bite("Base");
+            Assert.Equal(0f, Left("Base"));
+            Assert.Equal(1f, Left("Deco"));
+            Next();
+            Run(0.1f);
+            Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(Engine.errors);
+        }
     }
 }
