@@ -527,11 +527,6 @@ namespace MirrorCake
             {
                 Object.Destroy(tr.gameObject);
             }
-
-            foreach (GameObject candle in candles)
-            {
-                Object.Destroy(candle);
-            }
         }
 
         public bool AllCandlesOnFire()
