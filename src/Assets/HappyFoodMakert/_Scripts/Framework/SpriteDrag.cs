@@ -18,7 +18,7 @@ public class SpriteDrag : MonoBehaviour
     {
         if (!m_Dragging)
         {
-            if (Input.GetMouseButtonDown(0) && CanDrag())
+            if (Input.GetMouseButtonDown(0) && SpriteTouch.IsTouched(gameObject))
             {
                 m_Dragging = true;
                 if (OnPrevBeginDragAction != null)
@@ -61,29 +61,5 @@ public class SpriteDrag : MonoBehaviour
     {
         Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         return new Vector3(point.x, point.y, 0);
-    }
-
-    private bool CanDrag()
-    {
-        if (UIManager.instance.isLocked || InputUtil.CheckMouseOnUI())
-        {
-            return false;
-        }
-        foreach (Collider2D col in Physics2D.OverlapPointAll(PointerPosition()))
-        {
-            if (Touchable(col.gameObject))
-            {
-                return col.gameObject == gameObject;
-            }
-        }
-        return false;
-    }
-
-    // 挂着可用的 SpriteTouch 或 SpriteDrag
-    private static bool Touchable(GameObject go)
-    {
-        SpriteTouch touch = go.GetComponent<SpriteTouch>();
-        SpriteDrag drag = go.GetComponent<SpriteDrag>();
-        return (touch != null && touch.enabled) || (drag != null && drag.enabled);
     }
 }

@@ -10,11 +10,11 @@ public class SpriteTouch : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            m_Pressed = CanTouch();
+            m_Pressed = IsTouched(gameObject);
         }
         else if (Input.GetMouseButtonUp(0))
         {
-            if (m_Pressed && CanTouch())
+            if (m_Pressed && IsTouched(gameObject))
             {
                 SendMessageUpwards("OnClickSingle", gameObject);
             }
@@ -27,7 +27,8 @@ public class SpriteTouch : MonoBehaviour
         m_Pressed = false;
     }
 
-    private bool CanTouch()
+    // 指针下最前面的可点物体是否为 go（SpriteDrag 也用）；锁屏或点在 UI 上时为 false
+    public static bool IsTouched(GameObject go)
     {
         if (UIManager.instance.isLocked || InputUtil.CheckMouseOnUI())
         {
@@ -38,7 +39,7 @@ public class SpriteTouch : MonoBehaviour
         {
             if (Touchable(col.gameObject))
             {
-                return col.gameObject == gameObject;
+                return col.gameObject == go;
             }
         }
         return false;
