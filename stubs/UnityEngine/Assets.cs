@@ -75,7 +75,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone => true;
-        public float progress => 1f;
     }
 
     public class ResourceRequest : AsyncOperation
@@ -105,12 +104,10 @@ namespace UnityEngine
             File.WriteAllLines(File_, values.Select(kv => kv.Key + "\t" + kv.Value.Replace("\n", "\\n")));
         }
 
-        public static bool HasKey(string key) => values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { values[key] = value.ToString(); Save(); }
         public static void SetString(string key, string value) { values[key] = value; Save(); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
     }
 
     public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }

@@ -32,7 +32,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         [NonSerialized] float startedAt = -1;
 
         public bool isPlaying => startedAt >= 0 && clip != null && (loop || clip.microphone != null || Time.time - startedAt < clip.length);
@@ -43,7 +42,6 @@ namespace UnityEngine
     public static class Microphone
     {
         internal static readonly Dictionary<string, (AudioClip clip, float since)> recording = new Dictionary<string, (AudioClip, float)>();
-        public static string[] devices => new[] { "Built-in Microphone" };
         static string Key(string device) => device ?? "Built-in Microphone";
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)

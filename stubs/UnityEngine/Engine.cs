@@ -214,7 +214,6 @@ namespace UnityEngine
     {
         public static float time => Engine.frameCount * Engine.deltaTime;
         public static float deltaTime => Engine.deltaTime;
-        public static int frameCount => Engine.frameCount;
     }
 
     public enum KeyCode { None, Escape, Space, Return }
@@ -247,7 +246,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5.76f;
 
         /// <summary>The scene's camera tagged MainCamera; a scene without one gets the default camera.</summary>

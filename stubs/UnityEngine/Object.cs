@@ -470,7 +470,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, due = Time.time + time, rate = repeatRate });
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.target == this && i.method == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPosition_; set => localPosition_ = value; }
         public Quaternion localRotation { get => localRotation_; set => localRotation_ = value; }
         public Vector3 localScale { get => localScale_; set => localScale_ = value; }
-        public Vector3 localEulerAngles { get => localRotation_.eulerAngles; set => localRotation_ = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -54,8 +53,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => parent_ == null ? Engine.roots.IndexOf(gameObject) : parent_.children.IndexOf(this);
-        public void SetAsLastSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Add(this); } }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)

@@ -37,7 +37,6 @@ namespace UnityEngine.Events
             foreach (var d in runtime.ToArray()) yield return d;
         }
 
-        public void RemoveAllListeners() => runtime.Clear();
     }
 
     public class UnityEvent : UnityEventBase
