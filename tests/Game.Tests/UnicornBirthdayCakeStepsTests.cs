@@ -12,14 +12,15 @@ namespace Game.Tests
         Transform step;
         UnicornBirthdayCake.UnicornBirthdayCake cake;
 
-        // the cake scene with one step's objects (lines relative to Module/Steps/), the successor as a bare object.
-        // Steps is inactive while they are built: their components wake only once wired, as in a loaded scene
-        void Scene(string lines, string next)
+        // the cake scene with StepN (its component line, then its objects' lines relative to it), inactive as the
+        // scene holds it, and the successor as a bare object. Steps is inactive while they are built: their
+        // components wake only once wired, as in a loaded scene
+        void Scene(string n, string head, string lines, string next)
         {
             cake = BuildModule<UnicornBirthdayCake.UnicornBirthdayCake>("unicorn/");
             var steps = Find("Module/Steps").gameObject;
             steps.SetActive(false);
-            Build(string.Join("\n", lines.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Select(l => "Module/Steps/" + l))
+            Build($"Module/Steps/Step{n} {head} -\n" + string.Join("\n", lines.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Select(l => $"Module/Steps/Step{n}/" + l))
                 + (next == null ? "" : "\nModule/Steps/Step" + next + " -"), "UnicornBirthdayCake");
             steps.SetActive(true);
         }
@@ -43,19 +44,18 @@ namespace Game.Tests
         [Fact]
         public void Step2MilkTapYeastAndSaltDragsThenStep2_1()
         {
-            Scene(@"
-Step2 Step2 sugarSpoon=yeastSpoon -
-Step2/bowl
-Step2/bowl/milkInBowl SpriteRenderer -
-Step2/bowl/sugarInBowl -
-Step2/bowl/saltInBowl -
-Step2/MilkBox SpriteDrag SpriteTouch BoxCollider2D @-10,-3
-Step2/MilkBox/milkInBox -
-Step2/sugar1 @10,-3
-Step2/yeastSpoon SpriteDrag BoxCollider2D @10,-3
-Step2/yeastSpoon/sugarInSpoon -
-Step2/Salt SpriteDrag BoxCollider2D @12,-3
-Step2/Salt/PourSalt Particle2DSystem", "2_1");
+            Scene("2", "Step2 sugarSpoon=yeastSpoon", @"
+bowl
+bowl/milkInBowl SpriteRenderer -
+bowl/sugarInBowl -
+bowl/saltInBowl -
+MilkBox SpriteDrag SpriteTouch BoxCollider2D @-10,-3
+MilkBox/milkInBox -
+sugar1 @10,-3
+yeastSpoon SpriteDrag BoxCollider2D @10,-3
+yeastSpoon/sugarInSpoon -
+Salt SpriteDrag BoxCollider2D @12,-3
+Salt/PourSalt Particle2DSystem", "2_1");
             Enter("2");
             Run(2.1f);
             Near(-2.42f, T("MilkBox").localPosition.x);
@@ -75,6 +75,56 @@ Step2/Salt/PourSalt Particle2DSystem", "2_1");
             Assert.True(Active(salt) && Ticked(Ing.salt5g));
             HandedOn("2_1");
             Assert.Null(ActiveStep("2"));
+        }
+
+        [Fact]
+        public void Step2_1SugarDragButterCutsThreeEggsThenStep3()
+        {
+            Scene("2_1", "Step2_1 stepPath=1_3/", @"
+bowl
+bowl/sugarInBowl SpriteRenderer
+bowl/eggInBowl -
+bowl/eggInBowl2 -
+bowl/eggInBowl3 -
+bowl/ButterInBowl1 -
+bowl/ButterInBowl2 -
+bowl/ButterInBowl3 -
+bowl/ButterInBowl4 -
+pourFlour Particle2DSystem
+sugar SpriteDrag BoxCollider2D @-10,-3
+Butter SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,-3
+Egg1 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-1
+Egg2 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-2.5
+Egg3 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-4", "3");
+            Enter("2_1");
+            Run(2.1f);
+            Near(-2.42f, T("sugar").localPosition.x);
+            Near(0, T("Butter").localPosition.x);
+            Near(2.91f, T("Egg3").localPosition.x);
+            DragTo("sugar", new Vector3(0, 2));
+            Run(4.5f);
+            Assert.True(Ticked(Ing.sugar5g));
+            DragTo("Butter", new Vector3(0, -1));
+            Run(1.2f);
+            for (int i = 1; i <= 4; i++)
+            {
+                TapOn("Butter");
+                Assert.Equal("unicorn/1_3/butter" + i + ".png", C<DynamicAsset>("Butter").url);
+                Assert.True(Active(T("bowl/ButterInBowl" + i)));
+            }
+            Assert.False(Active(T("Butter")));
+            Assert.True(Ticked(Ing.butter50g));
+            var eggs = new[] { T("Egg1"), T("Egg2"), T("Egg3"), T("bowl/eggInBowl"), T("bowl/eggInBowl2"), T("bowl/eggInBowl3") };
+            for (int i = 0; i < 3; i++)
+            {
+                Engine.Drag(eggs[i].position, new Vector3(0, 1), 10);
+                Run(4.5f);
+                Assert.True(Active(eggs[i + 3]));
+                Assert.Equal("unicorn/1_3/egg3.png", eggs[i].GetComponent<DynamicAsset>().url);
+            }
+            Run(1);
+            Assert.True(Ticked(Ing.egg3));
+            HandedOn("3");
         }
     }
 }
