@@ -126,5 +126,34 @@ Egg3 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-4", "3");
             Assert.True(Ticked(Ing.egg3));
             HandedOn("3");
         }
+
+        [Fact]
+        public void Step3ScoopOntoSieveThenShakeItThenNextStep5()
+        {
+            Scene("3", "Step3", @"
+bowl @0,-1
+bowl/flourInBowl SpriteRenderer -
+Griddle EllipseLinearAction SpriteTouch BoxCollider2D @10,1 enabled_=false
+Griddle/ShakeFlour Particle2DSystem
+Griddle/flourInGriddle SpriteRenderer -
+flourOutGriddle -
+flourBag @10,-3
+Scoop SpriteDrag BoxCollider2D @12,-3
+Scoop/flourInScoop -", "5");
+            Enter("3");
+            Run(2.1f);
+            Near(0.35f, T("Griddle").position.x);
+            Near(3, T("Scoop").localPosition.x);
+            DragTo("Scoop", new Vector3(0.35f, 1));
+            Run(3.2f);
+            Assert.True(Active(T("Griddle/flourInGriddle")));
+            TapOn("Griddle");
+            Assert.True(C<EllipseLinearAction>("Griddle").enabled && C<Particle2DSystem>("Griddle/ShakeFlour").isPlaying);
+            Run(6.2f);
+            Near(1, C<SpriteRenderer>("bowl/flourInBowl").color.a);
+            Assert.True(Ticked(Ing.flour1kg));
+            Next();
+            HandedOn("5");
+        }
     }
 }
