@@ -33,6 +33,21 @@ namespace Game.Tests
         static bool Active(Transform t) => t.gameObject.activeSelf;
         static void Near(float expected, float actual) => Assert.InRange(actual, expected - 0.01f, expected + 0.01f);
 
+        // presses at a point, moves to another and holds there
+        static void HoldAt(Vector3 from, Vector3 to, float seconds)
+        {
+            Engine.PointerDown(from); Engine.Tick();
+            Engine.PointerMove(to); Run(seconds);
+            Engine.PointerUp(); Engine.Tick();
+        }
+
+        // the scene joins pressing and releasing the tool to the step's spoon begin/end
+        void WireSpoon(string tool, UnityAction begin, UnityAction end)
+        {
+            C<SpriteDrag>(tool).OnBeginDragAction += _ => begin();
+            C<SpriteDrag>(tool).OnEndDragAction += _ => end();
+        }
+
         // the step handed on to "StepN": a copy of it (or the object itself) is active, no frame threw
         void HandedOn(string n, bool copy = true)
         {
@@ -154,6 +169,37 @@ Scoop/flourInScoop -", "5");
             Assert.True(Ticked(Ing.flour1kg));
             Next();
             HandedOn("5");
+        }
+
+        [Fact]
+        public void Step5HoldTheBlenderSixteenSecondsForFourStarsThenNextStep6()
+        {
+            Scene("5", "Step5 stepPath=1_5/", @"
+bowl
+bowl/flour SpriteRenderer
+mixtureInBowl SpriteRenderer DynamicAsset -
+Spoon1 SpriteDrag BoxCollider2D @10,-3
+Spoon1/Spoon1_Normal Animator
+Spoon1/Spoon1_Working -
+Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,1
+Progress -
+Progress/Star1 -
+Progress/Star2 -
+Progress/Star3 -
+Progress/Star4 -", "6");
+            var s = Enter("5").GetComponent<Step5>();
+            WireSpoon("Spoon2", s.OnManualSpoonBegin, s.OnManualSpoonEnd);
+            Run(2.1f);
+            Near(2, T("Spoon1").localPosition.x);
+            Near(2, T("Spoon2").localPosition.x);
+            HoldAt(T("Spoon2").position, new Vector3(0.7f, 1.75f), 8.1f);
+            Assert.Equal("unicorn/1_5/blender1_1.png", C<DynamicAsset>("Spoon2").url);
+            Assert.True(Active(T("Progress/Star2")) && !Active(T("Progress/Star3")) && !C<SpriteRenderer>("bowl/flour").enabled);
+            HoldAt(T("Spoon2").position, T("Spoon2").position, 8.1f);
+            Assert.True(Active(T("Progress/Star4")));
+            Assert.Equal("unicorn/1_5/mixture7.png", C<DynamicAsset>("mixtureInBowl").url);
+            Next();
+            HandedOn("6");
         }
     }
 }
