@@ -201,5 +201,53 @@ Progress/Star4 -", "6");
             Next();
             HandedOn("6");
         }
+
+        [Fact]
+        public void Step6TapTheSprinklesBoxThenNextStep7()
+        {
+            Scene("6", "Step6", @"
+box SpriteTouch BoxCollider2D @10,-2
+bowl/sugarInPot SpriteRenderer
+pourFlour Particle2DSystem", "7");
+            Enter("6");
+            Run(1.1f);
+            Near(2, T("box").localPosition.x);
+            TapOn("box");
+            Run(1.5f);
+            Assert.True(C<SpriteRenderer>("bowl/sugarInPot").color.a < 1 && C<Particle2DSystem>("pourFlour").isPlaying);
+            Run(2.2f);
+            Near(1, C<SpriteRenderer>("bowl/sugarInPot").color.a);
+            Assert.True(Ticked(Ing.rainbow_sprinkles100g));
+            Next();
+            HandedOn("7");
+        }
+
+        [Fact]
+        public void Step7StirWithTheStickSixteenSecondsThenNextStep8()
+        {
+            Scene("7", "Step7 stepPath=2_7/", @"
+bowl
+bowl/batter SpriteRenderer
+mixtureInBowl SpriteRenderer DynamicAsset -
+Spoon2 SpriteDrag BoxCollider2D DynamicAsset @10,1
+Progress -
+Progress/Star1 -
+Progress/Star2 -
+Progress/Star3 -
+Progress/Star4 -", "8");
+            var s = Enter("7").GetComponent<Step7>();
+            WireSpoon("Spoon2", s.OnManualSpoonBegin, s.OnManualSpoonEnd);
+            Run(2.1f);
+            Near(2, T("Spoon2").localPosition.x);
+            HoldAt(T("Spoon2").position, new Vector3(0.7f, 1.75f), 1);
+            Assert.Equal("unicorn/2_7/stick1.png", C<DynamicAsset>("Spoon2").url);
+            Assert.True(Active(T("Progress")) && !Active(T("mixtureInBowl")));
+            HoldAt(T("Spoon2").position, T("Spoon2").position, 15.2f);
+            Assert.Equal("unicorn/2_7/stick0.png", C<DynamicAsset>("Spoon2").url);
+            Assert.True(Active(T("Progress/Star4")) && !C<SpriteRenderer>("bowl/batter").enabled);
+            Assert.Equal("unicorn/2_7/mix2.png", C<DynamicAsset>("mixtureInBowl").url);
+            Next();
+            HandedOn("8");
+        }
     }
 }
