@@ -249,5 +249,60 @@ Progress/Star4 -", "8");
             Next();
             HandedOn("8");
         }
+
+        [Fact]
+        public void Step8ButterDraggedThenCutIntoThreeMouldsThenNextStep9()
+        {
+            Scene("8", "Step8 bowls=Bowl0,Bowl1,Bowl2", @"
+Bowl0 @-3,-1
+Bowl0/ButterInBowl1 TextureSwitch SpriteRenderer -
+Bowl1 @0,-1
+Bowl1/ButterInBowl1 TextureSwitch SpriteRenderer -
+Bowl2 @3,-1
+Bowl2/ButterInBowl1 TextureSwitch SpriteRenderer -
+ColorBottle SpriteDrag BoxCollider2D DynamicAsset @10,-4
+ColorBottle/colorBottleCap
+ColorBottle/colorInBottle SpriteRenderer -
+Butter SpriteDrag SpriteTouch BoxCollider2D @-10,-4", "9");
+            Enter("8");
+            Run(1.1f);
+            Near(-1.5f, T("Butter").localPosition.x);
+            Near(1.5f, T("ColorBottle").localPosition.x);
+            DragTo("Butter", new Vector3(-3, 0));
+            Run(1.1f);
+            Assert.True(T("ColorBottle").position.x > 7.68f);
+            Assert.Equal(new Vector3(-3, 1), T("Butter").position);
+            for (int i = 0; i < 3; i++)
+            {
+                TapOn("Butter");
+                Run(1.1f);
+                Assert.True(Active(T("Bowl" + i + "/ButterInBowl1")));
+            }
+            Assert.True(Ticked(Ing.butter50g));
+            Next();
+            HandedOn("9");
+        }
+
+        [Fact]
+        public void Step9TapTheBoxOverThreePotsThenNextStep10()
+        {
+            Scene("9", "Step9 sugarInPots=Pot0,Pot1,Pot2", @"
+Pot0 SpriteRenderer @-3,-1
+Pot1 SpriteRenderer @0,-1
+Pot2 SpriteRenderer @3,-1
+box SpriteTouch BoxCollider2D @10,1
+pourFlour Particle2DSystem", "10");
+            Enter("9");
+            Run(1.1f);
+            for (int i = 0; i < 3; i++)
+            {
+                Near(i * 3 - 2, T("box").position.x);
+                TapOn("box");
+                Run(4.6f);
+                Near(1, C<SpriteRenderer>("Pot" + i).color.a);
+            }
+            Next();
+            HandedOn("10");
+        }
     }
 }
