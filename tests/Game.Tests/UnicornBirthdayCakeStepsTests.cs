@@ -23,7 +23,11 @@ namespace Game.Tests
             Build($"Module/Steps/Step{n} {head} -\n" + string.Join("\n", lines.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Select(l => $"Module/Steps/Step{n}/" + l))
                 + (next == null ? "" : "\nModule/Steps/Step" + next + " -"), "UnicornBirthdayCake");
             steps.SetActive(true);
+            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
         }
+
+        // the HUD's Next button has come in (Next() waits for the same)
+        static bool NextShown() => Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget;
 
         Transform Enter(string n, bool copy = true) => step = EnterStep(n, copy);
         Transform T(string path) => step.Find(path);
@@ -303,6 +307,37 @@ pourFlour Particle2DSystem", "10");
             }
             Next();
             HandedOn("10");
+        }
+
+        [Fact]
+        public void Step10TemperatureThenTimerKnobBakesThenNextStep11()
+        {
+            Scene("10", "Step10 stepPath=6_9/ mixInMold=mold/Mix", @"
+mold @0,-6
+mold/Mix DynamicAsset
+machineDoor @3,0
+machineDoor/Fire -
+machinePanel @0,3 -
+machinePanel/MachineTempBtn SpriteTouch BoxCollider2D @-1,0
+machinePanel/MachineTimeBtn SpriteTouch BoxCollider2D @1,0
+machineTemp
+machineTime", "11");
+            Enter("10");
+            Run(2.6f);
+            Near(0.1f, T("mold").position.y);
+            TapOn("machinePanel/MachineTempBtn");
+            Run(1.1f);
+            Near(-0.65f, T("machineDoor").localPosition.x);
+            TapOn("machinePanel/MachineTimeBtn");
+            Run(3.1f);
+            Assert.True(Active(T("machineDoor/Fire")) && !Active(T("machinePanel")));
+            Run(4.1f);
+            Assert.Equal("unicorn/6_9/cake_bake.png", C<DynamicAsset>("mold/Mix").url);
+            Assert.True(Engine.RunUntil(NextShown, 20));
+            Assert.False(Active(T("machineDoor/Fire")));
+            Near(-6, T("mold").position.y);
+            Next();
+            HandedOn("11");
         }
     }
 }
