@@ -17,7 +17,7 @@ namespace Game.Tests
         // components wake only once wired, as in a loaded scene
         void Scene(string n, string head, string lines, string next)
         {
-            cake = BuildModule<UnicornBirthdayCake.UnicornBirthdayCake>("unicorn/");
+            cake = cake ?? BuildModule<UnicornBirthdayCake.UnicornBirthdayCake>("unicorn/");
             var steps = Find("Module/Steps").gameObject;
             steps.SetActive(false);
             Build($"Module/Steps/Step{n} {head} -\n" + string.Join("\n", lines.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Select(l => $"Module/Steps/Step{n}/" + l))
@@ -338,6 +338,50 @@ machineTime", "11");
             Near(-6, T("mold").position.y);
             Next();
             HandedOn("11");
+        }
+
+        [Fact]
+        public void Step11And11_1StackAndFillThreeLayersThenStep12()
+        {
+            Scene("11", "Step11 Native2DLayerScaler stepPath=6_9/ referenceCanvas=UICanvas mix=Mold/MixInMold", @"
+UICanvas
+plate @0,-2
+cake @0,-2
+cake/Sponge SpriteRenderer
+Mold SpriteDrag BoxCollider2D @-4,-2
+Mold/MixInMold SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer", null);
+            Scene("11_1", "Step11_1 Native2DLayerScaler referenceCanvas=UICanvas", @"
+UICanvas
+bowl
+hint SpriteRenderer -
+cake @0,-2
+cake/SugarInBowl SpriteRenderer BoxCollider2D -
+sugar1 @10,-4
+SugarSpoon SpriteDrag BoxCollider2D @12,-4
+SugarSpoon/sugarInSpoon SpriteRenderer -", "12");
+            foreach (var n in new[] { "11", "11_1" }) Find($"Module/Steps/Step{n}/UICanvas").localScale = Vector3.one * 0.01f;
+            Enter("11");
+            for (int layer = 0; layer < 3; layer++)
+            {
+                Run(0.1f);
+                Assert.Equal(layer, step.Cast<Transform>().Count(t => t.name == "cake(Clone)"));
+                DragTo("Mold/MixInMold", new Vector3(0, -1));
+                Assert.Equal("unicorn/6_9/cake.png", C<DynamicAsset>("Mold/MixInMold").url);
+                Run(1.1f);
+                step = ActiveStep("11_1");
+                var s = step.GetComponent<Step11_1>();
+                WireSpoon("SugarSpoon", s.OnManualSpoonBegin, s.OnManualSpoonEnd);
+                Run(2.1f);
+                var layers = step.Cast<Transform>().Where(t => t.name == "cake(Clone)").ToList();
+                Assert.Equal(layer + 1, layers.Count);
+                Near(layer - 2, layers[layer].position.y);
+                HoldAt(T("SugarSpoon").position, layers[layer].position, 5.1f);
+                Assert.True(layers[layer].Find("SugarInBowl").GetComponent<SpriteRenderer>().color.a >= 1);
+                Next();
+                Assert.Equal(layer + 1, cake.cakeCounter);
+                step = ActiveStep("11");
+            }
+            HandedOn("12");
         }
     }
 }
