@@ -383,5 +383,25 @@ SugarSpoon/sugarInSpoon SpriteRenderer -", "12");
             }
             HandedOn("12");
         }
+
+        [Fact]
+        public void Step12DrizzleWithTheStickFiveSecondsThenNextStep13()
+        {
+            Scene("12", "Step12 sugarInCake=Sauce", @"
+Sauce SpriteRenderer
+stick SpriteDrag BoxCollider2D @10,-3
+stick/SugarInSpoon SpriteRenderer", "13");
+            Enter("12");
+            Run(1.1f);
+            Near(1.78f, T("stick").position.x);
+            HoldAt(T("stick").position, new Vector3(0, 1), 2.5f);
+            Assert.InRange(C<SpriteRenderer>("Sauce").color.a, 0.45f, 0.55f);
+            Assert.False(NextShown());
+            HoldAt(T("stick").position, new Vector3(1, 1), 2.6f);
+            Near(1, C<SpriteRenderer>("Sauce").color.a);
+            Assert.False(C<SpriteDrag>("stick").enabled);
+            Next();
+            HandedOn("13");
+        }
     }
 }
