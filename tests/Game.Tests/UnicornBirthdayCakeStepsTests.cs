@@ -52,6 +52,30 @@ namespace Game.Tests
             C<SpriteDrag>(tool).OnEndDragAction += _ => end();
         }
 
+        // opaque art, 4x4 world units (64 px at 16 px a unit)
+        static Sprite Art()
+        {
+            var tex = new Texture2D(64, 64);
+            tex.SetPixels(Enumerable.Repeat(Color.white, 64 * 64).ToArray());
+            return Sprite.Create(tex, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 16);
+        }
+
+        static void Paint(params string[] paths)
+        {
+            foreach (var p in paths) Get<SpriteRenderer>(p).sprite = Art();
+        }
+
+        // grabs the tool, then sweeps it in rows so that the point it draws at (the pointer less the pen's offset
+        // in screen pixels) covers the 4x4 art at center
+        static void Scribble(Vector3 grab, Vector2 offsetPixels, Vector3 center)
+        {
+            var shift = (Vector3)(offsetPixels * (15.36f / 1024));
+            Engine.PointerDown(grab); Engine.Tick();
+            for (float y = -1.5f; y < 2; y++)
+                for (float x = -2; x <= 2; x += 0.25f) { Engine.PointerMove(center + shift + new Vector3(y % 2 == 0 ? x : -x, y)); Engine.Tick(); }
+            Engine.PointerUp(); Engine.Tick();
+        }
+
         // the step handed on to "StepN": a copy of it (or the object itself) is active, no frame threw
         void HandedOn(string n, bool copy = true)
         {
@@ -402,6 +426,27 @@ stick/SugarInSpoon SpriteRenderer", "13");
             Assert.False(C<SpriteDrag>("stick").enabled);
             Next();
             HandedOn("13");
+        }
+
+        [Fact]
+        public void Step13FrostingPenPaintsFortyPercentThenNextStep14()
+        {
+            Scene("13", "Step13 frosting=Frosting checker=Checker", @"
+Frosting SpriteRenderer RenderTexturePainter
+Checker SpriteRenderer PaintCompleteChecker
+pen SpriteDrag BoxCollider2D @10,3
+hint SpriteRenderer -", "14");
+            Paint("Module/Steps/Step13/Frosting", "Module/Steps/Step13/Checker");
+            Enter("13");
+            Run(1.1f);
+            Assert.Equal(new Vector3(0.5f, 0.5f), T("pen").position);
+            Assert.Equal(0, C<RenderTexturePainter>("Frosting").texture.GetPixel(32, 32).a);
+            Scribble(T("pen").position, new Vector2(135.5f, 180), Vector3.zero);
+            Assert.True(C<PaintCompleteChecker>("Checker").Progress >= 0.4f);
+            Assert.Equal(1, C<RenderTexturePainter>("Frosting").texture.GetPixel(2, 62).a);
+            Assert.True(Ticked(Ing.frosting_pen10g));
+            Next();
+            HandedOn("14", copy: false);
         }
     }
 }
