@@ -431,22 +431,54 @@ stick/SugarInSpoon SpriteRenderer", "13");
         [Fact]
         public void Step13FrostingPenPaintsFortyPercentThenNextStep14()
         {
-            Scene("13", "Step13 frosting=Frosting checker=Checker", @"
-Frosting SpriteRenderer RenderTexturePainter
-Checker SpriteRenderer PaintCompleteChecker
+            Scene("13", "Step13 frosting=Frosting checker=Frosting", @"
+Frosting SpriteRenderer RenderTexturePainter PaintCompleteChecker
 pen SpriteDrag BoxCollider2D @10,3
 hint SpriteRenderer -", "14");
-            Paint("Module/Steps/Step13/Frosting", "Module/Steps/Step13/Checker");
+            Paint("Module/Steps/Step13/Frosting");
             Enter("13");
             Run(1.1f);
             Assert.Equal(new Vector3(0.5f, 0.5f), T("pen").position);
             Assert.Equal(0, C<RenderTexturePainter>("Frosting").texture.GetPixel(32, 32).a);
             Scribble(T("pen").position, new Vector2(135.5f, 180), Vector3.zero);
-            Assert.True(C<PaintCompleteChecker>("Checker").Progress >= 0.4f);
+            Assert.True(C<PaintCompleteChecker>("Frosting").Progress >= 0.4f);
             Assert.Equal(1, C<RenderTexturePainter>("Frosting").texture.GetPixel(2, 62).a);
             Assert.True(Ticked(Ing.frosting_pen10g));
             Next();
             HandedOn("14", copy: false);
+        }
+
+        [Fact]
+        public void Step14ThreeBottlesPaintThreeLayersThenNextStep15()
+        {
+            Scene("14", "Step14 colorBottle=Bottle0,Bottle1,Bottle2 hatInCone=Layer0,Layer1,Layer2 checker=Layer0,Layer1,Layer2 hint=Hint0,Hint1,Hint2", @"
+Layer0 SpriteRenderer RenderTexturePainter PaintCompleteChecker @-3,0
+Layer1 SpriteRenderer RenderTexturePainter PaintCompleteChecker @0,0
+Layer2 SpriteRenderer RenderTexturePainter PaintCompleteChecker @3,0
+Hint0 -
+Hint1 -
+Hint2 -
+Bottle0 SpriteDrag BoxCollider2D @-10,-4
+Bottle1 SpriteDrag BoxCollider2D @10,-4
+Bottle2 SpriteDrag BoxCollider2D @12,-4", "15");
+            Paint("Module/Steps/Step14/Layer0", "Module/Steps/Step14/Layer1", "Module/Steps/Step14/Layer2");
+            Enter("14", copy: false);
+            Run(1.1f);
+            Near(0, T("Bottle1").localPosition.x);
+            Near(2, T("Bottle2").localPosition.x);
+            Run(2);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(new Vector3(1, 1), T("Bottle" + i).position);
+                Scribble(T("Bottle" + i).position, new Vector2(100, 120), T("Layer" + i).position);
+                Assert.True(C<PaintCompleteChecker>("Layer" + i).Progress >= 0.7f && !Active(T("Hint" + i)));
+                Assert.Equal(1, C<RenderTexturePainter>("Layer" + i).texture.GetPixel(0, 0).a);
+                Assert.False(C<SpriteDrag>("Bottle" + i).enabled);
+                Run(1.1f);
+            }
+            Assert.True(Ticked(Ing.frosting_pen10g));
+            Next();
+            HandedOn("15", copy: false);
         }
     }
 }
