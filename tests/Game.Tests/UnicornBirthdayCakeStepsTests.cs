@@ -36,6 +36,7 @@ namespace Game.Tests
         void TapOn(string path) => Engine.Tap(T(path).position);
         static bool Active(Transform t) => t.gameObject.activeSelf;
         static void Near(float expected, float actual) => Assert.InRange(actual, expected - 0.01f, expected + 0.01f);
+        static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
 
         // presses at a point, moves to another and holds there
         static void HoldAt(Vector3 from, Vector3 to, float seconds)
@@ -479,6 +480,39 @@ Bottle2 SpriteDrag BoxCollider2D @12,-4", "15");
             Assert.True(Ticked(Ing.frosting_pen10g));
             Next();
             HandedOn("15", copy: false);
+        }
+
+        [Fact]
+        public void Step15EarsThenHornOntoTheCakeThenNextStep16()
+        {
+            Scene("15", "Step15 stepPath=7_15/ plate=Plate0,Plate1,Plate2 leftEar=Plate0/ColorInBottle rightEar=Plate1/ColorInBottle corner=Plate2/ColorInBottle", @"
+UICanvas
+Layer Native2DLayerScaler referenceCanvas=/Module/Steps/Step15/UICanvas
+cake @0,-1
+Plate0 @-10,-4
+Plate0/ColorInBottle SpriteDrag BoxCollider2D DynamicAsset
+Plate1 @10,-4
+Plate1/ColorInBottle SpriteDrag BoxCollider2D DynamicAsset
+Plate2 @12,-4
+Plate2/ColorInBottle SpriteDrag BoxCollider2D DynamicAsset", "16");
+            Find("Module/Steps/Step15/UICanvas").localScale = Vector3.one * 0.01f;
+            Enter("15", copy: false);
+            Run(1.1f);
+            var parts = Enumerable.Range(0, 3).Select(i => T("Plate" + i + "/ColorInBottle")).ToArray();
+            Assert.Equal(new[] { -2.5f, 0, 2.5f }, parts.Select(p => p.position.x));
+            var to = new[] { new Vector3(-1, 2.8f), new Vector3(1, 2.8f), new Vector3(0, 3.3f) };
+            var url = new[] { "ear0", "ear1", "corner" };
+            for (int i = 0; i < 3; i++)
+            {
+                Engine.Drag(parts[i].position, Vector3.zero, 10);
+                Assert.Equal("unicorn/7_15/" + url[i] + ".png", parts[i].GetComponent<DynamicAsset>().url);
+                Run(1.1f);
+                Near(to[i], parts[i].position);
+                Assert.Equal(step, parts[i].parent);
+            }
+            Assert.True(Ticked(Ing.confectioners_suga100g));
+            Next();
+            HandedOn("16", copy: false);
         }
     }
 }
