@@ -77,6 +77,62 @@ namespace Game.Tests
             Engine.PointerUp(); Engine.Tick();
         }
 
+        // the decoration object (Step16, Step17 and Step18 on it) and StepEat's layers that it captures into
+        void DecoScene()
+        {
+            Engine.Prefab("IapPopUp", go => { go.AddComponent<IapPopUp>().btnAllLevel = new GameObject("All").AddComponent<UnityEngine.UI.Button>(); });
+            foreach (var icon in new[] { "candles1", "candles2", "candles3", "candles4", "candles5", "candles6", "candy1" })
+                Engine.Register("ui/decoration/icon/" + icon.TrimEnd('1', '2', '3', '4', '5', '6') + "/" + icon, Art());
+            Scene("Eat", "", @"
+Base SpriteRenderer RenderTexturePainter isErase=true
+Top SpriteRenderer RenderTexturePainter isErase=true", null);
+            Scene("16", "Step16 Step17 Step18 AudioSource itemsParent=scrollRect/itemsParent eatStepBasePainter=/Module/Steps/StepEat/Base "
+                + "eatStepDecorationPainter=/Module/Steps/StepEat/Top eatStepKnifeForkPainter=/Module/Steps/StepEat/Top eatStepCandlesPainter=/Module/Steps/StepEat/Top "
+                + "decorationCapture=Capture iceBase=Game/Cake candlesBase=Game/Tool/Candles knifeForkBase=Game/Tool decorationBase=Game/Tool/Decorations fire=firegun/fire", @"
+Canvas/DragRect RectTransform sizeDelta=14:10
+candleSortBox/candleSortParent
+candleSortBox/candleSortParent/Candles RectTransform Image Toggle @-7,4 sizeDelta=1:1
+candleSortBox/candleSortParent/Candy RectTransform Image Toggle @-7,3 sizeDelta=1:1
+itemBox
+decoSortBox
+drawSprinkles DrawSprinkle
+scrollRect RectTransform @0,-5 sizeDelta=12:1.5
+scrollRect/itemsParent RectTransform GridLayoutGroup cellSize=1:1
+scrollItem RectTransform Image Button sizeDelta=0.9:0.9 -
+scrollItem/Icon RectTransform Image sizeDelta=0.9:0.9
+Capture ScreenCaptureRect
+Game/Cake SpriteRenderer @0,-1
+Game/Tool/Decorations/syrup DynamicAsset url=deco/syrup/syrup1.png
+Game/Tool/Decorations/sprinkles
+Game/Tool/Decorations/Deco
+Game/Tool/Decorations/candy DynamicAsset DragAndScale BoxCollider2D url=deco/candy/candy1.png -
+Game/Tool/Candles/candles SpriteRenderer DynamicAsset DragAndScale BoxCollider2D url=deco/candles/candles1.png -
+Game/Tool/Candles/candles/fire SpriteRenderer CapsuleCollider2D enabled=false enabled_=false
+Game/Tool/Candles/candles/fire/FireParticle2D Particle2DSystem
+Game/Tool/Candles/candles/normal
+firegun SpriteDrag BoxCollider2D @10,3
+firegun/fire ColliderEvent BoxCollider2D @-1,0 -
+dark -
+dark2 RectTransform Image raycastTarget=false -
+hint -", null);
+            Get<Step17>("Module/Steps/Step16").enabled = Get<Step18>("Module/Steps/Step16").enabled = false;
+            Paint("Module/Steps/Step16/Game/Cake", "Module/Steps/StepEat/Base", "Module/Steps/StepEat/Top");
+            var fire = Get<ColliderEvent>("Module/Steps/Step16/firegun/fire");
+            Engine.Wire(fire.onColliderEnter, (UnityAction<GameObject>)Find("Module/Steps/Step16").GetComponent<Step17>().OnFire);
+            Enter("16", copy: false);
+        }
+
+        // the scroll list's items laid out in a row as the grid layout places them, once the list has scrolled in
+        Transform[] Items()
+        {
+            Run(2);
+            var items = T("scrollRect/itemsParent").Cast<Transform>().ToArray();
+            for (int i = 0; i < items.Length; i++) items[i].localPosition = new Vector3(0.5f + i, 0);
+            return items;
+        }
+
+        Transform[] Candles() => T("Game/Tool/Candles").Cast<Transform>().Where(t => t.name == "candles(Clone)").ToArray();
+
         // the step handed on to "StepN": a copy of it (or the object itself) is active, no frame threw
         void HandedOn(string n, bool copy = true)
         {
@@ -513,6 +569,34 @@ Plate2/ColorInBottle SpriteDrag BoxCollider2D DynamicAsset", "16");
             Assert.True(Ticked(Ing.confectioners_suga100g));
             Next();
             HandedOn("16", copy: false);
+        }
+
+        [Fact]
+        public void Step16CandlesPlacedALockedOneOpensTheShopResetClearsTheDecoration()
+        {
+            DecoScene();
+            var items = Items();
+            Assert.Equal(6, items.Length);
+            Engine.Tap(items[0].position);
+            var candle = Assert.Single(Candles());
+            Assert.Equal("deco/candles/candles1.png", candle.GetComponent<DynamicAsset>().url);
+            Run(0.6f);
+            Assert.True(NextShown() && Active(Find("Canvas/ShopCanvas/Reset")));
+            Engine.Tap(items[5].position);
+            Assert.Single(Candles());
+            Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
+            Engine.Drag(candle.position, new Vector3(2, 0), 10);
+            Near(new Vector3(2, 0), candle.position);
+            Tap("Module/Steps/Step16/candleSortBox/candleSortParent/Candy");
+            Engine.Tap(Items()[0].position);
+            var deco = Assert.Single(T("Game/Tool/Decorations/Deco").Cast<Transform>());
+            Assert.Equal("deco/candy/candy1.png", deco.GetComponent<DynamicAsset>().url);
+            Tap("Canvas/ShopCanvas/Reset");
+            Run(0.1f);
+            Assert.Empty(T("Game/Tool/Decorations/Deco").Cast<Transform>());
+            Assert.Equal("deco/syrup/syrup0.png", C<DynamicAsset>("Game/Tool/Decorations/syrup").url);
+            Assert.False(NextShown() || Active(Find("Canvas/ShopCanvas/Reset")));
+            Assert.Empty(Engine.errors);
         }
     }
 }

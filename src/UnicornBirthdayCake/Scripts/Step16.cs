@@ -456,6 +456,7 @@ namespace UnicornBirthdayCake
         }
 
         public override void OnResetButtonClick() {
+            Reset();
         }
 
         private void Reset() {
