@@ -598,5 +598,41 @@ Plate2/ColorInBottle SpriteDrag BoxCollider2D DynamicAsset", "16");
             Assert.False(NextShown() || Active(Find("Canvas/ShopCanvas/Reset")));
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void Step16To18LightTheCandlesBlowThemOutThenCaptureAndEat()
+        {
+            DecoScene();
+            var items = Items();
+            Engine.Tap(items[0].position);
+            Engine.Drag(new Vector3(0, 0), new Vector3(-2, 0), 10);
+            Engine.Tap(items[1].position);
+            var fires = Candles().Select(c => c.Find("fire")).ToArray();
+            Assert.Equal(2, fires.Length);
+            Next();
+            Run(1.1f);
+            Assert.False(Active(T("candleSortBox")) || Active(T("itemBox")));
+            Near(2, T("firegun").position.x);
+            Engine.PointerDown(T("firegun").position); Engine.Tick();
+            Assert.True(Active(T("firegun/fire")));
+            foreach (var f in fires)
+            {
+                Assert.True(C<SpriteDrag>("firegun").enabled);
+                Engine.PointerMove(f.position + new Vector3(1, 0)); Run(0.1f);
+                Assert.True(f.GetComponent<SpriteRenderer>().enabled && f.Find("FireParticle2D").GetComponent<Particle2DSystem>().isPlaying);
+            }
+            Engine.PointerUp(); Engine.Tick();
+            Assert.False(C<SpriteDrag>("firegun").enabled);
+            Next();
+            Engine.microphoneLevel = 1;
+            Run(14);
+            Assert.True(Active(T("dark")) && fires.All(Active));
+            Run(3);
+            Assert.False(fires.Any(Active) || Active(T("dark")));
+            Next();
+            HandedOn("Eat", copy: false);
+            Assert.Equal(1, Get<RenderTexturePainter>("Module/Steps/StepEat/Base").texture.GetPixel(32, 40).a);
+            Assert.Equal(0, Get<RenderTexturePainter>("Module/Steps/StepEat/Base").texture.GetPixel(32, 60).a);
+        }
     }
 }
