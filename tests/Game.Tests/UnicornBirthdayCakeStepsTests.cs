@@ -634,5 +634,52 @@ Plate2/ColorInBottle SpriteDrag BoxCollider2D DynamicAsset", "16");
             Assert.Equal(1, Get<RenderTexturePainter>("Module/Steps/StepEat/Base").texture.GetPixel(32, 40).a);
             Assert.Equal(0, Get<RenderTexturePainter>("Module/Steps/StepEat/Base").texture.GetPixel(32, 60).a);
         }
+
+        [Fact]
+        public void StepEatTapsEatEachLayerInTurnEatAgainRestoresNextGoesToTheMap()
+        {
+            Engine.RegisterScene("Map", () => { });
+            Scene("Eat", "StepEatFood eatItems=Base,Top screenCaptureRect=Capture", @"
+Capture ScreenCaptureRect
+Base SpriteRenderer RenderTexturePainter TapEat isErase=true screenCaptureRect=/Module/Steps/StepEat/Capture
+Top SpriteRenderer RenderTexturePainter TapEat isErase=true screenCaptureRect=/Module/Steps/StepEat/Capture @0,0.5
+eatAgain RectTransform Image Button @5,3 sizeDelta=2:1 -
+tapEat RectTransform -", null);
+            Paint("Module/Steps/StepEat/Base", "Module/Steps/StepEat/Top");
+            var s = Enter("Eat", copy: false).GetComponent<StepEatFood>();
+            Engine.Wire(Get<UnityEngine.UI.Button>("Module/Steps/StepEat/eatAgain").onClick, (UnityAction)s.OnClickEatAgain);
+            Run(0.1f);
+            var layers = new[] { C<RenderTexturePainter>("Base"), C<RenderTexturePainter>("Top") };
+            Eat(() => !C<TapEat>("Base").enableEat);
+            Run(0.1f);
+            Assert.True(C<TapEat>("Top").enableEat);
+            Assert.Equal(0, layers[0].texture.GetPixel(32, 32).a);
+            Assert.Equal(1, layers[1].texture.GetPixel(32, 32).a);
+            Eat(() => Active(T("eatAgain")));
+            Assert.All(layers, l => Assert.Equal(0, l.texture.GetPixel(32, 32).a));
+            Run(1);
+            Assert.True(NextShown());
+            TapOn("eatAgain");
+            Assert.False(Active(T("eatAgain")));
+            Assert.All(layers, l => Assert.Equal(1, l.texture.GetPixel(32, 32).a));
+            Assert.True(C<TapEat>("Base").enableEat);
+            Next();
+            Run(0.1f);
+            Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(Engine.errors);
+        }
+
+        // the child taps over the cake, row by row, until done
+        static void Eat(System.Func<bool> done)
+        {
+            for (int pass = 0; pass < 3; pass++)
+                for (float y = -1.75f; y < 2.5f; y += 0.5f)
+                    for (float x = -1.75f; x < 2; x += 0.5f)
+                    {
+                        if (done()) return;
+                        Engine.Tap(new Vector3(x, y));
+                    }
+            Assert.True(done());
+        }
     }
 }
