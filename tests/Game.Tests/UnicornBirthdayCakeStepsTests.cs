@@ -335,20 +335,26 @@ Progress/Star4 -", "8");
             HandedOn("8");
         }
 
-        [Fact]
-        public void Step8ButterDraggedThenCutIntoThreeMouldsThenNextStep9()
-        {
-            Scene("8", "Step8 bowls=Bowl0,Bowl1,Bowl2", @"
+        // three moulds, the colour bottle (its spray button wired as the scene does) and the butter
+        void Step8Scene() => Scene("8", "Step8 stepPath=6_8/ bowls=Bowl0,Bowl1,Bowl2", @"
+UICanvas
+Layer Native2DLayerScaler referenceCanvas=/Module/Steps/Step8/UICanvas
 Bowl0 @-3,-1
-Bowl0/ButterInBowl1 TextureSwitch SpriteRenderer -
+Bowl0/ButterInBowl1 TextureSwitch SpriteRenderer DynamicAsset -
 Bowl1 @0,-1
-Bowl1/ButterInBowl1 TextureSwitch SpriteRenderer -
+Bowl1/ButterInBowl1 TextureSwitch SpriteRenderer DynamicAsset -
 Bowl2 @3,-1
-Bowl2/ButterInBowl1 TextureSwitch SpriteRenderer -
-ColorBottle SpriteDrag BoxCollider2D DynamicAsset @10,-4
+Bowl2/ButterInBowl1 TextureSwitch SpriteRenderer DynamicAsset -
+Spray RectTransform Image Button @-6,4 sizeDelta=1:1
+ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,-4
 ColorBottle/colorBottleCap
 ColorBottle/colorInBottle SpriteRenderer -
 Butter SpriteDrag SpriteTouch BoxCollider2D @-10,-4", "9");
+
+        [Fact]
+        public void Step8ButterDraggedThenCutIntoThreeMouldsThenNextStep9()
+        {
+            Step8Scene();
             Enter("8");
             Run(1.1f);
             Near(-1.5f, T("Butter").localPosition.x);
@@ -680,6 +686,32 @@ tapEat RectTransform -", null);
                         Engine.Tap(new Vector3(x, y));
                     }
             Assert.True(done());
+        }
+
+        [Fact]
+        public void Step8ColourBottleDraggedThenSprayedIntoThreeMouldsThenNextStep9()
+        {
+            Step8Scene();
+            Find("Module/Steps/Step8/UICanvas").localScale = Vector3.one * 0.01f;
+            Engine.Wire(Get<UnityEngine.UI.Button>("Module/Steps/Step8/Spray").onClick, (UnityAction)Get<Step8>("Module/Steps/Step8").OnColorBottleAction);
+            Enter("8");
+            Run(1.1f);
+            DragTo("ColorBottle", new Vector3(-3, 0));
+            Run(1.1f);
+            Near(-1.5f + 7.68f, T("Butter").position.x);
+            Near(new Vector3(-1.5f, -1), T("ColorBottle").position);
+            var x = new[] { 1.15f, 3, 3 };
+            for (int i = 0; i < 3; i++)
+            {
+                TapOn("Spray");
+                Run(4.1f);
+                Assert.Equal("unicorn/6_8/butter3.png", C<DynamicAsset>("Bowl" + i + "/ButterInBowl1").url);
+                Near(1, C<SpriteRenderer>("Bowl" + i + "/ButterInBowl1").color.a);
+                Near(x[i] + (i == 2 ? 7.68f : 0), T("ColorBottle").position.x);
+            }
+            Assert.True(Ticked(Ing.butter50g));
+            Next();
+            HandedOn("9");
         }
     }
 }
