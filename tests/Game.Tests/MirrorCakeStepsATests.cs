@@ -24,17 +24,13 @@ namespace Game.Tests
         MC.MirrorCake m;
         Transform s;
 
-        // the steps are built under an inactive "Module", so that they wake only once wired (as in a loaded scene);
-        // the Next button takes no taps until a step shows it; the canvas is scaled to the camera (100 pixels a unit)
+        // the canvas is scaled to the camera (100 pixels a unit)
         void Scene(string lines)
         {
             m = BuildModule<MC.MirrorCake>("m/");
             Find("Canvas").localScale = Vector3.one * 0.01f;
-            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
             m.mold[0] = "3";
-            m.gameObject.SetActive(false);
             Build(lines);
-            m.gameObject.SetActive(true);
         }
         void Enter(string n, bool copy = false) { EnterStep(n, copy); s = ActiveStep(n); Assert.NotNull(s); }
         Transform T(string name) => s.Find(name);

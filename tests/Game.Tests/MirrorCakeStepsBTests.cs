@@ -13,11 +13,7 @@ namespace Game.Tests
         MirrorCake.MirrorCake Cake(string lines)
         {
             var m = BuildModule<MirrorCake.MirrorCake>("m/");
-            // built under an inactive module, so that the steps wake only once wired, as in a loaded scene;
-            // the HUD's Next button waits off-screen, not tappable, until a step shows it
-            m.gameObject.SetActive(false);
-            Build("Canvas/ShopCanvas/Next raycastTarget=false\n" + lines.Replace("~", S));
-            m.gameObject.SetActive(true);
+            Build(lines.Replace("~", S));
             return m;
         }
 

@@ -9,20 +9,8 @@ namespace Game.Tests
     // RainbowShortcake Step2 to Step12: each step entered as its predecessor enters it, played with the child's input
     public class RainbowShortcakeStepsATests : GameTest
     {
-        // the Next button waits hidden (not tappable) until a step shows it
-        Rainbow Module()
-        {
-            var m = BuildModule<Rainbow>("rainbow/");
-            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
-            return m;
-        }
-        // the steps are built under an inactive root and then moved in, so that they wake only when a step enters them
-        void Scene(string lines)
-        {
-            Build("Stage -\n" + lines.Replace("S/", "Stage/"), "RainbowShortcake");
-            foreach (var t in Find("Stage").Cast<Transform>().ToList()) t.SetParent(Find("Module/Steps"), false);
-            Object.Destroy(Find("Stage").gameObject);
-        }
+        Rainbow Module() => BuildModule<Rainbow>("rainbow/");
+        void Scene(string lines) => Build(lines.Replace("S/", "Module/Steps/"), "RainbowShortcake");
         static Transform In(string step, string child) => ActiveStep(step).Find(child);
         static void DragTo(string step, string child, Vector3 to) => Engine.Drag(In(step, child).position, to);
         static void TapOn(string step, string child) => Engine.Tap(In(step, child).position);

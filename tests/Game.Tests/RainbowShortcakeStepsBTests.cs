@@ -21,15 +21,6 @@ namespace Game.Tests
             return m;
         }
 
-        // the steps' objects under Module/Steps; built while Steps is off so that, as in a loaded scene,
-        // no component wakes before its fields are set (Build wakes components under an active parent at once)
-        void Steps(string description)
-        {
-            var steps = Find("Module/Steps").gameObject;
-            steps.SetActive(false);
-            Build(description);
-            steps.SetActive(true);
-        }
 
         static string Url(string path) => Get<DynamicAsset>(path).url;
 
@@ -38,7 +29,7 @@ namespace Game.Tests
         {
             Cake();
             const string S = "Module/Steps/Step13";
-            Steps(@"
+            Build(@"
 Module/Steps/Step13 RainbowShortcake.Step13 stepPath=13/ -
 Module/Steps/Step13/bowl @-8,-2
 Module/Steps/Step13/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset
@@ -84,7 +75,7 @@ Module/Steps/{step}/cake/fruits/fruit3 SpriteRenderer -";
         {
             Cake();
             const string S = "Module/Steps/Step15";
-            Steps(Layer("Step15", "BoxCollider2D size=3:1") + @"
+            Build(Layer("Step15", "BoxCollider2D size=3:1") + @"
 Module/Steps/Step15 RainbowShortcake.Step15 stepPath=15/ -
 Module/Steps/Step15/bowl @0,-1
 Module/Steps/Step15/sugar SpriteRenderer DynamicAsset
@@ -122,7 +113,7 @@ Module/Steps/Step16 -");
             var m = Cake();
             m.fruit[0] = null;
             const string S = "Module/Steps/Step16";
-            Steps(@"
+            Build(@"
 Module/Steps/Step16 RainbowShortcake.Step16 -
 Module/Steps/Step16/fruits
 Module/Steps/Step16/fruits/fruit1 SpriteRenderer -
@@ -150,7 +141,7 @@ Module/Steps/Step17 -");
         {
             Cake();
             const string S = "Module/Steps/Step17", F = S + "/fruitInBoard/fruit3";
-            Steps(@"
+            Build(@"
 Module/Steps/Step17 RainbowShortcake.Step17 stepPath=17/ -
 Module/Steps/Step17/Knife SpriteRenderer DynamicAsset SpriteDrag BoxCollider2D @6,-3
 Module/Steps/Step17/board
@@ -186,7 +177,7 @@ Module/Steps/Step18 -");
         public void Step18PoursTheFruitOnTheTopLayerThenAsksForAnotherOrDecorates(int layer, string next, int counter)
         {
             var m = Cake(layer);
-            Steps(Layer("Step18") + @"
+            Build(Layer("Step18") + @"
 Module/Steps/Step18 RainbowShortcake.Step18 -
 Module/Steps/Step18/bowl SpriteDrag BoxCollider2D @4,-1
 Module/Steps/Step18/bowl/fruits/fruit3 SpriteRenderer -
@@ -214,7 +205,7 @@ Module/Steps/Step20 -");
         public void Step19MakeStartsAnotherLayerAtACopyOfStep2AndSkipDecorates(string button, string next)
         {
             var m = Cake();
-            Steps(@"
+            Build(@"
 Module/Steps/Step19 RainbowShortcake.Step19 -
 Module/Steps/Step19/Make RectTransform Image Button @-200,300
 Module/Steps/Step19/Skip RectTransform Image Button @200,300
@@ -255,7 +246,7 @@ Module/Steps/Step20 -");
 
         void Eat(string more = "")
         {
-            Steps(EatScene + more);
+            Build(EatScene + more);
             foreach (var r in Find(E).GetComponentsInChildren<SpriteRenderer>(true)) r.sprite = Art();
         }
 

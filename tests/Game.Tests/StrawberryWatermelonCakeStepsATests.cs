@@ -10,14 +10,11 @@ namespace Game.Tests
     {
         const string S = "Module/Steps/";
 
-        // the module and one step's scene (lines "~/..." under StepN), with the step it hands on to; built under
-        // a new root and then moved under Module/Steps, so that the step wakes only when entered, as in a scene
+        // the module and one step's scene (lines "~/..." under StepN), with the step it hands on to
         Transform Scene(string step, string lines, string next)
         {
             BuildModule<StrawberryWatermelonCake.StrawberryWatermelonCake>("cake/");
-            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false; // Next is out until a step shows it
-            Build(lines.Replace("~", "Scene/Step" + step) + "\nScene/Step" + next + " -", "StrawberryWatermelonCake");
-            foreach (var s in new[] { step, next }) Find("Scene/Step" + s).SetParent(Find("Module/Steps"), false);
+            Build(lines.Replace("~", S + "Step" + step) + "\n" + S + "Step" + next + " -", "StrawberryWatermelonCake");
             return Find(S + "Step" + step);
         }
 

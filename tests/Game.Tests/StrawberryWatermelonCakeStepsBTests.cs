@@ -12,13 +12,6 @@ namespace Game.Tests
 
         StrawberryWatermelonCake.StrawberryWatermelonCake Cake() => BuildModule<StrawberryWatermelonCake.StrawberryWatermelonCake>("cake1/");
 
-        // the steps' objects, built aside and then put under Module/Steps (objects made under an active parent
-        // would get Awake/OnEnable before their children exist)
-        void Scene(string description)
-        {
-            Build("X -\n" + description.Replace(S, "X/"));
-            foreach (var t in Find("X").Cast<Transform>().ToList()) t.SetParent(Find("Module/Steps"), false);
-        }
 
         static void At(Vector3 want, Vector3 got) => Assert.True(Vector3.Distance(want, got) < 0.01f, got + " is not " + want);
 
@@ -62,7 +55,7 @@ namespace Game.Tests
         public void Step12CutsTheWatermelonAlongEachLineThenStep13()
         {
             Cake();
-            Scene(Cutting("Step12", 2) + $"{S}Step13 -");
+            Build(Cutting("Step12", 2) + $"{S}Step13 -");
             EnterStep("12", copy: true);
             var step = ActiveStep("12");
             var cut2 = step.Find("food/Cut/2").position;
@@ -77,7 +70,7 @@ namespace Game.Tests
         public void Step13DragsTheWatermelonOntoTheCakeThenStep14()
         {
             Cake();
-            Scene($@"{S}Step13 StrawberryWatermelonCake.Step13 - mix=MixInMold
+            Build($@"{S}Step13 StrawberryWatermelonCake.Step13 - mix=MixInMold
 {S}Step13/Mold SpriteRenderer SpriteDrag BoxCollider2D @-3,0
 {S}Step13/MixInMold SpriteRenderer SpriteDrag BoxCollider2D @3,-2
 {S}Step13/plate @0,-3
@@ -99,7 +92,7 @@ namespace Game.Tests
         public void Step14SpoonHeldOverTheBowlFillsItThenStep15()
         {
             Cake();
-            Scene($@"{S}Step14 StrawberryWatermelonCake.Step14 -
+            Build($@"{S}Step14 StrawberryWatermelonCake.Step14 -
 {S}Step14/bowl @0,-1
 {S}Step14/sugar1 @-8,2
 {S}Step14/SugarSpoon SpriteRenderer SpriteDrag BoxCollider2D @-8,0
@@ -127,7 +120,7 @@ namespace Game.Tests
         public void Step15PutsTheTopLayerOnTheCakeThenStep16()
         {
             Cake();
-            Scene($@"{S}Step15 StrawberryWatermelonCake.Step15 -
+            Build($@"{S}Step15 StrawberryWatermelonCake.Step15 -
 {S}Step15/cakeUp SpriteRenderer SpriteDrag BoxCollider2D @-8,3
 {S}Step15/plate
 {S}Step15/cake @1,-2
@@ -148,7 +141,7 @@ namespace Game.Tests
         public void Step16OpensTheJamAndSpoonsItIntoTheBowlThenStep17()
         {
             Cake();
-            Scene($@"{S}Step16 StrawberryWatermelonCake.Step16 -
+            Build($@"{S}Step16 StrawberryWatermelonCake.Step16 -
 {S}Step16/bowl @0,-1
 {S}Step16/sugarBox @-8,0
 {S}Step16/sugarBox/cap SpriteRenderer SpriteTouch BoxCollider2D @0,1
@@ -197,7 +190,7 @@ namespace Game.Tests
         public void Step17CutsStrawberriesOntoTheCakeThenStep18()
         {
             Cake();
-            Scene(Strawberries("Step17") + $"{S}Step18 -");
+            Build(Strawberries("Step17") + $"{S}Step18 -");
             EnterStep("17");
             CutStrawberries("17");
             Next();
@@ -210,7 +203,7 @@ namespace Game.Tests
         public void Step18CutsAgainThenTheScenesStep19()
         {
             Cake();
-            Scene(Strawberries("Step18") + $"{S}Step19 -");
+            Build(Strawberries("Step18") + $"{S}Step19 -");
             EnterStep("18");
             CutStrawberries("18");
             Next();
@@ -243,7 +236,7 @@ namespace Game.Tests
                 b.transform.SetParent(go.AddComponent<RectTransform>());
                 go.AddComponent<IapPopUp>().btnAllLevel = b.AddComponent<UnityEngine.UI.Button>();
             });
-            Scene($@"{S}Step20 StrawberryWatermelonCake.Step20 StrawberryWatermelonCake.Step21 StrawberryWatermelonCake.Step22 AudioSource - icePaths=cake1/deco/ice1.png deco=Game/Tool/Decorations candlesBase=Game/Tool/Candles
+            Build($@"{S}Step20 StrawberryWatermelonCake.Step20 StrawberryWatermelonCake.Step21 StrawberryWatermelonCake.Step22 AudioSource - icePaths=cake1/deco/ice1.png deco=Game/Tool/Decorations candlesBase=Game/Tool/Candles
 {D}Canvas/DragRect RectTransform
 {D}Canvas/decoSortBox/sortParent/Plate RectTransform Image Toggle @-100,450
 {D}Canvas/decoSortBox/sortParent/Flower RectTransform Image Toggle @100,450

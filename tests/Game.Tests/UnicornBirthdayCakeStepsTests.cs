@@ -13,17 +13,12 @@ namespace Game.Tests
         UnicornBirthdayCake.UnicornBirthdayCake cake;
 
         // the cake scene with StepN (its component line, then its objects' lines relative to it), inactive as the
-        // scene holds it, and the successor as a bare object. Steps is inactive while they are built: their
-        // components wake only once wired, as in a loaded scene
+        // scene holds it, and the successor as a bare object
         void Scene(string n, string head, string lines, string next)
         {
             cake = cake ?? BuildModule<UnicornBirthdayCake.UnicornBirthdayCake>("unicorn/");
-            var steps = Find("Module/Steps").gameObject;
-            steps.SetActive(false);
             Build($"Module/Steps/Step{n} {head} -\n" + string.Join("\n", lines.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Select(l => $"Module/Steps/Step{n}/" + l))
                 + (next == null ? "" : "\nModule/Steps/Step" + next + " -"), "UnicornBirthdayCake");
-            steps.SetActive(true);
-            Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget = false;
         }
 
         // the HUD's Next button has come in (Next() waits for the same)
@@ -36,7 +31,6 @@ namespace Game.Tests
         void TapOn(string path) => Engine.Tap(T(path).position);
         static bool Active(Transform t) => t.gameObject.activeSelf;
         static void Near(float expected, float actual) => Assert.InRange(actual, expected - 0.01f, expected + 0.01f);
-        static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
 
         // presses at a point, moves to another and holds there
         static void HoldAt(Vector3 from, Vector3 to, float seconds)
