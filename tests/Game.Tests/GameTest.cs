@@ -282,6 +282,14 @@ Menu/bg -
             Tap(next.position);
         }
 
+        /// <summary>Opaque art with texels (pixels square at 16 a unit): what painters paint, erase and capture.</summary>
+        protected static Sprite Solid(Color c, int pixels = 32)
+        {
+            var tex = new Texture2D(pixels, pixels);
+            tex.SetPixels(Enumerable.Repeat(c, pixels * pixels).ToArray());
+            return Sprite.Create(tex, new Rect(0, 0, pixels, pixels), new Vector2(0.5f, 0.5f), 16);
+        }
+
         protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
             Assert.True((expected - actual).magnitude <= tolerance, $"expected {expected}, was {actual}");
 

@@ -342,14 +342,6 @@ namespace Game.Tests
 
         const string D = S + "Step25/", E = S + "StepEat/";
 
-        static Sprite Solid(Color c)
-        {
-            var tex = new Texture2D(32, 32);
-            tex.SetPixels(Enumerable.Repeat(c, 32 * 32).ToArray());
-            tex.Apply();
-            return Sprite.Create(tex, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 16);
-        }
-
         // the eating step: the base and the decoration are eaten; candles and knife and fork are only shown
         const string EatScene = @"
 ~StepEat MirrorCake.StepEatFood eatItems=Base,Deco -

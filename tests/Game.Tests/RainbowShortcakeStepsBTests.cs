@@ -223,14 +223,6 @@ Module/Steps/Step20 -");
             Assert.Empty(Engine.errors);
         }
 
-        // art with texels (4x4 units): what the painters paint, erase and capture
-        static Sprite Art()
-        {
-            var t = new Texture2D(64, 64);
-            t.SetPixels(Enumerable.Repeat(Color.white, 64 * 64).ToArray());
-            t.Apply();
-            return Sprite.Create(t, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 16);
-        }
 
         const string D = "Module/Steps/Step20", E = "Module/Steps/StepEat";
 
@@ -247,16 +239,16 @@ Module/Steps/Step20 -");
         void Eat(string more = "")
         {
             Build(EatScene + more);
-            foreach (var r in Find(E).GetComponentsInChildren<SpriteRenderer>(true)) r.sprite = Art();
+            foreach (var r in Find(E).GetComponentsInChildren<SpriteRenderer>(true)) r.sprite = Solid(Color.white, 64);
         }
 
         // the decoration step (Step21 and Step22 on its object) after one layer was made, and StepEat
         Step20 Decorate()
         {
             Cake(1);
-            Engine.Register("ui/decoration/icon/fruit/fruit1", Art());
-            for (int i = 1; i <= 7; i++) Engine.Register("ui/decoration/icon/candles/candles" + i, Art());
-            Engine.Register("Rainbow/6_9/cake1", Art());
+            Engine.Register("ui/decoration/icon/fruit/fruit1", Solid(Color.white, 64));
+            for (int i = 1; i <= 7; i++) Engine.Register("ui/decoration/icon/candles/candles" + i, Solid(Color.white, 64));
+            Engine.Register("Rainbow/6_9/cake1", Solid(Color.white, 64));
             Engine.Prefab("IapPopUp", go =>
             {
                 go.AddComponent<RectTransform>();

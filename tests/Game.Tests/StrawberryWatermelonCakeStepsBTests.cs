@@ -12,7 +12,6 @@ namespace Game.Tests
 
         StrawberryWatermelonCake.StrawberryWatermelonCake Cake() => BuildModule<StrawberryWatermelonCake.StrawberryWatermelonCake>("cake1/");
 
-
         static void At(Vector3 want, Vector3 got) => Assert.True(Vector3.Distance(want, got) < 0.01f, got + " is not " + want);
 
         static T Step<T>(string n) where T : Component => ActiveStep(n).GetComponent<T>();
@@ -214,14 +213,6 @@ namespace Game.Tests
         // ---- the decoration (Step20 with Step21 and Step22 on the same object) and the eat step ----
 
         const string D = S + "Step20/", Items = D + "Canvas/itemBox/scrollRect/itemsParent";
-
-        static Sprite Solid(Color c)
-        {
-            var tex = new Texture2D(32, 32);
-            tex.SetPixels(Enumerable.Repeat(c, 32 * 32).ToArray());
-            tex.Apply();
-            return Sprite.Create(tex, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 16);
-        }
 
         // the cake is at (0,-2.5); the bars and items are UI far above; a candle comes in at (-3,2)
         void Decoration()

@@ -47,17 +47,10 @@ namespace Game.Tests
             C<SpriteDrag>(tool).OnEndDragAction += _ => end();
         }
 
-        // opaque art, 4x4 world units (64 px at 16 px a unit)
-        static Sprite Art()
-        {
-            var tex = new Texture2D(64, 64);
-            tex.SetPixels(Enumerable.Repeat(Color.white, 64 * 64).ToArray());
-            return Sprite.Create(tex, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 16);
-        }
 
         static void Paint(params string[] paths)
         {
-            foreach (var p in paths) Get<SpriteRenderer>(p).sprite = Art();
+            foreach (var p in paths) Get<SpriteRenderer>(p).sprite = Solid(Color.white, 64);
         }
 
         // grabs the tool, then sweeps it in rows so that the point it draws at (the pointer less the pen's offset
@@ -76,7 +69,7 @@ namespace Game.Tests
         {
             Engine.Prefab("IapPopUp", go => { go.AddComponent<IapPopUp>().btnAllLevel = new GameObject("All").AddComponent<UnityEngine.UI.Button>(); });
             foreach (var icon in new[] { "candles1", "candles2", "candles3", "candles4", "candles5", "candles6", "candy1" })
-                Engine.Register("ui/decoration/icon/" + icon.TrimEnd('1', '2', '3', '4', '5', '6') + "/" + icon, Art());
+                Engine.Register("ui/decoration/icon/" + icon.TrimEnd('1', '2', '3', '4', '5', '6') + "/" + icon, Solid(Color.white, 64));
             Scene("Eat", "", @"
 Base SpriteRenderer RenderTexturePainter isErase=true
 Top SpriteRenderer RenderTexturePainter isErase=true", null);
