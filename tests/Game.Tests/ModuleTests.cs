@@ -191,5 +191,26 @@ Module/Steps/Step2 -");
             Assert.Equal("tap Cup", step.log[4]);
             Assert.Empty(Engine.errors);
         }
+
+        [Fact]
+        public void ADragTurnedOffWhileHeldEndsOnceButAStepLeftMidDragRaisesNothing()
+        {
+            var step = BuildRecorder();
+            var spoon = step.transform.Find("Spoon");
+            Engine.PointerDown(spoon.position);
+            Run(0.1f);
+            spoon.GetComponent<SpriteDrag>().enabled = false;
+            Engine.PointerUp();
+            Run(0.1f);
+            Assert.Equal(new[] { "begin Spoon", "drag", "end Spoon" }, step.log);
+
+            spoon.GetComponent<SpriteDrag>().enabled = true;
+            Engine.PointerDown(spoon.position);
+            Run(0.1f);
+            step.Go("2", false);
+            Engine.PointerUp();
+            Run(0.1f);
+            Assert.Equal(new[] { "begin Spoon", "drag", "end Spoon", "begin Spoon" }, step.log);
+        }
     }
 }

@@ -41,13 +41,33 @@ namespace Game.Tests
             }
         }
 
-        // presses, drags to a point and holds there (the scene's hold events call begin and end), then lets go
-        static void DragHold(Vector3 from, Vector3 to, float seconds, System.Action begin = null, System.Action end = null)
+        // presses, drags to a point and holds there, then lets go
+        static void DragHold(Vector3 from, Vector3 to, float seconds)
         {
             Engine.PointerDown(from); Run(0.04f);
             for (int i = 1; i <= 10; i++) { Engine.PointerMove(Vector3.Lerp(from, to, i / 10f)); Run(0.02f); }
-            begin?.Invoke(); Run(seconds); end?.Invoke();
+            Run(seconds);
             Engine.PointerUp(); Run(0.1f);
+        }
+
+        // the scene joins the spoon's drag begin and end to the step's spoon begin/end; the spoon is held over the
+        // bowl past full: the step stops the spoon, its hint and the pouring loop there, and Next shows once
+        static void HoldSpoonUntilFull(string spoon, System.Action begin, System.Action end)
+        {
+            Get<SpriteDrag>(spoon).OnBeginDragAction += _ => begin();
+            Get<SpriteDrag>(spoon).OnEndDragAction += _ => end();
+            DragHold(Find(spoon).position, Vector3.zero, 6);
+            Assert.False(Find(spoon).parent.Find("hint").gameObject.activeSelf);
+            Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Sounds/Pouring sauce" && a.isPlaying);
+        }
+
+        // after Next the following step shows no Next of the last one's
+        static void NextNotShownAgainIn(string step)
+        {
+            Next();
+            Assert.NotNull(ActiveStep(step));
+            Run(1);
+            Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
         }
 
         [Fact]
@@ -107,11 +127,10 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => !UIManager.instance.isLocked, 3));
             At(new Vector3(3.2f, 0), Find(spoon).position);
             Assert.Equal(2.18f, Find(S + "Step14(Clone)/sugar1").position.x, 3);
-            DragHold(Find(spoon).position, Vector3.zero, 5.1f, step.OnManualSpoonBegin, step.OnManualSpoonEnd);
+            HoldSpoonUntilFull(spoon, step.OnManualSpoonBegin, step.OnManualSpoonEnd);
             var fill = Get<SpriteRenderer>(S + "Step14(Clone)/sugarInBowl");
             Assert.True(fill.gameObject.activeSelf && fill.color.a >= 1);
-            Next();
-            Assert.NotNull(ActiveStep("15"));
+            NextNotShownAgainIn("15");
             Assert.Empty(Engine.errors);
         }
 
@@ -158,11 +177,11 @@ namespace Game.Tests
             Run(1.1f);
             Assert.True(Find(S + "Step16/sugarBox/cap").position.y > 5.76f);
             At(new Vector3(3.18f, -3), Find(S + "Step16/SugarSpoon").position);
-            DragHold(Find(S + "Step16/SugarSpoon").position, Vector3.zero, 5.1f, step.OnManualSpoonBegin, step.OnManualSpoonEnd);
+            HoldSpoonUntilFull(S + "Step16/SugarSpoon", step.OnManualSpoonBegin, step.OnManualSpoonEnd);
             Assert.True(Get<SpriteRenderer>(S + "Step16/sugarInBowl").color.a >= 1);
             Assert.True(Get<SpriteRenderer>(S + "Step16/SugarSpoon/sugarInSpoon").color.a <= 0);
-            Next();
-            Assert.NotNull(ActiveStep("17"));
+            Assert.Single(Find(S + "Step16/sugarInBowl").GetComponentsInChildren<Particle2DSystem>());
+            NextNotShownAgainIn("17");
             Assert.Empty(Engine.errors);
         }
 

@@ -315,7 +315,7 @@ Progress/Star4 -", "8");
             Assert.Equal("unicorn/2_7/stick1.png", C<DynamicAsset>("Spoon2").url);
             Assert.True(Active(T("Progress")) && !Active(T("mixtureInBowl")));
             HoldAt(T("Spoon2").position, T("Spoon2").position, 15.2f);
-            Assert.Equal("unicorn/2_7/stick0.png", C<DynamicAsset>("Spoon2").url);
+            Assert.Equal("unicorn/2_7/stick1.png", C<DynamicAsset>("Spoon2").url);
             Assert.True(Active(T("Progress/Star4")) && !C<SpriteRenderer>("bowl/batter").enabled);
             Assert.Equal("unicorn/2_7/mix2.png", C<DynamicAsset>("mixtureInBowl").url);
             Next();
@@ -451,8 +451,13 @@ SugarSpoon/sugarInSpoon SpriteRenderer -", "12");
                 Near(layer - 2, layers[layer].position.y);
                 HoldAt(T("SugarSpoon").position, layers[layer].position, 5.1f);
                 Assert.True(layers[layer].Find("SugarInBowl").GetComponent<SpriteRenderer>().color.a >= 1);
+                // the spoon stops itself when full: hint off, the pouring loop stopped, and no Next again after this one
+                Assert.False(Active(T("hint")));
+                Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Sounds/Pouring sauce" && a.isPlaying);
                 Next();
                 Assert.Equal(layer + 1, cake.cakeCounter);
+                Run(1);
+                Assert.False(NextShown());
                 step = ActiveStep("11");
             }
             HandedOn("12");

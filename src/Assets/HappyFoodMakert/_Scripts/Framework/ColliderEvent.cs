@@ -43,7 +43,7 @@ public class ColliderEvent : MonoBehaviour
 
     void OnDisable()
     {
-        m_Touching.Clear();
+        m_Touching = new List<Collider2D>();
     }
 
     private bool Related(Transform other)

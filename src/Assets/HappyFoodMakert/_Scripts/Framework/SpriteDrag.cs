@@ -43,18 +43,27 @@ public class SpriteDrag : MonoBehaviour
         }
         else
         {
-            m_Dragging = false;
-            if (OnEndDragAction != null)
-            {
-                OnEndDragAction(this);
-            }
+            EndDrag();
         }
     }
 
-    // 拖动中被停用：不再跟随
+    // 拖动中被停用（enabled = false）：如同抬起手指结束拖动；物体被隐藏或销毁时只停止跟随
     void OnDisable()
     {
+        if (m_Dragging && !enabled)
+        {
+            EndDrag();
+        }
         m_Dragging = false;
+    }
+
+    void EndDrag()
+    {
+        m_Dragging = false;
+        if (OnEndDragAction != null)
+        {
+            OnEndDragAction(this);
+        }
     }
 
     private Vector3 PointerPosition()
