@@ -523,6 +523,10 @@ Bottle2 SpriteDrag BoxCollider2D @12,-4", "15");
                 Scribble(T("Bottle" + i).position, new Vector2(100, 120), T("Layer" + i).position);
                 Assert.True(C<PaintCompleteChecker>("Layer" + i).Progress >= 0.7f && !Active(T("Hint" + i)));
                 Assert.Equal(1, C<RenderTexturePainter>("Layer" + i).texture.GetPixel(0, 0).a);
+                // the layer is seen: a renderer under the painter, not faded out, shows the painted canvas
+                var shown = T("Layer" + i).GetComponentsInChildren<SpriteRenderer>().Single(r => r.enabled && r.color.a > 0);
+                Assert.Same(C<RenderTexturePainter>("Layer" + i).texture, shown.sprite.texture);
+                Assert.Equal(Color.white, shown.sprite.texture.GetPixel(32, 32));
                 Assert.False(C<SpriteDrag>("Bottle" + i).enabled);
                 Run(1.1f);
             }
