@@ -11,16 +11,12 @@ namespace Game.Tests
     {
         Rainbow Module() => BuildModule<Rainbow>("rainbow/");
         void Scene(string lines) => Build(lines.Replace("S/", "Module/Steps/"), "RainbowShortcake");
-        static Transform In(string step, string child) => ActiveStep(step).Find(child);
-        static void DragTo(string step, string child, Vector3 to) => Engine.Drag(In(step, child).position, to);
-        static void TapOn(string step, string child) => Engine.Tap(In(step, child).position);
-        static float X(string step, string child) => In(step, child).localPosition.x;
+        internal static Transform In(string step, string child) => ActiveStep(step).Find(child);
+        internal static void DragTo(string step, string child, Vector3 to) => Engine.Drag(In(step, child).position, to);
+        internal static void TapOn(string step, string child) => Engine.Tap(In(step, child).position);
+        internal static float X(string step, string child) => In(step, child).localPosition.x;
 
-        [Fact]
-        public void Step2PoursMilkSpoonsYeastShakesSaltThenCopiesStep2_1()
-        {
-            Module();
-            Scene(@"
+        internal const string Step2Scene = @"
 S/Step2 Step2 sugarSpoon=yeastSpoon -
 S/Step2/bowl @0,-2
 S/Step2/milkInBowl SpriteRenderer @0,-2 -
@@ -33,7 +29,13 @@ S/Step2/yeastSpoon SpriteDrag BoxCollider2D @10,-2
 S/Step2/yeastSpoon/sugarInSpoon -
 S/Step2/Salt SpriteDrag BoxCollider2D @10,2
 S/Step2/Salt/PourSalt Particle2DSystem
-S/Step2_1 -");
+S/Step2_1 -";
+
+        [Fact]
+        public void Step2PoursMilkSpoonsYeastShakesSaltThenCopiesStep2_1()
+        {
+            Module();
+            Scene(Step2Scene);
             EnterStep("2", copy: true);
             Run(2.1f);
             Assert.Equal(new[] { -2.42f, 0.51f, 2.42f }, new[] { X("2", "MilkBox"), X("2", "yeastSpoon"), X("2", "Salt") });
@@ -59,11 +61,7 @@ S/Step2_1 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step2_1PoursSugarCutsButterCracksThreeEggsThenStep3()
-        {
-            Module();
-            Scene(@"
+        internal const string Step2_1Scene = @"
 S/Step2_1 Step2_1 -
 S/Step2_1/bowl @0,-2
 S/Step2_1/bowl/ButterInBowl1 -
@@ -80,7 +78,13 @@ S/Step2_1/Egg3 SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset @10,0
 S/Step2_1/eggInBowl -
 S/Step2_1/eggInBowl2 -
 S/Step2_1/eggInBowl3 -
-S/Step3 -");
+S/Step3 -";
+
+        [Fact]
+        public void Step2_1PoursSugarCutsButterCracksThreeEggsThenStep3()
+        {
+            Module();
+            Scene(Step2_1Scene);
             EnterStep("2_1", copy: true);
             Run(2.1f);
             Assert.Equal(new[] { -2.42f, 0f, 2.33f, 2.51f, 2.9f }, new[] { "sugar", "Butter", "Egg1", "Egg2", "Egg3" }.Select(n => X("2_1", n)));
@@ -116,11 +120,7 @@ S/Step3 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step3ScoopsFlourIntoTheSieveSiftsItThenStep4()
-        {
-            Module();
-            Scene(@"
+        internal const string Step3Scene = @"
 S/Step3 Step3 -
 S/Step3/bowl @0,-3
 S/Step3/flourInBowl SpriteRenderer @0,-3 -
@@ -131,7 +131,13 @@ S/Step3/Griddle/flourOutGriddle -
 S/Step3/flourBag @10,3
 S/Step3/Scoop SpriteDrag BoxCollider2D @10,-1
 S/Step3/Scoop/flourInScoop -
-S/Step4 -");
+S/Step4 -";
+
+        [Fact]
+        public void Step3ScoopsFlourIntoTheSieveSiftsItThenStep4()
+        {
+            Module();
+            Scene(Step3Scene);
             EnterStep("3");
             Run(2.1f);
             Assert.Equal(new[] { 0.35f, 2f, 3f }, new[] { "Griddle", "flourBag", "Scoop" }.Select(n => X("3", n)));
@@ -173,17 +179,19 @@ S/StepN/ColorBottle/BottleCap @0,0.5";
             return bottle;
         }
 
-        [Fact]
-        public void Step4PicksAColourDripsItAndWritesMixColorIndexThenCopiesStep5()
-        {
-            var m = Module();
-            Scene(@"
+        internal static readonly string Step4Scene = @"
 S/Step4 Step4 stepPath=4_5/ itemParent=scrollRect/itemsParent -
 S/Step4/bowl @0,-2
 S/Step4/bowl/ColorInLittleBowl DynamicAsset -
 S/Step4/bowl/ColorInLittleBowl2 DynamicAsset @0.5,0 -
 S/Step4/colorInBottle DynamicAsset @1,0.5 -" + Items.Replace("StepN", "Step4") + @"
-S/Step5 -");
+S/Step5 -";
+
+        [Fact]
+        public void Step4PicksAColourDripsItAndWritesMixColorIndexThenCopiesStep5()
+        {
+            var m = Module();
+            Scene(Step4Scene);
             EnterStep("4");
             var bottle = WireBottle("4", ActiveStep("4").GetComponent<RainbowShortcake.Step4>().OnColorBottleAction);
             Run(2f);
@@ -205,12 +213,7 @@ S/Step5 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step5WhisksTheChosenColourInFourStagesThenCopiesStep7()
-        {
-            var m = Module();
-            m.mixColorIndex[0] = "3";
-            Scene(@"
+        internal const string Step5Scene = @"
 S/Step5 Step5 stepPath=4_5/ colorInBowl=bowl/c1,bowl/c2 -
 S/Step5/bowl @0,-2
 S/Step5/bowl/c1 SpriteRenderer DynamicAsset
@@ -223,7 +226,14 @@ S/Step5/Progress/Star1 -
 S/Step5/Progress/Star2 -
 S/Step5/Progress/Star3 -
 S/Step5/Progress/Star4 -
-S/Step7 -");
+S/Step7 -";
+
+        [Fact]
+        public void Step5WhisksTheChosenColourInFourStagesThenCopiesStep7()
+        {
+            var m = Module();
+            m.mixColorIndex[0] = "3";
+            Scene(Step5Scene);
             EnterStep("5", copy: true);
             var step = ActiveStep("5").GetComponent<RainbowShortcake.Step5>();
             Run(2.1f);
@@ -250,11 +260,7 @@ S/Step7 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step7ButtersTheMouldAndSendsTheSprayAwayThenStep8()
-        {
-            Module();
-            Scene(@"
+        internal const string Step7Scene = @"
 S/Step7 Step7 -
 S/Step7/bowl @0,-2
 S/Step7/bowl/ButterInBowl1 SpriteRenderer DynamicAsset TextureSwitch -
@@ -263,7 +269,13 @@ S/Step7/colorInBottle SpriteRenderer -
 S/Step7/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,1.5
 S/Step7/ColorBottle/colorBottleCap SpriteTouch BoxCollider2D @0,0.6
 S/Step7/Butter SpriteDrag SpriteTouch BoxCollider2D @-10,-1
-S/Step8 -");
+S/Step8 -";
+
+        [Fact]
+        public void Step7ButtersTheMouldAndSendsTheSprayAwayThenStep8()
+        {
+            Module();
+            Scene(Step7Scene);
             EnterStep("7", copy: true);
             Run(1.1f);
             Assert.Equal(new[] { -1.5f, 1.5f }, new[] { X("7", "Butter"), X("7", "ColorBottle") });
@@ -281,18 +293,20 @@ S/Step8 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step8PoursTheColouredBatterIntoTheMouldThenStep9()
-        {
-            var m = Module();
-            m.mixColorIndex[0] = "3";
-            Scene(@"
+        internal const string Step8Scene = @"
 S/Step8 Step8 -
 S/Step8/box SpriteTouch BoxCollider2D @10,1
 S/Step8/box/Icon DynamicAsset
 S/Step8/sugarInPot SpriteRenderer DynamicAsset @0,-2
 S/Step8/pourFlour Particle2DSystem
-S/Step9 -");
+S/Step9 -";
+
+        [Fact]
+        public void Step8PoursTheColouredBatterIntoTheMouldThenStep9()
+        {
+            var m = Module();
+            m.mixColorIndex[0] = "3";
+            Scene(Step8Scene);
             EnterStep("8");
             Run(1.1f);
             Assert.Equal(2f, X("8", "box"));
@@ -312,12 +326,7 @@ S/Step9 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step9SetsTemperatureAndTimerBakesSixteenSecondsThenStep10()
-        {
-            var m = Module();
-            m.mixColorIndex[0] = "3";
-            Scene(@"
+        internal const string Step9Scene = @"
 S/Step9 Step9 -
 S/Step9/mold @0,-3
 S/Step9/mold/mixInMold DynamicAsset
@@ -328,7 +337,14 @@ S/Step9/machinePanel/MachineTempBtn SpriteTouch BoxCollider2D @-1.5,3
 S/Step9/machinePanel/MachineTimeBtn SpriteTouch BoxCollider2D @1.5,3
 S/Step9/machineTemp
 S/Step9/machineTime
-S/Step10 -");
+S/Step10 -";
+
+        [Fact]
+        public void Step9SetsTemperatureAndTimerBakesSixteenSecondsThenStep10()
+        {
+            var m = Module();
+            m.mixColorIndex[0] = "3";
+            Scene(Step9Scene);
             EnterStep("9");
             Run(2.6f);
             Assert.Equal("rainbow/mod/mod_batter3.png", In("9", "mold/mixInMold").GetComponent<DynamicAsset>().url);
@@ -344,12 +360,25 @@ S/Step10 -");
             Run(17f);
             Assert.Equal("rainbow/cake3.png", In("9", "mold/mixInMold").GetComponent<DynamicAsset>().url);
             Assert.False(In("9", "machineDoor/Fire").gameObject.activeSelf);
+            Run(2.3f);
+            Assert.Equal(new Vector3(1, 0.5f), In("9", "machineDoor").position);
+            Assert.Equal(-3f, In("9", "mold").position.y);
             Next();
-            Assert.Equal(new Vector3(1, 0.5f), Find("Module/Steps/Step9/machineDoor").position);
-            Assert.Equal(-3f, Find("Module/Steps/Step9/mold").position.y);
-            Assert.NotNull(ActiveStep("10"));
+            Assert.Equal("Step10(Clone)", ActiveStep("10").name);
+            Assert.Null(Find("Module/Steps/Step9"));
             Assert.Empty(Engine.errors);
         }
+
+        internal const string Step10Scene = @"
+S/Step10 Step10 mix=Mold/MixInMold -
+S/Step10/Mold SpriteDrag BoxCollider2D @-3,0
+S/Step10/Mold/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset
+S/Step10/plate @2,-3
+S/Step10/cake DynamicAsset @2,-2.5
+S/Step10/cake/SugarInBowl SpriteRenderer DynamicAsset
+S/Step10/cake/fruits/fruit1 SpriteRenderer -
+S/Step10/cake/fruits/fruit2 SpriteRenderer -
+S/Step11 -";
 
         [Fact]
         public void Step10StacksTheSecondLayerOnTheFirstThenCopiesStep11()
@@ -359,16 +388,7 @@ S/Step10 -");
             m.mixColorIndex = new[] { "2", "3" };
             m.mixColor2Index = new[] { "4", "1" };
             m.fruit = new[] { "2", "1" };
-            Scene(@"
-S/Step10 Step10 mix=Mold/MixInMold -
-S/Step10/Mold SpriteDrag BoxCollider2D @-3,0
-S/Step10/Mold/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset
-S/Step10/plate @2,-3
-S/Step10/cake DynamicAsset @2,-2.5
-S/Step10/cake/SugarInBowl SpriteRenderer DynamicAsset
-S/Step10/cake/fruits/fruit1 SpriteRenderer -
-S/Step10/cake/fruits/fruit2 SpriteRenderer -
-S/Step11 -");
+            Scene(Step10Scene);
             EnterStep("10");
             Run(0.1f);
             var layer = ActiveStep("10").Find("cake(Clone)");
@@ -387,11 +407,7 @@ S/Step11 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step11PoursCreamIcingSugarAndVanillaThenStep12()
-        {
-            Module();
-            Scene(@"
+        internal const string Step11Scene = @"
 S/Step11 Step11 -
 S/Step11/bowl @0,-2
 S/Step11/bowl/ColorInLittleBowl -
@@ -404,7 +420,13 @@ S/Step11/MilkBox/milkInBox -
 S/Step11/sugar SpriteDrag BoxCollider2D @10,2
 S/Step11/ColorBottle SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,-1
 S/Step11/ColorBottle/colorInBottle -
-S/Step12 -");
+S/Step12 -";
+
+        [Fact]
+        public void Step11PoursCreamIcingSugarAndVanillaThenStep12()
+        {
+            Module();
+            Scene(Step11Scene);
             EnterStep("11", copy: true);
             Run(2.1f);
             Assert.Equal(new[] { -2.42f, 0.33f, 2.42f }, new[] { "MilkBox", "sugar", "ColorBottle" }.Select(n => X("11", n)));
@@ -431,16 +453,18 @@ S/Step12 -");
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step12PicksTheCreamColourAndWritesMixColor2IndexThenStep13()
-        {
-            var m = Module();
-            Scene(@"
+        internal static readonly string Step12Scene = @"
 S/Step12 Step12 stepPath=11_13/ itemParent=scrollRect/itemsParent -
 S/Step12/bowl @0,-2
 S/Step12/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset -
 S/Step12/pourFlour Particle2DSystem" + Items.Replace("StepN", "Step12") + @"
-S/Step13 -");
+S/Step13 -";
+
+        [Fact]
+        public void Step12PicksTheCreamColourAndWritesMixColor2IndexThenStep13()
+        {
+            var m = Module();
+            Scene(Step12Scene);
             EnterStep("12");
             var bottle = WireBottle("12", ActiveStep("12").GetComponent<RainbowShortcake.Step12>().OnColorBottleAction);
             Run(2f);

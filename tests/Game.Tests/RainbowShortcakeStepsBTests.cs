@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.RainbowShortcakeStepsATests;
 
 namespace Game.Tests
 {
@@ -24,12 +25,7 @@ namespace Game.Tests
 
         static string Url(string path) => Get<DynamicAsset>(path).url;
 
-        [Fact]
-        public void Step13WhipsTheChosenCreamThenGoesTo15()
-        {
-            Cake();
-            const string S = "Module/Steps/Step13";
-            Build(@"
+        const string Step13Scene = @"
 Module/Steps/Step13 RainbowShortcake.Step13 stepPath=13/ -
 Module/Steps/Step13/bowl @-8,-2
 Module/Steps/Step13/bowl/ColorInLittleBowl SpriteRenderer DynamicAsset
@@ -45,7 +41,14 @@ Module/Steps/Step13/Progress/Star1 -
 Module/Steps/Step13/Progress/Star2 -
 Module/Steps/Step13/Progress/Star3 -
 Module/Steps/Step13/Progress/Star4 -
-Module/Steps/Step15 -");
+Module/Steps/Step15 -";
+
+        [Fact]
+        public void Step13WhipsTheChosenCreamThenGoesToACopyOf15()
+        {
+            Cake();
+            const string S = "Module/Steps/Step13";
+            Build(Step13Scene);
             EnterStep("13");
             Run(2.1f);
             Assert.Equal(new Vector3(0.62f, -2.15f, 0), Find(S + "/bowl").position);
@@ -56,7 +59,7 @@ Module/Steps/Step15 -");
             Assert.True(Find(S + "/Progress/Star4").gameObject.activeSelf);
             Assert.Equal("Rainbow/13/mix_cream/cream2_mix4.png", Url(S + "/bowl/mixtureInBowl"));
             Next();
-            Assert.Same(Find("Module/Steps/Step15"), ActiveStep("15"));
+            Assert.Equal("Step15(Clone)", ActiveStep("15").name);
             Assert.Empty(Engine.errors);
         }
 
@@ -70,12 +73,7 @@ Module/Steps/{step}/cake/fruits/fruit3 SpriteRenderer -";
 
         static Transform Copy(string step, string name) => Find("Module/Steps/" + step).Cast<Transform>().Last(t => t.name == name + "(Clone)");
 
-        [Fact]
-        public void Step15SpreadsTheCreamOnTheTopLayerThenGoesTo16()
-        {
-            Cake();
-            const string S = "Module/Steps/Step15";
-            Build(Layer("Step15", "BoxCollider2D size=3:1") + @"
+        static readonly string Step15Scene = Layer("Step15", "BoxCollider2D size=3:1") + @"
 Module/Steps/Step15 RainbowShortcake.Step15 stepPath=15/ -
 Module/Steps/Step15/bowl @0,-1
 Module/Steps/Step15/sugar SpriteRenderer DynamicAsset
@@ -83,7 +81,14 @@ Module/Steps/Step15/sugar1 @8,0
 Module/Steps/Step15/SugarSpoon SpriteDrag BoxCollider2D ColliderEvent @8,1
 Module/Steps/Step15/SugarSpoon/sugarInSpoon SpriteRenderer DynamicAsset -
 Module/Steps/Step15/hint SpriteRenderer -
-Module/Steps/Step16 -");
+Module/Steps/Step16 -";
+
+        [Fact]
+        public void Step15SpreadsTheCreamOnTheTopLayerThenGoesToACopyOf16()
+        {
+            Cake();
+            const string S = "Module/Steps/Step15";
+            Build(Step15Scene);
             var step = Get<Step15>(S);
             // the scene starts the spreading when the spoon meets the cream, and stops it when the child lets go
             Engine.Wire(Get<ColliderEvent>(S + "/SugarSpoon").onColliderEnter, (UnityAction<GameObject>)(go => step.OnManualSpoonBegin()));
@@ -103,17 +108,11 @@ Module/Steps/Step16 -");
             step.OnManualSpoonEnd();
             Assert.Equal(1f, layer.Find("SugarInBowl").GetComponent<SpriteRenderer>().color.a, 2);
             Next();
-            Assert.Same(Find("Module/Steps/Step16"), ActiveStep("16"));
+            Assert.Equal("Step16(Clone)", ActiveStep("16").name);
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step16TheChosenFruitIsTheLayersFillingThenGoesTo17()
-        {
-            var m = Cake();
-            m.fruit[0] = null;
-            const string S = "Module/Steps/Step16";
-            Build(@"
+        const string Step16Scene = @"
 Module/Steps/Step16 RainbowShortcake.Step16 -
 Module/Steps/Step16/fruits
 Module/Steps/Step16/fruits/fruit1 SpriteRenderer -
@@ -123,7 +122,15 @@ Module/Steps/Step16/scrollRect/itemsParent RectTransform sizeDelta=400:100
 Module/Steps/Step16/scrollRect/itemsParent/itemParent RectTransform
 Module/Steps/Step16/scrollRect/itemsParent/itemParent/1 RectTransform Image Button @-150,0
 Module/Steps/Step16/scrollRect/itemsParent/itemParent/2 RectTransform Image Button @-50,0
-Module/Steps/Step17 -");
+Module/Steps/Step17 -";
+
+        [Fact]
+        public void Step16TheChosenFruitIsTheLayersFillingThenGoesToACopyOf17()
+        {
+            var m = Cake();
+            m.fruit[0] = null;
+            const string S = "Module/Steps/Step16";
+            Build(Step16Scene);
             EnterStep("16");
             Run(3);
             Tap(S + "/scrollRect/itemsParent/itemParent/1");
@@ -132,20 +139,17 @@ Module/Steps/Step17 -");
             Assert.Equal(Vector3.one, fruit.localScale);
             Assert.Equal("1", m.fruit[0]);
             Next();
-            Assert.Same(Find("Module/Steps/Step17"), ActiveStep("17"));
+            Assert.Equal("Step17(Clone)", ActiveStep("17").name);
             Assert.Empty(Engine.errors);
         }
 
-        [Fact]
-        public void Step17CutsTheChosenFruitAlongItsLinesAndTipsItIntoTheBowlThenGoesToACopyOf18()
-        {
-            Cake();
-            const string S = "Module/Steps/Step17", F = S + "/fruitInBoard/fruit3";
-            Build(@"
+        const string Step17Scene = @"
 Module/Steps/Step17 RainbowShortcake.Step17 stepPath=17/ -
 Module/Steps/Step17/Knife SpriteRenderer DynamicAsset SpriteDrag BoxCollider2D @6,-3
 Module/Steps/Step17/board
 Module/Steps/Step17/board/fruits/fruit1 SpriteRenderer DynamicAsset -
+Module/Steps/Step17/board/fruits/fruit1/Line/line1
+Module/Steps/Step17/board/fruits/fruit1/Cut/1 -
 Module/Steps/Step17/board/fruits/fruit3 SpriteRenderer DynamicAsset -
 Module/Steps/Step17/board/fruits/fruit3/Line/line1 @-0.5,0
 Module/Steps/Step17/board/fruits/fruit3/Line/line2 @0.5,0
@@ -154,7 +158,15 @@ Module/Steps/Step17/board/fruits/fruit3/Cut/2 -
 Module/Steps/Step17/fruitInBoard
 Module/Steps/Step17/bowl @-8,-2
 Module/Steps/Step17/bowl/fruits/fruit3 -
-Module/Steps/Step18 -");
+Module/Steps/Step17/bowl/fruits/fruit1 -
+Module/Steps/Step18 -";
+
+        [Fact]
+        public void Step17CutsTheChosenFruitAlongItsLinesAndTipsItIntoTheBowlThenGoesToACopyOf18()
+        {
+            Cake();
+            const string S = "Module/Steps/Step17", F = S + "/fruitInBoard/fruit3";
+            Build(Step17Scene);
             EnterStep("17");
             for (int cut = 1; cut <= 2; cut++)
             {
@@ -171,19 +183,21 @@ Module/Steps/Step18 -");
             Assert.Empty(Engine.errors);
         }
 
+        static readonly string Step18Scene = Layer("Step18") + @"
+Module/Steps/Step18 RainbowShortcake.Step18 -
+Module/Steps/Step18/bowl SpriteDrag BoxCollider2D @4,-1
+Module/Steps/Step18/bowl/fruits/fruit3 SpriteRenderer -
+Module/Steps/Step18/bowl/fruits/fruit1 SpriteRenderer -
+Module/Steps/Step19 -
+Module/Steps/Step20 -";
+
         [Theory]
         [InlineData(0, "19", 0)]
         [InlineData(4, "20", 5)]
         public void Step18PoursTheFruitOnTheTopLayerThenAsksForAnotherOrDecorates(int layer, string next, int counter)
         {
             var m = Cake(layer);
-            Build(Layer("Step18") + @"
-Module/Steps/Step18 RainbowShortcake.Step18 -
-Module/Steps/Step18/bowl SpriteDrag BoxCollider2D @4,-1
-Module/Steps/Step18/bowl/fruits/fruit3 SpriteRenderer -
-Module/Steps/Step18/bowl/fruits/fruit1 SpriteRenderer -
-Module/Steps/Step19 -
-Module/Steps/Step20 -");
+            Build(Step18Scene);
             var S = EnterStep("18", copy: true);
             Run(2.1f);
             var top = S.Cast<Transform>().Last(t => t.name == "cake(Clone)");
@@ -199,21 +213,30 @@ Module/Steps/Step20 -");
             Assert.Empty(Engine.errors);
         }
 
+        const string Step19Scene = @"
+Module/Steps/Step19 RainbowShortcake.Step19 -
+Module/Steps/Step19/Make RectTransform Image Button @-200,300
+Module/Steps/Step19/Skip RectTransform Image Button @200,300
+Module/Steps/Step2 -
+Module/Steps/Step20 -";
+
+        // the scene joins the Make and Skip buttons' clicks to the step
+        static Step19 JoinStep19()
+        {
+            var step = Get<Step19>("Module/Steps/Step19");
+            Engine.Wire(Get<Button>("Module/Steps/Step19/Make").onClick, (UnityAction)step.OnMakeBtn);
+            Engine.Wire(Get<Button>("Module/Steps/Step19/Skip").onClick, (UnityAction)step.OnSkipBtn);
+            return step;
+        }
+
         [Theory]
         [InlineData("Make", "Step2(Clone)")]
         [InlineData("Skip", "Step20")]
         public void Step19MakeStartsAnotherLayerAtACopyOfStep2AndSkipDecorates(string button, string next)
         {
             var m = Cake();
-            Build(@"
-Module/Steps/Step19 RainbowShortcake.Step19 -
-Module/Steps/Step19/Make RectTransform Image Button @-200,300
-Module/Steps/Step19/Skip RectTransform Image Button @200,300
-Module/Steps/Step2 -
-Module/Steps/Step20 -");
-            var step = Get<Step19>("Module/Steps/Step19");
-            Engine.Wire(Get<Button>("Module/Steps/Step19/Make").onClick, (UnityAction)step.OnMakeBtn);
-            Engine.Wire(Get<Button>("Module/Steps/Step19/Skip").onClick, (UnityAction)step.OnSkipBtn);
+            Build(Step19Scene);
+            var step = JoinStep19();
             EnterStep("19");
             Run(1);
             Tap("Module/Steps/Step19/" + button);
@@ -243,9 +266,9 @@ Module/Steps/Step20 -");
         }
 
         // the decoration step (Step21 and Step22 on its object) after one layer was made, and StepEat
-        Step20 Decorate()
+        Step20 Decorate(int counter = 1)
         {
-            Cake(1);
+            Cake(counter);
             Engine.Register("ui/decoration/icon/fruit/fruit1", Solid(Color.white, 64));
             for (int i = 1; i <= 7; i++) Engine.Register("ui/decoration/icon/candles/candles" + i, Solid(Color.white, 64));
             Engine.Register("Rainbow/6_9/cake1", Solid(Color.white, 64));
@@ -419,6 +442,140 @@ Module/Steps/Step20 -");
             Next();
             Engine.Tick();
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
+            Assert.Empty(Engine.errors);
+        }
+
+        // the scene joins the spoon's drag begin and end to the step's OnManualSpoonBegin and OnManualSpoonEnd
+        static void JoinSpoon(string step, string spoon, System.Action begin, System.Action end)
+        {
+            var drag = In(step, spoon).GetComponent<SpriteDrag>();
+            drag.OnBeginDragAction += _ => begin();
+            drag.OnEndDragAction += _ => end();
+        }
+
+        // one layer as the child makes it, from a copy of Step2 to Step18, with its colour and cream colour (and fruit 1)
+        static void MakeLayer(string colour, string cream)
+        {
+            var bowl = Vector3.zero;
+            Run(2.1f);
+            DragTo("2", "MilkBox", bowl);
+            Run(1.1f);
+            TapOn("2", "MilkBox");
+            Run(2);
+            DragTo("2", "yeastSpoon", bowl);
+            Run(2);
+            DragTo("2", "Salt", bowl);
+            Run(7.6f);
+            DragTo("2_1", "sugar", bowl);
+            Run(4.5f);
+            DragTo("2_1", "Butter", new Vector3(0, -1));
+            Run(1.1f);
+            for (int i = 0; i < 4; i++) TapOn("2_1", "Butter");
+            foreach (var egg in new[] { "Egg2", "Egg1", "Egg3" })
+            {
+                DragTo("2_1", egg, bowl);
+                Run(4.2f);
+            }
+            Run(3.1f);
+            Assert.Equal(new[] { 0.35f, 2f, 3f }, new[] { "Griddle", "flourBag", "Scoop" }.Select(n => X("3", n)));
+            DragTo("3", "Scoop", new Vector3(0.35f, 1));
+            Run(3.2f);
+            TapOn("3", "Griddle");
+            Next();
+            Run(2);
+            TapOn("4", "scrollRect/itemsParent/" + colour);
+            Run(1.1f);
+            TapOn("4", "ColorBottle");
+            Next();
+            var mixer = ActiveStep("5").GetComponent<Step5>();
+            JoinSpoon("5", "Spoon2", mixer.OnManualSpoonBegin, mixer.OnManualSpoonEnd);
+            Run(2.1f);
+            Engine.Hold(In("5", "Spoon2").position, 17);
+            Next();
+            Run(1.1f);
+            DragTo("7", "Butter", bowl);
+            Run(1.1f);
+            TapOn("7", "Butter");
+            Next();
+            Run(1.1f);
+            TapOn("8", "box");
+            Next();
+            Run(2.6f);
+            TapOn("9", "machinePanel/MachineTempBtn");
+            Run(1.1f);
+            TapOn("9", "machinePanel/MachineTimeBtn");
+            Next();
+            Run(0.1f);
+            DragTo("10", "Mold/MixInMold", new Vector3(2, -1));
+            Next();
+            Run(2.1f);
+            DragTo("11", "MilkBox", bowl);
+            Run(1.1f);
+            TapOn("11", "MilkBox");
+            Run(2);
+            DragTo("11", "sugar", bowl);
+            Run(4.2f);
+            DragTo("11", "ColorBottle", new Vector3(1, 0));
+            Run(1.1f);
+            TapOn("11", "ColorBottle");
+            Next();
+            Run(2);
+            TapOn("12", "scrollRect/itemsParent/" + cream);
+            Run(1.1f);
+            TapOn("12", "ColorBottle");
+            Next();
+            Run(2.1f);
+            TapOn("13", "spoon1/TurnButton");
+            Next();
+            var spreader = ActiveStep("15").GetComponent<Step15>();
+            JoinSpoon("15", "SugarSpoon", spreader.OnManualSpoonBegin, spreader.OnManualSpoonEnd);
+            Run(2.1f);
+            Engine.PointerDown(In("15", "SugarSpoon").position);
+            Engine.Tick();
+            Engine.PointerMove(ActiveStep("15").Cast<Transform>().Last(t => t.name == "cake(Clone)").position);
+            Run(5.2f);
+            Engine.PointerUp();
+            Next();
+            Run(3);
+            TapOn("16", "scrollRect/itemsParent/itemParent/1");
+            Next();
+            for (int cut = 0; cut < 3; cut++)
+            {
+                Assert.True(Engine.RunUntil(() => In("17", "Knife").GetComponent<SpriteDrag>().enabled && !UIManager.instance.isLocked, 5));
+                DragTo("17", "Knife", new Vector3(0, 1));
+            }
+            Next();
+            Run(2.1f);
+            DragTo("18", "bowl", ActiveStep("18").Cast<Transform>().Last(t => t.name == "cake(Clone)").position);
+            Next();
+        }
+
+        [Fact]
+        public void Step19MakePlaysASecondLayerOnCopiesOfEveryStepThenSkipStacksBothLayersInStep20()
+        {
+            Decorate(0);
+            var m = Get<RainbowShortcake.RainbowShortcake>("Module");
+            m.mixColorIndex = new[] { "3", "3" };
+            m.mixColor2Index = new[] { "3", "3" };
+            m.fruit = new[] { "3", "3" };
+            Build(string.Concat(Step2Scene, Step2_1Scene, Step3Scene, Step4Scene, Step5Scene, Step7Scene, Step8Scene, Step9Scene, Step10Scene, Step11Scene, Step12Scene)
+                .Replace("S/", "Module/Steps/") + Step13Scene + Step15Scene + Step16Scene + Step17Scene + Step18Scene + Step19Scene, "RainbowShortcake");
+            JoinStep19();
+            Engine.Wire(Get<Button>("Module/Steps/Step4/ColorBottle").onClick, (UnityAction)Get<Step4>("Module/Steps/Step4").OnColorBottleAction);
+            Engine.Wire(Get<Button>("Module/Steps/Step12/ColorBottle").onClick, (UnityAction)Get<Step12>("Module/Steps/Step12").OnColorBottleAction);
+            EnterStep("2", copy: true);
+            MakeLayer("2", "1");
+            Tap("Module/Steps/Step19/Make");
+            MakeLayer("1", "2");
+            Tap("Module/Steps/Step19/Skip");
+            Run(1);
+            Assert.Equal(new[] { "2", "1" }, m.mixColorIndex);
+            Assert.Equal(new[] { "1", "2" }, m.mixColor2Index);
+            Assert.Equal(new[] { "1", "1" }, m.fruit);
+            var layers = Find(D + "/Game/iceBase").Cast<Transform>().Where(t => t.name == "cake(Clone)").ToArray();
+            Assert.Equal(new[] { "Rainbow/6_9/cake2.png", "Rainbow/6_9/cake1.png" }, layers.Select(t => t.GetComponent<DynamicAsset>().url));
+            Assert.Equal(new[] { "Rainbow/11_13/cream/cream1.png", "Rainbow/11_13/cream/cream2.png" }, layers.Select(t => t.Find("SugarInBowl").GetComponent<DynamicAsset>().url));
+            Assert.True(layers.All(t => t.Find("fruits/fruit1").gameObject.activeSelf) && layers[1].position.y > layers[0].position.y);
             Assert.Empty(Engine.errors);
         }
     }

@@ -304,7 +304,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(12);
+            GoStep(12, true, true);
         }
     }
 }

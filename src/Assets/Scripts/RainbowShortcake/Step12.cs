@@ -183,7 +183,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(13);
+            GoStep(13, true, true);
         }
     }
 }

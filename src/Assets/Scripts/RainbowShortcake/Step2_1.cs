@@ -240,7 +240,7 @@ namespace RainbowShortcake
                     {
                         SetMenuItem(MenuUI.Ingredient.egg3);
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Nice.mp3"), 1f, 0f, true);
-                        GoStep(3);
+                        GoStep(3, true, true);
 
                     }
                 });

@@ -149,7 +149,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(4);
+            GoStep(4, true, true);
         }
     }
 }

@@ -182,7 +182,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(8);
+            GoStep(8, true, true);
         }
 
         void cutButter()

@@ -98,7 +98,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(9);
+            GoStep(9, true, true);
         }
     }
 }

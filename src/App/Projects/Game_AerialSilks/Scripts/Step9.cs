@@ -162,7 +162,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(10);
+            GoStep(10, true, true);
         }
     }
 

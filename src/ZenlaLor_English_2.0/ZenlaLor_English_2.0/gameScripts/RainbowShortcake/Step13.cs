@@ -149,7 +149,7 @@ namespace RainbowShortcake
 
         private void nextButtonClick()
         {
-            GoStep(15);
+            GoStep(15, true, true);
         }
     }
 }

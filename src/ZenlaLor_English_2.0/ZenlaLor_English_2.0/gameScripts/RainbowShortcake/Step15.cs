@@ -194,7 +194,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(16);
+            GoStep(16, true, true);
         }
     }
 }

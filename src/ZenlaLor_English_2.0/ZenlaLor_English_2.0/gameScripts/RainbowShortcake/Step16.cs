@@ -102,7 +102,7 @@ namespace RainbowShortcake
 
         protected override void OnNextButtonClick()
         {
-            GoStep(17);
+            GoStep(17, true, true);
         }
     }
 }
