@@ -1,7 +1,7 @@
 // Store, ads and device stand-in (not the SDK): billing, reward ads, the rate-us page, the alert dialog and
 // the runtime permission. It answers unpaid: a purchase request begins and ends without a purchase, a restore
 // finds none, no reward ad is ever ready. What the game asks for is recorded for the host to see; only the
-// host's own call (ReportPurchase) can report a purchase.
+// host's own calls can report a purchase (ReportPurchase) or have a reward ad watched (WatchNextRewardAd).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -66,17 +66,37 @@ public class PluginManager : MonoBehaviour
         if (OnRestoreQuerySuccessEvent != null) OnRestoreQuerySuccessEvent(new string[0]);
     }
 
-    // no reward ad is ever ready
+    bool m_RewardAdWatched;
+    Action<string, int, bool> m_OnReward;
+
+    // no reward ad is ever ready, unless the host had the next one watched: it plays and its reward comes next frame
     public bool ShowRewardAdOrShowCrossIfRewardNotReady(Action<string, int, bool> onReward)
     {
         rewardAdRequests++;
-        return false;
+        if (!m_RewardAdWatched) return false;
+        m_RewardAdWatched = false;
+        m_OnReward = onReward;
+        return true;
+    }
+
+    void Update()
+    {
+        if (m_OnReward == null) return;
+        Action<string, int, bool> onReward = m_OnReward;
+        m_OnReward = null;
+        onReward("reward", 1, false);
     }
 
     /// <summary>For the host only (a test): the store reports a purchase of the product.</summary>
     public void ReportPurchase(string productId)
     {
         if (OnPurchaseSuccessEvent != null) OnPurchaseSuccessEvent(productId);
+    }
+
+    /// <summary>For the host only (a test): the next reward ad asked for is ready and watched to the end.</summary>
+    public void WatchNextRewardAd()
+    {
+        m_RewardAdWatched = true;
     }
 
     public class InternalSDK

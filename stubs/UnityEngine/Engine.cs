@@ -2,6 +2,7 @@
 // with a fixed time step, and the host's side: scenes, prefabs, input, wiring.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -50,6 +51,7 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
         public static void Register(string path, Object asset) => assets[path] = asset;
+        internal static bool IsAsset(Object obj) => assets.Values.Any(a => ReferenceEquals(a, obj) || a is Sprite s && ReferenceEquals(s.texture, obj));
 
         /// <summary>Builds a prefab (kept out of the scene, like an asset) and registers it for Resources.Load.</summary>
         public static GameObject Prefab(string path, Action<GameObject> build = null)

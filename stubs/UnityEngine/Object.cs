@@ -35,10 +35,12 @@ namespace UnityEngine
             Engine.pendingDestroys.Add((obj, Time.time + t));
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyImmediate(obj);
-        public static void DestroyImmediate(Object obj)
+        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
+        // as in Unity, an asset (what Resources.Load gives) is not destroyed unless that is allowed: an error is logged and it stays
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             if (!obj) return;
+            if (!allowDestroyingAssets && Engine.IsAsset(obj)) { Debug.LogError("DestroyImmediate refused for the asset " + obj.name); return; }
             if (obj is GameObject go) go.DestroyNow();
             else if (obj is Component c && !(c is Transform)) c.gameObject.RemoveComponent(c);
             else obj.destroyed = true;

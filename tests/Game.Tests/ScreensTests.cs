@@ -172,10 +172,13 @@ Map/HomeButton RectTransform Image Button @-7,5 sizeDelta=1:1");
                 Assert.Equal("food1.0_core_" + name.ToLower(), ModuleManager.Instance.currentModule);
                 Get<ModuleUI>("HUD").OnHomeBtnClick();
             }
+            // a second cake tapped during the first one's delay is ignored: the screen is locked
             Run(1f);
+            Tap("Map/scrollRect/content/itemsParent/StrawberryWatermelonCake");
+            Run(0.3f);
             Tap("Map/scrollRect/content/itemsParent/MirrorCake");
             Run(6f);
-            Assert.Equal("MirrorCake", Scene);
+            Assert.Equal("StrawberryWatermelonCake", Scene);
             Assert.Empty(Engine.errors);
         }
 
@@ -277,6 +280,15 @@ Button RectTransform Image @5,4 sizeDelta=2:2");
             Assert.Same(tex, view.loadedTexture2D["Image/tex"]);
             Assert.Same(packed, view.loadedSprite["Image/pack/a"]);
             Assert.Empty(Engine.errors);
+
+            // its assets outlive it: the next page that loads them gets them live
+            Object.Destroy(view.gameObject);
+            Run(0.1f);
+            var next = new GameObject("Next").AddComponent<BaseView>();
+            next.preLoadTextures = view.preLoadTextures;
+            next.StartPreLoad();
+            Run(0.2f);
+            Assert.True(next.loadedSprite["Image/bg"] && next.loadedSprite["Image/pack/a"] && next.loadedTexture2D["Image/tex"] && sprite.texture);
         }
 
         [Fact]

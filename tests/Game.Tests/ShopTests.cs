@@ -177,6 +177,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWatchedRewardAdUnlocksTheItemAndNotTheNext()
+        {
+            var clicks = new List<GameObject>();
+            var locked = LockedItem(ItemType.eMirrorCakeFoodColor, 6, clicks);
+            Press(locked);
+            Run(0.4f);
+            var shop = Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>();
+            float volume = AudioManager.Instance.volume;
+            Store.WatchNextRewardAd();
+            Press(shop.btnVideo);
+            Run(0.5f);
+            Assert.True(shop == null);
+            Assert.Equal(volume, AudioManager.Instance.volume);
+            Assert.True(IapManagerBase.instance.CheckRights(ItemType.eMirrorCakeFoodColor, 6));
+            Assert.Null(locked.transform.Find("[LOCK]"));
+
+            var next = LockedItem(ItemType.eMirrorCakeFoodColor, 7, clicks);
+            Press(next);
+            Run(0.4f);
+            Press(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>().btnVideo);
+            Run(0.5f);
+            Assert.False(IapManagerBase.instance.CheckRights(ItemType.eMirrorCakeFoodColor, 7));
+            Assert.NotNull(next.transform.Find("[LOCK]"));
+            Assert.Empty(clicks);
+        }
+
+        [Fact]
         public void CheckRightsOpensOnlyForAVideoOrAPurchase()
         {
             var rights = IapManagerBase.instance;

@@ -102,8 +102,13 @@ public class ClickHandle : MonoBehaviour
         }
     }
 
+    // 锁屏时不响应，同 SpriteTouch 和 SpriteDrag
     public virtual void Click()
     {
+        if (UIManager.instance.isLocked)
+        {
+            return;
+        }
         Refresh();
         if (m_Locked)
         {
