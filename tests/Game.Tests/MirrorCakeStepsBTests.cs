@@ -99,12 +99,12 @@ namespace Game.Tests
 ~Step18 -");
             var step = Get<Step16>(S + "Step16");
             Engine.Wire(Get<ColliderEvent>(S + "Step16/bowl").onColliderEnter, (UnityAction<GameObject>)(go => step.OnManualSpoonBegin()));
+            Get<SpriteDrag>(S + "Step16/Spoon2").OnEndDragAction += _ => step.OnManualSpoonEnd();
             EnterStep("16");
             Run(2);
             Assert.Equal(2f, Find(S + "Step16/Spoon2").position.x, 2);
             HoldAt(Find(S + "Step16/Spoon2"), new Vector3(-2, -1), 17);
-            Assert.Equal("m/16/blender1_2.png", Get<DynamicAsset>(S + "Step16/Spoon2").url);
-            step.OnManualSpoonEnd();
+            Assert.Equal("m/16/blender1_1.png", Get<DynamicAsset>(S + "Step16/Spoon2").url);   // the whisk stopped when done
             Assert.Equal(6f + 7.68f, Find(S + "Step16/Spoon1").position.x, 2);
             Assert.Equal("m/16/mixture_mix1_3.png", Get<DynamicAsset>(S + "Step16/mixtureInBowl").url);
             Assert.False(Get<SpriteRenderer>(S + "Step16/bowl/batter").enabled);

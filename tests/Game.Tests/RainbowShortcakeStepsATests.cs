@@ -16,6 +16,14 @@ namespace Game.Tests
         internal static void TapOn(string step, string child) => Engine.Tap(In(step, child).position);
         internal static float X(string step, string child) => In(step, child).localPosition.x;
 
+        // the scene joins the spoon's drag begin and end to the step's OnManualSpoonBegin and OnManualSpoonEnd
+        internal static void JoinSpoon(string step, string spoon, System.Action begin, System.Action end)
+        {
+            var drag = In(step, spoon).GetComponent<SpriteDrag>();
+            drag.OnBeginDragAction += _ => begin();
+            drag.OnEndDragAction += _ => end();
+        }
+
         internal const string Step2Scene = @"
 S/Step2 Step2 sugarSpoon=yeastSpoon -
 S/Step2/bowl @0,-2
@@ -236,6 +244,7 @@ S/Step7 -";
             Scene(Step5Scene);
             EnterStep("5", copy: true);
             var step = ActiveStep("5").GetComponent<RainbowShortcake.Step5>();
+            JoinSpoon("5", "Spoon2", step.OnManualSpoonBegin, step.OnManualSpoonEnd);
             Run(2.1f);
             Assert.Equal(new[] { 2f, 2f }, new[] { X("5", "Spoon1"), X("5", "Spoon2") });
             Assert.Equal("rainbow/4_5/coloring_bowl/3.png", In("5", "bowl/c2").GetComponent<DynamicAsset>().url);
@@ -245,10 +254,8 @@ S/Step7 -";
             Run(1.1f);
             Assert.True(In("5", "Progress").gameObject.activeSelf);
             Assert.Equal(6f, X("5", "Spoon1"));
-            step.OnManualSpoonBegin();   // the scene's event: the whisk is working in the bowl
             Assert.Equal("rainbow/4_5/blender1_2.png", In("5", "Spoon2").GetComponent<DynamicAsset>().url);
             Run(16.2f);
-            step.OnManualSpoonEnd();
             Engine.PointerUp();
             Run(0.2f);
             Assert.True(new[] { 1, 2, 3, 4 }.All(i => In("5", "Progress/Star" + i).gameObject.activeSelf));

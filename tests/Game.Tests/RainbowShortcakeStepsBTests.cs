@@ -90,8 +90,9 @@ Module/Steps/Step16 -";
             const string S = "Module/Steps/Step15";
             Build(Step15Scene);
             var step = Get<Step15>(S);
-            // the scene starts the spreading when the spoon meets the cream, and stops it when the child lets go
+            // the scene starts the spreading when the spoon meets the cream, and stops it when the drag ends
             Engine.Wire(Get<ColliderEvent>(S + "/SugarSpoon").onColliderEnter, (UnityAction<GameObject>)(go => step.OnManualSpoonBegin()));
+            Get<SpriteDrag>(S + "/SugarSpoon").OnEndDragAction += _ => step.OnManualSpoonEnd();
             EnterStep("15");
             Run(2.1f);
             var layer = Copy("Step15", "cake");
@@ -105,7 +106,6 @@ Module/Steps/Step16 -";
             Engine.PointerMove(layer.Find("SugarInBowl").position);
             Assert.True(Engine.RunUntil(() => !Get<BoxCollider2D>(S + "/SugarSpoon").enabled, 6));
             Engine.PointerUp();
-            step.OnManualSpoonEnd();
             Assert.Equal(1f, layer.Find("SugarInBowl").GetComponent<SpriteRenderer>().color.a, 2);
             Next();
             Assert.Equal("Step16(Clone)", ActiveStep("16").name);
@@ -443,14 +443,6 @@ Module/Steps/Step20 -";
             Engine.Tick();
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.Empty(Engine.errors);
-        }
-
-        // the scene joins the spoon's drag begin and end to the step's OnManualSpoonBegin and OnManualSpoonEnd
-        static void JoinSpoon(string step, string spoon, System.Action begin, System.Action end)
-        {
-            var drag = In(step, spoon).GetComponent<SpriteDrag>();
-            drag.OnBeginDragAction += _ => begin();
-            drag.OnEndDragAction += _ => end();
         }
 
         // one layer as the child makes it, from a copy of Step2 to Step18, with its colour and cream colour (and fruit 1)
