@@ -293,6 +293,12 @@ Menu/bg -
         protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
             Assert.True((expected - actual).magnitude <= tolerance, $"expected {expected}, was {actual}");
 
+        /// <summary>The HUD's Next button has come in (Next() waits for the same).</summary>
+        protected static bool NextShown() => Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget;
+
+        /// <summary>A sound ("Sounds/Pouring sauce") is playing under the AudioManager.</summary>
+        protected static bool Playing(string sound) => AudioManager.Instance.GetComponentsInChildren<AudioSource>().Any(a => a.name == sound && a.isPlaying);
+
         protected static bool Ticked(MenuUI.Ingredient id) => Find("Menu/bg/" + id + "/Check").gameObject.activeSelf;
     }
 }

@@ -442,7 +442,7 @@ namespace Game.Tests
             Run(0.1f);
             Assert.Equal("m/25/syrup/syrup0.png", Get<DynamicAsset>(D + "Game/Tool/Decorations/syrup").url);
             Assert.False(Find("Canvas/ShopCanvas/Reset").gameObject.activeSelf);
-            Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
+            Assert.False(NextShown());
             Assert.Empty(Engine.errors);
         }
 

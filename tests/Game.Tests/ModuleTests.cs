@@ -58,7 +58,7 @@ Module/Steps/Step2 -");
             Assert.True(Find("Module/Steps/Step1").gameObject.activeSelf);
             Assert.Equal("food1.0_core_unicornbirthdaycake", ModuleManager.Instance.currentModule);
             Assert.Equal(4, UIManager.instance.playCount);
-            Assert.Contains(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Music/Pop Folk 2" && a.isPlaying);
+            Assert.True(Playing("Music/Pop Folk 2"));
             Assert.Empty(Engine.errors);
         }
 

@@ -58,7 +58,7 @@ namespace Game.Tests
             Get<SpriteDrag>(spoon).OnEndDragAction += _ => end();
             DragHold(Find(spoon).position, Vector3.zero, 6);
             Assert.False(Find(spoon).parent.Find("hint").gameObject.activeSelf);
-            Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Sounds/Pouring sauce" && a.isPlaying);
+            Assert.False(Playing("Sounds/Pouring sauce"));
         }
 
         // after Next the following step shows no Next of the last one's
@@ -67,7 +67,7 @@ namespace Game.Tests
             Next();
             Assert.NotNull(ActiveStep(step));
             Run(1);
-            Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
+            Assert.False(NextShown());
         }
 
         [Fact]
@@ -333,7 +333,7 @@ namespace Game.Tests
             Tap("Canvas/ShopCanvas/Reset");
             Run(0.1f);
             Assert.Equal(0, petals.childCount);
-            Assert.False(Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget);
+            Assert.False(NextShown());
 
             Tap(D + "Canvas/decoSortBox/sortParent/Plate");
             PlaceTwoCandles();

@@ -21,9 +21,6 @@ namespace Game.Tests
                 + (next == null ? "" : "\nModule/Steps/Step" + next + " -"), "UnicornBirthdayCake");
         }
 
-        // the HUD's Next button has come in (Next() waits for the same)
-        static bool NextShown() => Get<UnityEngine.UI.Image>("Canvas/ShopCanvas/Next").raycastTarget;
-
         Transform Enter(string n, bool copy = true) => step = EnterStep(n, copy);
         Transform T(string path) => step.Find(path);
         X C<X>(string path) => step.Find(path).GetComponent<X>();
@@ -453,7 +450,7 @@ SugarSpoon/sugarInSpoon SpriteRenderer -", "12");
                 Assert.True(layers[layer].Find("SugarInBowl").GetComponent<SpriteRenderer>().color.a >= 1);
                 // the spoon stops itself when full: hint off, the pouring loop stopped, and no Next again after this one
                 Assert.False(Active(T("hint")));
-                Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Sounds/Pouring sauce" && a.isPlaying);
+                Assert.False(Playing("Sounds/Pouring sauce"));
                 Next();
                 Assert.Equal(layer + 1, cake.cakeCounter);
                 Run(1);
