@@ -161,10 +161,8 @@ Salt/PourSalt Particle2DSystem", "2_1");
             Assert.Null(ActiveStep("2"));
         }
 
-        [Fact]
-        public void Step2_1SugarDragButterCutsThreeEggsThenStep3()
-        {
-            Scene("2_1", "Step2_1 stepPath=1_3/", @"
+        // the butter keeps its start (GameObjectCache), which the step restores when it is reset (enabled again)
+        void Step2_1Scene() => Scene("2_1", "Step2_1 stepPath=1_3/", @"
 bowl
 bowl/sugarInBowl SpriteRenderer
 bowl/eggInBowl -
@@ -176,10 +174,15 @@ bowl/ButterInBowl3 -
 bowl/ButterInBowl4 -
 pourFlour Particle2DSystem
 sugar SpriteDrag BoxCollider2D @-10,-3
-Butter SpriteDrag SpriteTouch BoxCollider2D DynamicAsset @10,-3
+Butter SpriteDrag SpriteTouch BoxCollider2D DynamicAsset GameObjectCache @10,-3
 Egg1 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-1
 Egg2 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-2.5
 Egg3 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-4", "3");
+
+        [Fact]
+        public void Step2_1SugarDragButterCutsThreeEggsThenStep3()
+        {
+            Step2_1Scene();
             Enter("2_1");
             Run(2.1f);
             Near(-2.42f, T("sugar").localPosition.x);
@@ -209,6 +212,25 @@ Egg3 SpriteDrag BoxCollider2D DynamicAsset SpriteRenderer @10,-4", "3");
             Run(1);
             Assert.True(Ticked(Ing.egg3));
             HandedOn("3");
+        }
+
+        [Fact]
+        public void Step2_1ResetAndPlayedAgainAfterTheButterWasCutCutsItFromTheFirstPiece()
+        {
+            Step2_1Scene();
+            Enter("2_1", copy: false);
+            Run(2.1f);
+            DragTo("sugar", new Vector3(0, 2));
+            Run(4.5f);
+            DragTo("Butter", new Vector3(0, -1));
+            Run(1.2f);
+            for (int i = 1; i <= 4; i++) TapOn("Butter");
+            step.gameObject.SetActive(false); // the step is reset and played again
+            Enter("2_1", copy: false);
+            Run(2.1f);
+            TapOn("Butter");
+            Assert.Equal("unicorn/1_3/butter1.png", C<DynamicAsset>("Butter").url);
+            Assert.Empty(Engine.errors);
         }
 
         [Fact]

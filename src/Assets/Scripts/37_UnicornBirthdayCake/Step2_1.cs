@@ -30,12 +30,12 @@ namespace UnicornBirthdayCake
             base.Start();
 
             sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg1.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             egg2.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             egg3.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            butter.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
 
         }
 
@@ -72,6 +72,7 @@ namespace UnicornBirthdayCake
             DisableDragAndCollider(egg2);
             DisableDragAndCollider(egg3);
             eggSplitCount = 0;
+            butterCuts = 0;
 
         }
 
