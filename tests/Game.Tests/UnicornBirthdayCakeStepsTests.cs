@@ -425,7 +425,7 @@ machineTime", "11");
             Run(3.1f);
             Assert.True(Active(T("machineDoor/Fire")) && !Active(T("machinePanel")));
             Run(4.1f);
-            Assert.Equal("unicorn/6_9/cake_bake.png", C<DynamicAsset>("mold/Mix").url);
+            Assert.Equal("unicorn/6_9/cake_bake1.png", C<DynamicAsset>("mold/Mix").url);
             Assert.True(Engine.RunUntil(NextShown, 20));
             Assert.False(Active(T("machineDoor/Fire")));
             Near(-6, T("mold").position.y);

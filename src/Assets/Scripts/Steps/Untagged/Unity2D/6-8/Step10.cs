@@ -40,6 +40,7 @@ namespace UnicornBirthdayCake
             {
                 case "MachineTimeBtn":
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Clock wind-up.mp3"));
+                    DisableTouchAndCollider(machineTimeBtn);
                     machineTimeBtn.transform.DORotate(new Vector3(0, 0, -180), 1).OnComplete(delegate {
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3"));
                         machineTime.transform.rotation = machineTimeBtn.transform.rotation;
@@ -124,7 +125,7 @@ namespace UnicornBirthdayCake
             seq.AppendInterval(totalTime / 4);
             seq.AppendCallback(delegate ()
             {
-                string mixImage = mixNameHead + mixNameTail;
+                string mixImage = mixNameHead + pStep + mixNameTail;
                 for (int i = 0; i < mixInMold.Length; i++)
                 {
                     mixInMold[i].GetComponent<DynamicAsset>().url = mixImage;
