@@ -98,6 +98,7 @@ namespace UnicornBirthdayCake
             candlesOffed = true;
 
             aud.Stop();
+            Microphone.End(null);
 
             Debug.Log("turnOff");
             turnOff = true;
@@ -126,6 +127,7 @@ namespace UnicornBirthdayCake
 
         private void OnDestroy() {
             AudioManager.Instance.StopSoundEffect(AudioPathManager.Instance.GetSoundPath("birthday song.mp3"));
+            Microphone.End(null);
         }
 
         public void RequestMicrophone()
@@ -133,7 +135,7 @@ namespace UnicornBirthdayCake
             var callback = new Action<bool, string>((bool isOk, string code) => {
                 if (isOk)
                 {
-                    aud.clip = Microphone.Start("Built-in Microphone", true, 10, 44100);
+                    aud.clip = Microphone.Start(null, true, 10, 44100);
                     aud.Play();
                 }
                 else
