@@ -16,7 +16,6 @@ namespace UnicornBirthdayCake
         protected override void Start()
         {
             base.Start();
-            EnterIngredients(_ingredients[0]);
             
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("These are all the ingredients we need.mp3"));
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Dont leave out any of them.mp3"),
@@ -27,6 +26,7 @@ namespace UnicornBirthdayCake
                 _circleTime = 1 / _ingredients[0].GetComponent<CircleAngularAction>().speedRate;
                 enterTime = _circleTime / _ingredients.Length;
             }
+            EnterIngredients(_ingredients[0]);
 
             for (var i = 0; i < _ingredients.Length; i++)
             {

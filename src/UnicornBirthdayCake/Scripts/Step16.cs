@@ -478,6 +478,12 @@ namespace UnicornBirthdayCake
             foreach (Transform item in baseObject2.transform) {
                 GameObject.Destroy(item.gameObject);
             }
+
+            //candles
+            foreach (GameObject candle in candles) {
+                GameObject.Destroy(candle);
+            }
+            candles.Clear();
         }
 
 

@@ -69,7 +69,7 @@ namespace UnicornBirthdayCake
         {
             base.ResetOriData(go);
             DisableDragAndCollider(milkBox);
-            DisableDragAndCollider(milkBox);
+            DisableDragAndCollider(salt);
             DisableDragAndCollider(sugarSpoon);
             times = 0;
             Vector4 vector4;

@@ -113,6 +113,7 @@ namespace UnicornBirthdayCake
             {
                 case "SugarSpoon":
                     hint.SetActive(false);
+                    hint.GetComponent<SpriteRenderer>().DOKill();
                     spriteDrag.enabled = false;
                     break;
                 default:
@@ -183,6 +184,7 @@ namespace UnicornBirthdayCake
             sugarInSpoon.GetComponent<SpriteRenderer>().DOFade(1 - time / maxTime, 0);
             if (time >= maxTime)
             {
+                CancelInvoke("mix");
                 DisableDragAndCollider(sugarSpoon);
                 ExitScene(sugarSpoon, Direction.Right);
                 ShowNextButton();

@@ -74,6 +74,7 @@ namespace UnicornBirthdayCake
         {
             handlePen = false;
             hint.SetActive(false);
+            hint.GetComponent<SpriteRenderer>().DOKill();
             AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Pouring sauce.mp3"));
         }
         #endregion
