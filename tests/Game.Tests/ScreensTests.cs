@@ -209,12 +209,25 @@ Map/HomeButton RectTransform Image Button @-7,5 sizeDelta=1:1");
             Assert.Equal(7, data.getSurpriseIndex());
             Assert.True(data.unlockedAllSurprise());
 
-            data.setSupriseEffectInfo(new SupriseEffectInfo { pos = new Vector3(1.5f, -2, 0), scale = Vector3.one, rotate = new Vector3(0, 0, 30), customHeadPath = "head.png", effectPath = "fx/1", oriEffectPath = "fx/0" }, 0);
-            data.setFlashLightState(GameData.FlashlightState.eAuto);
-            Engine.Reset(dataPath);
-            var info = data.getSupriseEffectInfo(0);
-            Assert.Equal((new Vector3(1.5f, -2, 0), Vector3.one, new Vector3(0, 0, 30)), (info.pos, info.scale, info.rotate));
-            Assert.Equal(("head.png", "fx/1", "fx/0"), (info.customHeadPath, info.effectPath, info.oriEffectPath));
+            // each surprise keeps its own record, exact, also where the decimal separator is a comma
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                data.setSupriseEffectInfo(new SupriseEffectInfo { pos = new Vector3(1.5f, -2, 0), scale = Vector3.one, rotate = new Vector3(0, 0, 30), customHeadPath = "head.png", effectPath = "fx/1", oriEffectPath = "fx/0" }, 0);
+                data.setSupriseEffectInfo(new SupriseEffectInfo { pos = new Vector3(0.125f, 2.375f, 0), scale = Vector3.one * 0.875f, rotate = new Vector3(0, 0, 12.34f), customHeadPath = "head1.png", effectPath = "fx/2", oriEffectPath = "fx/0" }, 1);
+                data.setFlashLightState(GameData.FlashlightState.eAuto);
+                Engine.Reset(dataPath);
+                var info = data.getSupriseEffectInfo(0);
+                Assert.Equal((new Vector3(1.5f, -2, 0), Vector3.one, new Vector3(0, 0, 30)), (info.pos, info.scale, info.rotate));
+                Assert.Equal(("head.png", "fx/1", "fx/0"), (info.customHeadPath, info.effectPath, info.oriEffectPath));
+                info = data.getSupriseEffectInfo(1);
+                Assert.Equal((new Vector3(0.125f, 2.375f, 0), Vector3.one * 0.875f, new Vector3(0, 0, 12.34f)), (info.pos, info.scale, info.rotate));
+                Assert.Equal(("head1.png", "fx/2"), (info.customHeadPath, info.effectPath));
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             Assert.Equal(GameData.FlashlightState.eAuto, data.getFlashLightState());
             data.setFlashLightOpened(true);
             Assert.True(data.flashLightOpened());

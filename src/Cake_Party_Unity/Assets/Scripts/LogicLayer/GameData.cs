@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 //runtime platform: http://docs.unity3d.com/ScriptReference/RuntimePlatform.html
 public class GameData 
@@ -268,13 +269,18 @@ public class GameData
     public void setSupriseEffectInfo(SupriseEffectInfo info, int index)
     {
 		Debug.Log ("setSupriseEffectInfo.pos: " + info.pos.ToString ());
-        PlayerPrefs.SetString(supriseHeadPosKey, info.pos.ToString());
-        PlayerPrefs.SetString(supriseHeadScaleKey, info.scale.ToString());
-        PlayerPrefs.SetString(supriseHeadRotateKey, info.rotate.ToString());
-        PlayerPrefs.SetString(supriseHeadPathKey, info.customHeadPath);
-        PlayerPrefs.SetString(supriseEffectPathKey, info.effectPath);
-        PlayerPrefs.SetString(supriseOriEffectPathKey, info.oriEffectPath);
+        PlayerPrefs.SetString(supriseHeadPosKey + index, Vector3ToString(info.pos));
+        PlayerPrefs.SetString(supriseHeadScaleKey + index, Vector3ToString(info.scale));
+        PlayerPrefs.SetString(supriseHeadRotateKey + index, Vector3ToString(info.rotate));
+        PlayerPrefs.SetString(supriseHeadPathKey + index, info.customHeadPath);
+        PlayerPrefs.SetString(supriseEffectPathKey + index, info.effectPath);
+        PlayerPrefs.SetString(supriseOriEffectPathKey + index, info.oriEffectPath);
         Debug.Log("setSupriseEffectInfo.customHeadPath: " + info.customHeadPath);
+	}
+	
+	// 不取整、与系统语言无关的写法，Vector3FromString 读得回来
+	private string Vector3ToString(Vector3 v){
+		return string.Format (CultureInfo.InvariantCulture, "({0:R}, {1:R}, {2:R})", v.x, v.y, v.z);
 	}
 	
 	private Vector3 Vector3FromString(string vector3string){
@@ -294,9 +300,9 @@ public class GameData
 		
 		String[] arrayOfCoords =  vector3string.Split(punctuation);
 		
-		float x = float.Parse(arrayOfCoords[0]);
-		float y = float.Parse(arrayOfCoords[1]);
-		float z = float.Parse(arrayOfCoords[2]);
+		float x = float.Parse(arrayOfCoords[0], CultureInfo.InvariantCulture);
+		float y = float.Parse(arrayOfCoords[1], CultureInfo.InvariantCulture);
+		float z = float.Parse(arrayOfCoords[2], CultureInfo.InvariantCulture);
 		
 		Vector3 vector = new Vector3(x,y,z);
 		return vector;
@@ -304,14 +310,14 @@ public class GameData
 	
 	public SupriseEffectInfo getSupriseEffectInfo(int index){
         SupriseEffectInfo info = new SupriseEffectInfo();
-		info.pos = Vector3FromString (PlayerPrefs.GetString (supriseHeadPosKey));
+		info.pos = Vector3FromString (PlayerPrefs.GetString (supriseHeadPosKey + index));
 		Debug.Log ("getSupriseEffectInfo.pos: " + info.pos.ToString ());
-		info.scale = Vector3FromString (PlayerPrefs.GetString (supriseHeadScaleKey));
-        info.rotate = Vector3FromString(PlayerPrefs.GetString(supriseHeadRotateKey));
-        info.customHeadPath = PlayerPrefs.GetString(supriseHeadPathKey);
+		info.scale = Vector3FromString (PlayerPrefs.GetString (supriseHeadScaleKey + index));
+        info.rotate = Vector3FromString(PlayerPrefs.GetString(supriseHeadRotateKey + index));
+        info.customHeadPath = PlayerPrefs.GetString(supriseHeadPathKey + index);
 
-        info.effectPath = PlayerPrefs.GetString(supriseEffectPathKey);
-        info.oriEffectPath = PlayerPrefs.GetString(supriseOriEffectPathKey);
+        info.effectPath = PlayerPrefs.GetString(supriseEffectPathKey + index);
+        info.oriEffectPath = PlayerPrefs.GetString(supriseOriEffectPathKey + index);
         Debug.Log("getSupriseEffectInfo.customHeadPath: " + info.customHeadPath);
 		return info;
 	}
