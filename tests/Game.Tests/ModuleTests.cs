@@ -30,6 +30,8 @@ namespace Game.Tests
             public void ShowNext() { _nextButtonClick += () => log.Add("next"); ShowNextButton(); }
             public void ShowReset() => ShowResetButton();
             public Transform Go(string step, bool copy) => GoStep(step, copy);
+            public void Lock(string item, int idx) => LockItem(transform.Find(item).gameObject, ItemType.eMirrorCakeDecoCandles, idx, typeof(SpriteTouchClickHandle));
+            protected override void OnClickItem(GameObject go) => log.Add("item " + go.name);
         }
 
         Recorder BuildRecorder()
@@ -120,6 +122,20 @@ Module/Steps/Step2 -");
             Tap(Find("Canvas/ShopCanvas/Reset").position);
             Assert.Equal("reset", step.log[1]);
             Assert.Empty(Engine.errors);
+        }
+
+        [Fact]
+        public void LockItemWiresAHandleOfTheTypeAsked()
+        {
+            Engine.Prefab("IapPopUp", go => { go.AddComponent<RectTransform>(); go.AddComponent<IapPopUp>(); });
+            var step = BuildRecorder();
+            step.Lock("Cup", 9);
+            Tap("Module/Steps/StepR/Cup");
+            Assert.DoesNotContain("item Cup", step.log);
+            Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
+            step.Lock("Cup", 0);
+            Tap("Module/Steps/StepR/Cup");
+            Assert.Contains("item Cup", step.log);
         }
 
         [Fact]

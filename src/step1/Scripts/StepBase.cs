@@ -330,8 +330,8 @@ public class StepBase : MonoBehaviour {
 
 	protected void DoCompleteScale(Transform tform, System.Action callBack = null){
 		Sequence seq = DOTween.Sequence ();
-		seq.Append (tform.DOScale (Vector3.one * 0.1f, 0.7f).SetRelative ()).SetEase (Ease.InSine);
-		seq.Append (tform.DOScale (-Vector3.one * 0.1f, 0.7f).SetRelative ()).SetEase (Ease.OutSine);
+		seq.Append (tform.DOScale (Vector3.one * 0.1f, 0.7f).SetRelative ().SetEase (Ease.InSine));
+		seq.Append (tform.DOScale (-Vector3.one * 0.1f, 0.7f).SetRelative ().SetEase (Ease.OutSine));
 		seq.OnComplete (delegate() {
 			if(callBack != null){
 				callBack();
@@ -391,6 +391,11 @@ public class StepBase : MonoBehaviour {
 			handle = go.transform.GetComponent<ButtonClickHandle>();
 			if(handle == null){
 				handle = go.AddComponent<ButtonClickHandle>();
+			}
+		} else {
+			handle = go.GetComponent(handleType) as ClickHandle;
+			if(handle == null){
+				handle = go.AddComponent(handleType) as ClickHandle;
 			}
 		}
 		GameObject shopCanvasGO = GameObject.Find ("Canvas/ShopCanvas"); 
