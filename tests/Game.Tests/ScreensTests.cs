@@ -302,6 +302,8 @@ Button RectTransform Image @5,4 sizeDelta=2:2");
             next.StartPreLoad();
             Run(0.2f);
             Assert.True(next.loadedSprite["Image/bg"] && next.loadedSprite["Image/pack/a"] && next.loadedTexture2D["Image/tex"] && sprite.texture);
+            // its StreamingAssets loads go to the player's own place (the stand-in is an Android player)
+            Assert.Equal("jar:file://" + Application.dataPath + "!/assets/", FileUtil.streamingAssetPath);
         }
 
         [Fact]

@@ -10,6 +10,8 @@ public class AudioManager : MonoBehaviour
     private AudioSource m_BgMusic;
     private Dictionary<string, AudioSource> m_Musics = new Dictionary<string, AudioSource>();
     private List<AudioSource> m_Effects = new List<AudioSource>();
+    // 每个声音自己的音量（播放时传入的 vol），总音量乘在它上面
+    private Dictionary<AudioSource, float> m_OwnVolumes = new Dictionary<AudioSource, float>();
     private float m_Volume = 1f;
 
     public static AudioManager Instance
@@ -35,7 +37,7 @@ public class AudioManager : MonoBehaviour
             m_Volume = value;
             foreach (AudioSource source in GetComponentsInChildren<AudioSource>())
             {
-                source.volume = m_Volume;
+                source.volume = m_OwnVolumes[source] * m_Volume;
             }
         }
     }
@@ -54,6 +56,14 @@ public class AudioManager : MonoBehaviour
         source.clip = clip;
         source.loop = loop;
         source.volume = vol * m_Volume;
+        foreach (AudioSource old in new List<AudioSource>(m_OwnVolumes.Keys))
+        {
+            if (old == null)
+            {
+                m_OwnVolumes.Remove(old);
+            }
+        }
+        m_OwnVolumes[source] = vol;
         source.Play();
         return source;
     }
