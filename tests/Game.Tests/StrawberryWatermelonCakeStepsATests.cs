@@ -384,6 +384,11 @@ UICanvas";
             EnterStep("8");
             Run(0.1f);
             var mix = step.Find("MixInMold");
+            // the mold is dragged first (as the finger shows) and goes down; then the cake in it
+            DragTo(step.Find("Mold"), new Vector3(3, -0.5f));
+            Run(1.1f);
+            Assert.Equal(-11.86f, step.Find("Mold").position.y, 2);
+            Assert.Equal(new Vector3(0, 0, -1), mix.position);
             DragTo(mix, new Vector3(2, -1));
             Run(1.1f);
             Assert.Equal(new Vector3(3, -1.5f), mix.position);

@@ -100,6 +100,13 @@ namespace Game.Tests
             var mix = Find(S + "Step13/MixInMold");
             Drag(S + "Step13/MixInMold", new Vector3(0, 0));
             Run(1.2f);
+            At(new Vector3(3, -2), mix.position);
+            // the mold comes first, as the finger shows: dragged onto the cake it goes down
+            Drag(S + "Step13/Mold", new Vector3(0, 0));
+            Run(1.2f);
+            At(new Vector3(0, -11.36f), Find(S + "Step13/Mold").position);
+            Drag(S + "Step13/MixInMold", new Vector3(0, 0));
+            Run(1.2f);
             At(new Vector3(0, -0.25f), mix.position);
             Assert.True(Ticked(MenuUI.Ingredient.watermelon1kg));
             Next();

@@ -20,7 +20,7 @@ namespace StrawberryWatermelonCake
 
 			AddDragActions(mold);
 			AddDragActions(mix);
-			EnableDragAndCollider(mix);
+			EnableDragAndCollider(mold);
 			FingerScript.doJumpFinger(finger.transform, mold.transform.position, cake.transform.position + new Vector3(0, 1, 0), 1.4f);
 		}
 
