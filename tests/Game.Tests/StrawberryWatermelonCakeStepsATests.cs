@@ -482,12 +482,14 @@ UICanvas", "10");
             Tap(button.position);
             Assert.Equal("cake/10/blender_btn_off.png", button.GetComponent<DynamicAsset>().url);
             Assert.True(step.Find("spoon1/Spoon1_Working").GetComponent<Animator>().enabled);
-            Run(6.1f);
+            Run(3.5f);
+            Tap(button.position); // a second tap while it mixes starts no second mixing
+            Run(3.1f);
             Assert.Equal("cake/10/blender_bowl_mix2.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
             Assert.False(step.Find("bowl/flour").GetComponent<SpriteRenderer>().enabled);
             Assert.True(step.Find("bowl/BowlFront").GetComponent<SpriteRenderer>().enabled);
             Assert.True(step.Find("Progress/Star2").gameObject.activeSelf);
-            Run(6.1f);
+            Run(5.6f);
             Assert.Equal("cake/10/blender_bowl_mix4.png", step.Find("mixtureInBowl").GetComponent<DynamicAsset>().url);
             Assert.Equal("cake/10/blender_btn_on.png", button.GetComponent<DynamicAsset>().url);
             Assert.False(step.Find("Progress").gameObject.activeSelf);

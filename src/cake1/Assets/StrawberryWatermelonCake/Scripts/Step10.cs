@@ -50,6 +50,7 @@ namespace StrawberryWatermelonCake
 
         private void turnOnSpoon1()
         {
+            if (working) return;
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Press keyboard.mp3"), 1f, 0.0f);
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Great.mp3"), 1f, 0.0f);
             working = true;
