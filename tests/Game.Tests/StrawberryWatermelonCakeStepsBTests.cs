@@ -383,6 +383,7 @@ namespace Game.Tests
             Assert.True(Find(D + "dark").gameObject.activeSelf && Lit(candles[0]) && Lit(candles[1]));
             Run(3);
             Assert.False(Lit(candles[0]) || Lit(candles[1]));
+            Assert.False(Microphone.IsRecording(null));
             Next();
             Assert.NotNull(ActiveStep("Eat"));
             Assert.Equal(new Color(1, 0, 0, 1), Get<RenderTexturePainter>(S + "StepEat/Base").texture.GetPixel(16, 16));

@@ -75,6 +75,7 @@ namespace StrawberryWatermelonCake {
 			if(candlesOffed)
 				return;
 			aud.Stop();
+			Microphone.End(null);
 			Debug.Log("turnOff");
 			turnOff = true;
 			hint.SetActive(false);
@@ -97,6 +98,7 @@ namespace StrawberryWatermelonCake {
 
 		private void OnDestroy() {
 			AudioManager.Instance.StopSoundEffect(AudioPathManager.Instance.GetSoundPath("birthday song.mp3"));
+			Microphone.End(null);
 		}
 
 		public void RequestMicrophone()
@@ -105,7 +107,7 @@ namespace StrawberryWatermelonCake {
 			{
 				if (isOk)
 				{
-					aud.clip = Microphone.Start("Built-in Microphone", true, 10, 44100);
+					aud.clip = Microphone.Start(null, true, 10, 44100);
 					aud.Play();
 				}
 				else
