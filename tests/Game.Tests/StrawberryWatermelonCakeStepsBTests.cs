@@ -324,7 +324,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Step20FlowersResetPlateThenCandlesALockedOneOpensTheShop()
+        public void Step20FlowersResetPlateThenCandlesALockedOneOpensTheShopResetClearsTheCandles()
         {
             Decoration();
             EnterStep("20");
@@ -355,6 +355,9 @@ namespace Game.Tests
             Run(0.4f);
             Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
             Assert.Equal(2, Candles().Length);
+            Tap("Canvas/ShopCanvas/Reset");
+            Run(0.1f);
+            Assert.Empty(Candles());
             Assert.Empty(Engine.errors);
         }
 

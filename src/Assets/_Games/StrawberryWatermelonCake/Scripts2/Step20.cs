@@ -511,6 +511,11 @@ namespace StrawberryWatermelonCake
 			{
 				Destroy(decoTransform.gameObject);
 			}
+			foreach (GameObject candle in candles)
+			{
+				Destroy(candle);
+			}
+			candles.Clear();
 		}
 
 		public bool AllCandlesOnFire()
