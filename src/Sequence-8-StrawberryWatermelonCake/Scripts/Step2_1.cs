@@ -25,12 +25,12 @@ namespace StrawberryWatermelonCake
             base.Start();
 
             sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg1.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             egg2.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             egg3.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            butter.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
         }
 
         protected override void Comeout()

@@ -45,6 +45,7 @@ namespace StrawberryWatermelonCake
 			switch (go.name)
 			{
 				case "MachineTimeBtn":
+					DisableTouchAndCollider(machineTimeBtn);
 					AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Clock wind-up.mp3"));
 					machineTimeBtn.transform.DORotate(new Vector3(0, 0, -180), 1).OnComplete(delegate () {
 						AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3"));

@@ -136,7 +136,7 @@ namespace StrawberryWatermelonCake
             sugarInBowl.GetComponent<SpriteRenderer>().DOFade(time / maxTime, 0f);
             if (time >= maxTime)
             {
-
+                CancelInvoke("mix");
                 DisableDragAndCollider(sugarSpoon);
                 ExitScene(sugarSpoon, Direction.Right);
                 ShowNextButton();

@@ -138,7 +138,7 @@ namespace StrawberryWatermelonCake
             sugarInSpoon.GetComponent<SpriteRenderer>().DOFade(1 - time / maxTime, 0f);
             if (time >= maxTime)
             {
-
+                CancelInvoke("mix");
                 DisableDragAndCollider(sugarSpoon);
                 ExitScene(sugarSpoon, Direction.Right);
                 ShowNextButton();

@@ -42,7 +42,6 @@ namespace StrawberryWatermelonCake{
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Firstly, let's add 300-milliliter milk.mp3"));
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("5-gram salt and 10-gram yeast into the bowl.mp3"), 1f, 3.6f);
             UIManager.instance.LockScreen(2);
-            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"));
             milkBox.transform.DOLocalMoveX(-2.42f, enterTime).OnComplete(()=>{
                 EnableDragAndCollider(milkBox);
                 FingerScript.doJumpFinger(finger.transform, milkBox.transform.TransformPoint(Vector3.zero),bowl.transform.position+new Vector3(0,2,0),1.4f);

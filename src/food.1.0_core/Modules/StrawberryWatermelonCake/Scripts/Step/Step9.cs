@@ -38,11 +38,11 @@ namespace StrawberryWatermelonCake
             milkBox.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 
             sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
 
             colorBottle.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 
-            colorBottle.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            colorBottle.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
 
             sugarSpoon.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             sugarSpoon.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
