@@ -100,6 +100,13 @@ namespace Game.Tests
             var mix = Find(S + "Step13/MixInMold");
             Drag(S + "Step13/MixInMold", new Vector3(0, 0));
             Run(1.2f);
+            At(new Vector3(3, -2), mix.position);
+            // the mold comes first, as the finger shows: dragged onto the cake it goes down
+            Drag(S + "Step13/Mold", new Vector3(0, 0));
+            Run(1.2f);
+            At(new Vector3(0, -11.36f), Find(S + "Step13/Mold").position);
+            Drag(S + "Step13/MixInMold", new Vector3(0, 0));
+            Run(1.2f);
             At(new Vector3(0, -0.25f), mix.position);
             Assert.True(Ticked(MenuUI.Ingredient.watermelon1kg));
             Next();
@@ -317,7 +324,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Step20FlowersResetPlateThenCandlesALockedOneOpensTheShop()
+        public void Step20FlowersResetPlateThenCandlesALockedOneOpensTheShopResetClearsTheCandles()
         {
             Decoration();
             EnterStep("20");
@@ -348,6 +355,9 @@ namespace Game.Tests
             Run(0.4f);
             Assert.NotNull(Find("Canvas/ShopCanvas").GetComponentInChildren<IapPopUp>());
             Assert.Equal(2, Candles().Length);
+            Tap("Canvas/ShopCanvas/Reset");
+            Run(0.1f);
+            Assert.Empty(Candles());
             Assert.Empty(Engine.errors);
         }
 
@@ -376,6 +386,7 @@ namespace Game.Tests
             Assert.True(Find(D + "dark").gameObject.activeSelf && Lit(candles[0]) && Lit(candles[1]));
             Run(3);
             Assert.False(Lit(candles[0]) || Lit(candles[1]));
+            Assert.False(Microphone.IsRecording(null));
             Next();
             Assert.NotNull(ActiveStep("Eat"));
             Assert.Equal(new Color(1, 0, 0, 1), Get<RenderTexturePainter>(S + "StepEat/Base").texture.GetPixel(16, 16));
