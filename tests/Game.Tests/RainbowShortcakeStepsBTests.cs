@@ -55,7 +55,9 @@ Module/Steps/Step15 -";
             Assert.Equal("Rainbow/13/mix_cream/cream2_mix1.png", Url(S + "/bowl/ColorInLittleBowl"));
             Tap(S + "/spoon1/TurnButton");
             Assert.True(Find(S + "/spoon1/Spoon1_Working").gameObject.activeSelf);
-            Run(12.05f);
+            Run(4);
+            Tap(S + "/spoon1/TurnButton"); // a second tap while it whips starts no second mix
+            Run(10.05f);
             Assert.True(Find(S + "/Progress/Star4").gameObject.activeSelf);
             Assert.Equal("Rainbow/13/mix_cream/cream2_mix4.png", Url(S + "/bowl/mixtureInBowl"));
             Next();
@@ -409,6 +411,7 @@ Module/Steps/Step20 -";
             Run(14);
             Assert.All(Candles(), c => Assert.True(c.Find("fire").gameObject.activeSelf));
             Assert.True(Engine.RunUntil(() => Candles().All(c => !c.Find("fire").gameObject.activeSelf), 5));
+            Assert.False(Microphone.IsRecording(null));
             Next();
             Assert.Equal("StepEat", ActiveStep("Eat").name);
             var eaten = Get<RenderTexturePainter>(E + "/base").texture;

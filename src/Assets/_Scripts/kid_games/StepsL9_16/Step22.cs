@@ -93,6 +93,7 @@ namespace RainbowShortcake
         {
             if (candlesOffed) return;
             aud.Stop();
+            Microphone.End(null);
             Debug.Log("turnOff");
                 
 			turnOff = true;
@@ -121,6 +122,7 @@ namespace RainbowShortcake
         void OnDestroy()
         {
             AudioManager.Instance.StopSoundEffect(AudioPathManager.Instance.GetSoundPath("birthday song.mp3"));
+            Microphone.End(null);
         }
 
 		public void RequestMicrophone()
@@ -130,7 +132,7 @@ namespace RainbowShortcake
                 if (isOk)
                 {
                     Step20 step20 = GetComponent<Step20>();
-                    aud.clip = Microphone.Start("Built-in Microphone", true, 10, 44100);
+                    aud.clip = Microphone.Start(null, true, 10, 44100);
                     aud.Play();
                 }
                 else

@@ -58,6 +58,7 @@ namespace RainbowShortcake
 
         private void turnOnSpoon1()
         {
+            if ( working ) return;
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Press keyboard.mp3"));
             working = true;
             spoon1.transform.Find("TurnButton").GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "blender_btn_off.png";

@@ -182,6 +182,7 @@ namespace RainbowShortcake
 
             if ( time >= maxTime )
             {
+                CancelInvoke("mix");
                 DisableDragAndCollider(sugarSpoon);
                 ExitScene(sugarSpoon, Direction.Right);
                 ShowNextButton();
