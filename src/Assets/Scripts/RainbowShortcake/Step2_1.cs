@@ -36,10 +36,13 @@ namespace RainbowShortcake
             base.Start();
             stepPath = "1_3/";
             sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg1.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            egg1.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg2.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            egg2.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg3.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            egg3.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
         }
@@ -53,7 +56,6 @@ namespace RainbowShortcake
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Let's make some together.mp3"), 1f, 4.2f, true);
 
             UIManager.instance.LockScreen(2);
-            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"), 1f, 0f, true);
 
             sugar.transform.DOLocalMoveX(-2.42f, enterTime).OnComplete(() =>
             {

@@ -43,6 +43,7 @@ namespace RainbowShortcake
             switch (go.name)
             {
                 case ("MachineTimeBtn"):
+                    this.DisableTouchAndCollider(machineTimeBtn);
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Clock wind-up.mp3"));
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Kids Laughing 2.mp3"));
                     machineTimeBtn.transform.DORotate(new Vector3(0, 0, -180), 1).OnComplete(()=>{

@@ -17,7 +17,6 @@ namespace RainbowShortcake
         protected override void Start()
         {
             base.Start();
-            EnterIngredients(_ingredients[0]);
 
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("These are all the ingredients we need.mp3"));
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Dont leave out any of them.mp3"), 1, 2.6f);
@@ -27,6 +26,7 @@ namespace RainbowShortcake
                 _circleTime = 1 / (_ingredients[0].GetComponent<CircleAngularAction>().speedRate);
                 this.enterTime = _circleTime / _ingredients.Length;
             }
+            EnterIngredients(_ingredients[0]);
             for (int i = 0; i < _ingredients.Length; i++)
             {
                 _ingredients[i].GetComponent<CircleAngularAction>().stopAngle = (Mathf.PI * 2 / _ingredients.Length) * (_ingredients.Length - i);

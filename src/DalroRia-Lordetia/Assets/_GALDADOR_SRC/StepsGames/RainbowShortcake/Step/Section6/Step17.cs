@@ -133,11 +133,11 @@ namespace RainbowShortcake
                     FingerScript.HideFinger(finger);
 
                     //move knife
-                    if (cutNumber < lines.Count)
+                    if (cutNumber < lines.Count || lines.Count == 1)
                     {
                         knife.GetComponent<DynamicAsset>().url = "UNICORN/6/knife0.png";
 
-                        GameObject l = lines[cutNumber];
+                        GameObject l = lines[Math.Min(cutNumber, lines.Count - 1)];
                         l.SetActive(true);
                         knife.transform.localRotation = l.transform.localRotation;
 
