@@ -44,6 +44,7 @@ namespace MirrorCake
                 //烘焙时间
                 case "MachineTimeBtn":
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Clock wind-up.mp3"));
+                    DisableTouchAndCollider(machineTimeBtn);
                     //时间指到最大值
                     machineTimeBtn.transform.DORotate(new Vector3(0, 0, -180), 1).OnComplete(() =>
                     {
@@ -158,7 +159,7 @@ namespace MirrorCake
         /// <param name="seq">动画序列</param>
         private void bake(int pStep, Sequence seq)
         {
-            string mixNameHead = gameInstance.modulePath + stepPath + gameInstance.mold[gameInstance.cakeCounter] + "batter_" + 1;//持续 16s / 4 = 4s
+            string mixNameHead = gameInstance.modulePath + stepPath + gameInstance.mold[gameInstance.cakeCounter] + "batter_" + pStep;//持续 16s / 4 = 4s
             string mixNameTail = ".png";
             seq.AppendInterval(totalTime / 4);
             seq.AppendCallback(() =>
