@@ -475,7 +475,7 @@ namespace Game.Tests
             Engine.microphoneLevel = 0.5f;
             Run(2);
             Assert.False(Lit(candles[0]) || Lit(candles[1]));
-            Assert.False(Find(D + "hint").gameObject.activeSelf);
+            Assert.False(Find(D + "hint").gameObject.activeSelf || Microphone.IsRecording(null));
             Next();
             Assert.NotNull(ActiveStep("Eat"));
             Assert.False(Find(D.TrimEnd('/')).gameObject.activeSelf);

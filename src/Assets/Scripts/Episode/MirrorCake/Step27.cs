@@ -95,6 +95,7 @@ namespace MirrorCake
 			}
 			
 			aud.Stop();
+			Microphone.End(null);
 			Debug.Log("turnOff");
 			turnOff = true;
 			hint.SetActive(false);
@@ -126,6 +127,7 @@ namespace MirrorCake
 
 		private void OnDestroy()
 		{
+			Microphone.End(null);
 			AudioManager.Instance.StopSoundEffect(
 				AudioPathManager.Instance.GetSoundPath("birthday song.mp3"));
 		}
@@ -139,7 +141,7 @@ namespace MirrorCake
 					Step25 step = GetComponent<Step25>();
 					aud.clip =
 						Microphone.Start(
-							"Built-in Microphone",
+							null,
 							true, 10, 44100);
 					aud.Play();
 				}
