@@ -441,6 +441,7 @@ namespace Game.Tests
             Tap("Canvas/ShopCanvas/Reset");
             Run(0.1f);
             Assert.Equal("m/25/syrup/syrup0.png", Get<DynamicAsset>(D + "Game/Tool/Decorations/syrup").url);
+            Assert.Empty(Candles());
             Assert.False(Find("Canvas/ShopCanvas/Reset").gameObject.activeSelf);
             Assert.False(NextShown());
             Assert.Empty(Engine.errors);

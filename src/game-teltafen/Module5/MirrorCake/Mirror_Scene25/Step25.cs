@@ -527,6 +527,12 @@ namespace MirrorCake
             {
                 Object.Destroy(tr.gameObject);
             }
+
+            foreach (GameObject candle in candles)
+            {
+                Object.Destroy(candle);
+            }
+            candles.Clear();
         }
 
         public bool AllCandlesOnFire()
