@@ -373,20 +373,25 @@ Module/Steps/Step10 -");
         public void Step10DragTheCakeOutOfTheMouldOntoThePlateThenStep11()
         {
             Scene(@"
-Module/Steps/Step10 MirrorCake.Step10 stepPath=10a/ mix=Mold/MixInMold -
-Module/Steps/Step10/Mold SpriteDrag BoxCollider2D DynamicAsset
+Module/Steps/Step10 MirrorCake.Step10 stepPath=10a/ mix=MixInMold -
+Module/Steps/Step10/Mold SpriteDrag BoxCollider2D DynamicAsset enabled_=false
 Module/Steps/Step10/Mold/Front DynamicAsset
-Module/Steps/Step10/Mold/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset
+Module/Steps/Step10/MixInMold SpriteDrag BoxCollider2D SpriteRenderer DynamicAsset enabled_=false
 Module/Steps/Step10/plate @0,-3
 Module/Steps/Step11 -");
             Enter("10");
             Run(0.1f);
             Assert.Equal("m/10a/3_down.png", Url("Mold"));
-            Assert.Equal("m/10a/3batter_1.png", Url("Mold/MixInMold"));
-            DragTo("Mold/MixInMold", 3, 0);
-            Assert.Equal("m/10/3.png", Url("Mold/MixInMold"));
+            Assert.Equal("m/10a/3batter_1.png", Url("MixInMold"));
+            // the mould comes off first and leaves downward; then the cake goes onto the plate
+            DragTo("Mold", 0, -1);
+            Run(1.1f);
+            Assert.Equal(-1 - 11.36f, P("Mold").y, 2);
+            Assert.Equal(Vector3.zero, P("MixInMold"));
+            DragTo("MixInMold", 3, 0);
+            Assert.Equal("m/10/3.png", Url("MixInMold"));
             Next();
-            Assert.Equal(new Vector3(0, -2.3f), P("Mold/MixInMold"));
+            Assert.Equal(new Vector3(0, -2.3f), P("MixInMold"));
             HandedOn("11", copy: false);
         }
 

@@ -20,7 +20,7 @@ namespace MirrorCake
             AddDragActions(mold);
             AddDragActions(mix);
 
-            EnableDragAndCollider(mix);
+            EnableDragAndCollider(mold);
             FingerScript.doJumpFinger(this.finger.transform, mold.transform.position, plate.transform.position + new Vector3(0, 1, 0), 1.4f);
         }
 
