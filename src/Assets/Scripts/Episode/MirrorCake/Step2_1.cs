@@ -26,12 +26,12 @@ namespace MirrorCake
 		{
 			base.Start();
 			sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-			sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+			sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
 			egg1.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 			egg2.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 			egg3.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 			butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-			butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+			butter.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
 		}
 
 		protected override void Comeout()
@@ -242,20 +242,20 @@ namespace MirrorCake
 				if (egg == egg1)
 				{
 					eggSplitCount++;
-					EnableDragAndCollider(egg2);
-					EnableDragAndCollider(egg3);
+					if (!eggInBowl2.activeSelf) EnableDragAndCollider(egg2);
+					if (!eggInBowl3.activeSelf) EnableDragAndCollider(egg3);
 				}
 				else if (egg == egg2)
 				{
 					eggSplitCount++;
-					EnableDragAndCollider(egg1);
-					EnableDragAndCollider(egg3);
+					if (!eggInBowl.activeSelf) EnableDragAndCollider(egg1);
+					if (!eggInBowl3.activeSelf) EnableDragAndCollider(egg3);
 				}
 				else if (egg == egg3)
 				{
 					eggSplitCount++;
-					EnableDragAndCollider(egg1);
-					EnableDragAndCollider(egg2);
+					if (!eggInBowl.activeSelf) EnableDragAndCollider(egg1);
+					if (!eggInBowl2.activeSelf) EnableDragAndCollider(egg2);
 				}
 			});
 		}
