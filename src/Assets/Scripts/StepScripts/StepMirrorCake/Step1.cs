@@ -20,7 +20,6 @@ namespace MirrorCake
         protected override void Start()
         {
             base.Start();
-            EnterIngredients(_ingredients[0]);
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("These are all the ingredients we need.mp3"));
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Dont leave out any of them.mp3"),1f,2.6f);
             if (_ingredients.Length > 0 && _ingredients[0] != null)
@@ -28,6 +27,7 @@ namespace MirrorCake
                 _circleTime = 1 / _ingredients[0].GetComponent<CircleAngularAction>().speedRate;
                 enterTime = _circleTime / _ingredients.Length;
             }
+            EnterIngredients(_ingredients[0]);
             for (int i = 0; i < _ingredients.Length; i++)
             {
                 _ingredients[i].GetComponent<CircleAngularAction>().stopAngle = 2 * Mathf.PI / _ingredients.Length * (_ingredients.Length - i);   

@@ -51,7 +51,6 @@ namespace MirrorCake
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Firstly, let's add 300-milliliter milk.mp3", true), 1, 0, true);
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("5-gram salt and 10-gram yeast into the bowl.mp3", true), 1, 3.6f, true);
             UIManager.instance.LockScreen(2);
-            AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3", true), 1, 0, true);           
             
             milkBox.transform.DOLocalMoveX(-2.42f, enterTime).OnComplete(() =>
             {
@@ -69,7 +68,7 @@ namespace MirrorCake
         {
             base.ResetOriData(go);
             DisableDragAndCollider(milkBox);
-            DisableDragAndCollider(milkBox);
+            DisableDragAndCollider(salt);
             DisableDragAndCollider(sugarSpoon);
 
             times = 0;
