@@ -103,6 +103,7 @@ namespace MirrorCake
 
         private void mix()
         {
+            xSign = -xSign;
             time += deltaTime;
             Debug.Log("mix time: " + time);
 
@@ -180,6 +181,7 @@ namespace MirrorCake
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3", true), 1, 0, true);
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Nice.mp3", true), 1, 0, true);
                         AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3", true));
+                        CancelInvoke("mix");
                         nextStep = 5;
                     }
                     break;

@@ -310,6 +310,7 @@ namespace MirrorCake
 
                         AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
 
+                        CancelInvoke("mix");
                         nextStep = 5;
                     }
                     break;

@@ -113,6 +113,7 @@ namespace MirrorCake
         int xSign = 1;
         void mix()
         {
+            xSign = -xSign;
             time += deltaTime;
             Debug.Log("mix time: " + time);
 
@@ -198,6 +199,7 @@ namespace MirrorCake
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Fabulous.mp3"));
                         AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));
 
+                        CancelInvoke("mix");
                         nextStep = 5;
                     }
                     break;
