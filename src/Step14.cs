@@ -70,7 +70,7 @@ namespace MirrorCake
 			{
 			case "sugar":
 				SugarBoxAction(spriteDrag.gameObject);
-
+				DisableDragAndCollider(spriteDrag.gameObject);
 				break;
 			default:
 				break;

@@ -69,6 +69,7 @@ namespace MirrorCake
 			{
 			case "SugarSpoon":
 				hint.SetActive(false);
+				hint.GetComponent<SpriteRenderer>().DOKill();
 				break;
 			default:
 				break;

@@ -29,9 +29,9 @@ namespace MirrorCake
 
             milkBox.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             colorBottle.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            colorBottle.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            colorBottle.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
         }
 
         protected override void Comeout()

@@ -47,6 +47,7 @@ namespace MirrorCake
         }
 
         private void turnOnSpoon1() {
+            if (working) return;
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Press keyboard.mp3"));
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Great.mp3"));
             working = true;

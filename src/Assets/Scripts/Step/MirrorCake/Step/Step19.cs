@@ -160,7 +160,7 @@ namespace MirrorCake
                     }).OnComplete(() =>
                     {
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Beautiful.mp3"));
-                        colorInBottle2.SetActive(false);
+                        Destroy(colorInBottle2);
 
                         colorInBowl2.SetActive(true);
                         colorInBowl2.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cup_mix/mix" + colorIndex + "_1.png";

@@ -153,7 +153,7 @@ namespace MirrorCake
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Water drop.mp3"));
                 }).OnComplete(()=>{
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Beautiful.mp3"));
-                    bottle.SetActive(false);
+                    Destroy(bottle);
                     mixture.SetActive(true);
                     mixture.GetComponent<DynamicAsset>().url = gameInstance.modulePath + this.stepPath + "cup_mix/mix" + colorIndex + "_1.png";
                     mixture.GetComponent<DynamicAsset>().LoadSprite();
