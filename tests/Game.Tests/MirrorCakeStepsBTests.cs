@@ -441,6 +441,7 @@ namespace Game.Tests
             Tap("Canvas/ShopCanvas/Reset");
             Run(0.1f);
             Assert.Equal("m/25/syrup/syrup0.png", Get<DynamicAsset>(D + "Game/Tool/Decorations/syrup").url);
+            Assert.Empty(Candles());
             Assert.False(Find("Canvas/ShopCanvas/Reset").gameObject.activeSelf);
             Assert.False(NextShown());
             Assert.Empty(Engine.errors);
@@ -475,7 +476,7 @@ namespace Game.Tests
             Engine.microphoneLevel = 0.5f;
             Run(2);
             Assert.False(Lit(candles[0]) || Lit(candles[1]));
-            Assert.False(Find(D + "hint").gameObject.activeSelf);
+            Assert.False(Find(D + "hint").gameObject.activeSelf || Microphone.IsRecording(null));
             Next();
             Assert.NotNull(ActiveStep("Eat"));
             Assert.False(Find(D.TrimEnd('/')).gameObject.activeSelf);
