@@ -44,7 +44,7 @@ namespace RainbowShortcake
             egg3.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             egg3.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
-            butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragBeginAction;
+            butter.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
         }
 
         protected override void Comeout()
