@@ -60,7 +60,7 @@ namespace RainbowShortcake
         {
             base.ResetOriData(go);
             DisableDragAndCollider(milkBox);
-            DisableDragAndCollider(milkBox);
+            DisableDragAndCollider(salt);
             DisableDragAndCollider(sugarSpoon);
             times = 0;
             var vec4 = new Vector4(-1.82f,//left X

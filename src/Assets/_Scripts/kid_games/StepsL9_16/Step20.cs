@@ -561,6 +561,12 @@ namespace RainbowShortcake
             {
                 Destroy(t.gameObject);
             }
+
+            foreach (GameObject candle in candles)
+            {
+                Destroy(candle);
+            }
+            candles.Clear();
         }
 
         public bool AllCandlesOnFire()

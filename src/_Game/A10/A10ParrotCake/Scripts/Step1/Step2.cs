@@ -56,7 +56,7 @@ namespace StrawberryWatermelonCake{
         {
             base.ResetOriData(go);
             DisableDragAndCollider(milkBox);
-            DisableDragAndCollider(milkBox);
+            DisableDragAndCollider(salt);
             DisableDragAndCollider(sugarSpoon);
             times = 0;
             Vector4 vec4 = new Vector4(-1.82f,-1.055f,3.64f,-1.055f + 0.07033333f * times);
