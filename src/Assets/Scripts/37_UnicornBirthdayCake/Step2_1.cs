@@ -32,8 +32,11 @@ namespace UnicornBirthdayCake
             sugar.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             sugar.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg1.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            egg1.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg2.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            egg2.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             egg3.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
+            egg3.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
             butter.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
             butter.GetComponent<SpriteDrag>().OnBeginDragAction += OnDragBeginAction;
 
