@@ -145,7 +145,6 @@ namespace UnityEngine
 
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
     public enum SpriteMeshType { FullRect, Tight }
 
     public class Texture2D : Texture
@@ -157,7 +156,6 @@ namespace UnityEngine
             this.width = width; this.height = height;
             pixels = new Color[width * height];
         }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
@@ -188,8 +186,6 @@ namespace UnityEngine
         /// <summary>Size in world units.</summary>
         public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit));
     }
-
-    public class Shader : Object { }
 
     public class Material : Object
     {
