@@ -85,13 +85,13 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, string> values = new Dictionary<string, string>();
-        static string File_ => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
+        static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
 
         internal static void Load()
         {
             values.Clear();
-            if (!File.Exists(File_)) return;
-            foreach (var line in File.ReadAllLines(File_))
+            if (!File.Exists(FilePath)) return;
+            foreach (var line in File.ReadAllLines(FilePath))
             {
                 int tab = line.IndexOf('\t');
                 if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1).Replace("\\n", "\n");
@@ -101,7 +101,7 @@ namespace UnityEngine
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllLines(File_, values.Select(kv => kv.Key + "\t" + kv.Value.Replace("\n", "\\n")));
+            File.WriteAllLines(FilePath, values.Select(kv => kv.Key + "\t" + kv.Value.Replace("\n", "\\n")));
         }
 
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && int.TryParse(v, out int i) ? i : defaultValue;
