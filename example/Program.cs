@@ -85,7 +85,7 @@ static class Program
         var step1 = Obj("Step1", steps.transform).AddComponent<MirrorCake.Step1>();
         step1.cake = Obj("cake", step1.transform, 0, 0, typeof(SpriteRenderer));
         step1._ingredients = new GameObject[3];
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < step1._ingredients.Length; i++)
         {
             step1._ingredients[i] = Obj(i.ToString(), step1.transform, -10, 0, typeof(SpriteRenderer), typeof(CircleAngularAction));
             step1._ingredients[i].GetComponent<CircleAngularAction>().enabled = false;
