@@ -74,12 +74,12 @@ namespace MirrorCake
                     machineTempBtn.transform.DORotate(new Vector3(0, 0, -150), 1).OnComplete(() =>
                     {
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3"));
-                        string[] somandoTiwu =
+                        string[] voices =
                         {
                             "Wow you are very talented.mp3",
                             "Sweet.mp3",
                         };
-                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(somandoTiwu));
+                        AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(voices));
                     });
                     machineTemp.transform.rotation =
                         machineTempBtn.transform.rotation; //箭头和按钮位置一样
