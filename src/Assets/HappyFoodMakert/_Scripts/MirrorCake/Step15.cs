@@ -72,7 +72,7 @@ namespace MirrorCake
 
 			Vector4 vec4 = new Vector4(-1.82f,-1.055f,3.64f, -1.055f + 0.0422f*times);
 			Debug.Log("vec4.w: " + vec4.w);
-			milkInBowl.GetComponent<SpriteRenderer>().DOFade (times*1.0f/50, 0.0f);
+			milkInBowl.GetComponent<SpriteRenderer>().DOFade (times*1.0f/maxTimes, 0.0f);
 
 			if (times >= maxTimes) 
 			{
