@@ -17,7 +17,6 @@ namespace MirrorCake
         public GameObject itemParent;
         public Transform scrollRect;
         public Transform scrollItem;
-        private static UnityEngine.Events.UnityAction ou;
         public Transform itemsParent;
 
         Vector3 colorInBottleOriPos = Vector3.zero;
@@ -58,8 +57,8 @@ namespace MirrorCake
         {
             foreach (Transform item in itemParent.transform)
             {
-                var o = item.gameObject;
-                lockItem(o, type, int.Parse(o.name) + 1);
+                var go = item.gameObject;
+                lockItem(go, type, int.Parse(go.name) + 1);
             }
         }
 
