@@ -141,34 +141,34 @@ namespace MirrorCake
             {
                 colorInBottle.GetComponent<DynamicAsset>().url = gameInstance.modulePath + this.stepPath + "coloring/" + colorIndex + ".png";
 
-                var bottle = GameObject.Instantiate(colorInBottle);
+                var colorInBottle2 = GameObject.Instantiate(colorInBottle);
                 colorInBottleOriPos = colorInBottle.transform.position;
 
                 var seq = DOTween.Sequence();
 
-                var mixture = bowl.transform.Find("ColorInLittleBowl2").gameObject;
-                bottle.transform.position = colorInBottleOriPos;
-                seq.Append(bottle.transform.DOMove(mixture.transform.position, 1.5f)).OnStart(()=>{
-                    bottle.SetActive(true);
+                var colorInBowl2 = bowl.transform.Find("ColorInLittleBowl2").gameObject;
+                colorInBottle2.transform.position = colorInBottleOriPos;
+                seq.Append(colorInBottle2.transform.DOMove(colorInBowl2.transform.position, 1.5f)).OnStart(()=>{
+                    colorInBottle2.SetActive(true);
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Water drop.mp3"));
                 }).OnComplete(()=>{
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Beautiful.mp3"));
-                    Destroy(bottle);
-                    mixture.SetActive(true);
-                    mixture.GetComponent<DynamicAsset>().url = gameInstance.modulePath + this.stepPath + "cup_mix/mix" + colorIndex + "_1.png";
-                    mixture.GetComponent<DynamicAsset>().LoadSprite();
+                    Destroy(colorInBottle2);
+                    colorInBowl2.SetActive(true);
+                    colorInBowl2.GetComponent<DynamicAsset>().url = gameInstance.modulePath + this.stepPath + "cup_mix/mix" + colorIndex + "_1.png";
+                    colorInBowl2.GetComponent<DynamicAsset>().LoadSprite();
                 });
 
-                var mixture1 = bowl.transform.Find("ColorInLittleBowl").gameObject;
-                seq.Insert(0.3f, colorInBottle.transform.DOMove(mixture1.transform.position, 1.5f).OnStart(() =>
+                var colorInBowl = bowl.transform.Find("ColorInLittleBowl").gameObject;
+                seq.Insert(0.3f, colorInBottle.transform.DOMove(colorInBowl.transform.position, 1.5f).OnStart(() =>
                 {
                     colorInBottle.SetActive(true);
                 }).OnComplete(() =>
                 {
                     colorInBottle.SetActive(false);
-                    mixture1.SetActive(true);
-                    mixture1.GetComponent<DynamicAsset>().url = gameInstance.modulePath + this.stepPath + "cup_mix/mix" + colorIndex + "_1.png";
-                    mixture1.GetComponent<DynamicAsset>().LoadSprite();
+                    colorInBowl.SetActive(true);
+                    colorInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + this.stepPath + "cup_mix/mix" + colorIndex + "_1.png";
+                    colorInBowl.GetComponent<DynamicAsset>().LoadSprite();
 
                     colorInBottle.transform.position = colorInBottleOriPos;
                     colorBottle.transform.rotation = Quaternion.Euler(Vector3.zero);
