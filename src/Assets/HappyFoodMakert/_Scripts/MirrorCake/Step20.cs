@@ -21,8 +21,8 @@ namespace MirrorCake
         protected override void Start()
         {            
             base.Start();
-            ((bowl.transform.Find("ColorInLittleBowl")).GetComponent<DynamicAsset>()).url = gameInstance.modulePath + stepPath + "cup_mix/mix" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_1.png";
-            ((bowl.transform.Find("ColorInLittleBowl2")).GetComponent<DynamicAsset>()).url = gameInstance.modulePath + stepPath + "cup_mix/mix" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_1.png";
+            bowl.transform.Find("ColorInLittleBowl").GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cup_mix/mix" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_1.png";
+            bowl.transform.Find("ColorInLittleBowl2").GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cup_mix/mix" + gameInstance.mixColorIndex[gameInstance.cakeCounter] + "_1.png";
             spoonToPos = new Vector3(bowl.transform.position.x + 0.7f, bowl.transform.position.y + 1 + 0.75f, 0);
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3", true), 1, 0, true);
             UIManager.instance.LockScreen(2);
