@@ -16,13 +16,13 @@ namespace RainbowShortcake
             base.Start();
             string url = gameInstance.modulePath + "6_9/cake";
             string type = ".png";
-            ((DynamicAsset)mix.GetComponent<DynamicAsset>()).url = url + gameInstance.mixColorIndex[gameInstance.cakeCounter] + type;
+            mix.GetComponent<DynamicAsset>().url = url + gameInstance.mixColorIndex[gameInstance.cakeCounter] + type;
 
             GameObject p = null;
             Transform spinkle = null;
             for (int i = 0; i < gameInstance.cakeCounter; i++)
             {
-                p = (GameObject)Instantiate(cake);
+                p = Instantiate(cake);
                 p.transform.parent = cake.transform.parent;
                 p.transform.position = cake.transform.position + new Vector3(0, 1f * i, 0);
                 p.transform.localScale = Vector3.one;
@@ -31,9 +31,9 @@ namespace RainbowShortcake
                 {
                     renderer.sortingOrder = (renderer.sortingOrder) + (6 * i);
                 }
-                ((DynamicAsset)p.GetComponent<DynamicAsset>()).url = url + gameInstance.mixColorIndex[i] + type;
+                p.GetComponent<DynamicAsset>().url = url + gameInstance.mixColorIndex[i] + type;
                 spinkle = p.transform.Find("SugarInBowl");
-                ((DynamicAsset)spinkle.GetComponent<DynamicAsset>()).url = gameInstance.modulePath + "11_13/cream/cream" + gameInstance.mixColor2Index[i] + ".png";
+                spinkle.GetComponent<DynamicAsset>().url = gameInstance.modulePath + "11_13/cream/cream" + gameInstance.mixColor2Index[i] + ".png";
                 // change fruit
                 Transform fruitGrp = p.transform.Find("fruits/fruit"+gameInstance.fruit[i]);
                 tmpSpriteArray = fruitGrp.GetComponentsInChildren<SpriteRenderer>();

@@ -1,4 +1,3 @@
-using RainbowShortcake;
 using UnityEngine;
 using DG.Tweening;
 
@@ -32,7 +31,7 @@ namespace RainbowShortcake
             });
 
             GameObject littleBowlCream = bowl.transform.Find("ColorInLittleBowl").gameObject;
-            littleBowlCream.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix1.png";
+            littleBowlCream.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + gameInstance.mixColor2Index[gameInstance.cakeCounter] + "_mix1.png";
 
             _nextButtonClick += nextButtonClick;
         }
@@ -45,7 +44,7 @@ namespace RainbowShortcake
         #region Step 13
         public void OnClickSingle(GameObject go)
         {
-            switch (((GameObject)go).name)
+            switch (go.name)
             {
                 case "TurnButton":
                     turnOnSpoon1();
@@ -98,13 +97,13 @@ namespace RainbowShortcake
                     }
                     mixtureInBowl.SetActive(true);
                     mixtureInBowl.GetComponent<SpriteRenderer>().enabled = true;
-                    mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix" + ( pStep + 1 ) + ".png";
+                    mixtureInBowl.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "mix_cream/cream" + gameInstance.mixColor2Index[gameInstance.cakeCounter] + "_mix" + ( pStep + 1 ) + ".png";
                     transform.Find("Progress/Star1").gameObject.SetActive(true);
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Magic effect.mp3"));
                 }
                 else
                 {
-                    string mixUrl1 = gameInstance.modulePath + stepPath + "mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix";
+                    string mixUrl1 = gameInstance.modulePath + stepPath + "mix_cream/cream" + gameInstance.mixColor2Index[gameInstance.cakeCounter] + "_mix";
                     string mixUrl2 = ".png";
                     string mixUrl = mixUrl1 + pStep + mixUrl2;
                     mixtureInBowl.GetComponent<DynamicAsset>().url = mixUrl;

@@ -1,4 +1,3 @@
-using RainbowShortcake;
 using UnityEngine;
 using DG.Tweening;
 
@@ -40,7 +39,7 @@ namespace RainbowShortcake
             string tailUrl = ".png";
             GameObject go = null;
             Transform sugarTransform = null;
-            for ( int i = 0; i < ( (RainbowShortcake)gameInstance ).cakeCounter + 1; i++ )
+            for ( int i = 0; i < gameInstance.cakeCounter + 1; i++ )
             {
                 go = GameObject.Instantiate(cake);
                 go.transform.parent = cake.transform.parent;
@@ -51,11 +50,11 @@ namespace RainbowShortcake
                     SpriteRenderer sr = sprites[j];
                     sr.sortingOrder = sr.sortingOrder + 6 * i;
                 }
-                go.GetComponent<DynamicAsset>().url = url + ( (RainbowShortcake)gameInstance ).mixColorIndex[i] + tailUrl;
+                go.GetComponent<DynamicAsset>().url = url + gameInstance.mixColorIndex[i] + tailUrl;
                 sugarTransform = go.transform.Find("SugarInBowl");
-                sugarTransform.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[i] + ".png";
+                sugarTransform.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cream/cream" + gameInstance.mixColor2Index[i] + ".png";
                 sugarTransform.GetComponent<BoxCollider2D>().enabled = false;
-                Transform fruit = go.transform.Find("fruits/fruit" + ( (RainbowShortcake)gameInstance ).fruit[i]);
+                Transform fruit = go.transform.Find("fruits/fruit" + gameInstance.fruit[i]);
                 sprites = fruit.GetComponentsInChildren<SpriteRenderer>();
                 for ( int j = 0; j < sprites.Length; j++ )
                 {
@@ -63,7 +62,7 @@ namespace RainbowShortcake
                     sr.sortingOrder = sr.sortingOrder + 6 * i;
                 }
                 fruit.gameObject.SetActive(true);
-                if ( i == ( (RainbowShortcake)gameInstance ).cakeCounter )
+                if ( i == gameInstance.cakeCounter )
                 {
                     sugarTransform.GetComponent<SpriteRenderer>().DOFade(0, 0);
                     fruit.gameObject.SetActive(false);
@@ -73,8 +72,8 @@ namespace RainbowShortcake
             cake = go;
             sugarInBowl = sugarTransform.gameObject;
             sugarInBowl.GetComponent<BoxCollider2D>().enabled = true;
-            sugar.GetComponent<DynamicAsset>().url = gameInstance.modulePath + "10/mix_cream/cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + "_mix4.png";
-            sugarInSpoon.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cream/agitator_cream" + ( (RainbowShortcake)gameInstance ).mixColor2Index[( (RainbowShortcake)gameInstance ).cakeCounter] + ".png";
+            sugar.GetComponent<DynamicAsset>().url = gameInstance.modulePath + "10/mix_cream/cream" + gameInstance.mixColor2Index[gameInstance.cakeCounter] + "_mix4.png";
+            sugarInSpoon.GetComponent<DynamicAsset>().url = gameInstance.modulePath + stepPath + "cream/agitator_cream" + gameInstance.mixColor2Index[gameInstance.cakeCounter] + ".png";
 
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"));
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Kids Laughing 2.mp3"));
@@ -98,8 +97,8 @@ namespace RainbowShortcake
         #region Step 15
         private void OnDragBeginAction(SpriteDrag spriteDrag )
         {
-            Debug.Log("OnDragEndAction: " + ( (GameObject)spriteDrag.gameObject ).name);
-            switch (((GameObject)(spriteDrag.gameObject)).name)
+            Debug.Log("OnDragEndAction: " + spriteDrag.gameObject.name);
+            switch (spriteDrag.gameObject.name)
             {
                 case "SugarSpoon":
                     FingerScript.HideFinger(finger);
@@ -120,8 +119,8 @@ namespace RainbowShortcake
 
         private void OnDragEndAction( SpriteDrag spriteDrag )
         {
-            Debug.Log("OnDragEndAction: " + ( (GameObject)spriteDrag.gameObject ).name);
-            switch (((GameObject)(spriteDrag.gameObject)).name)
+            Debug.Log("OnDragEndAction: " + spriteDrag.gameObject.name);
+            switch (spriteDrag.gameObject.name)
             {
                 case "SugarSpoon":
                     hint.SetActive(false);

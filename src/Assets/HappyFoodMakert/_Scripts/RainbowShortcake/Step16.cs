@@ -80,14 +80,14 @@ namespace RainbowShortcake
                 _fruit = null;
             }
             string tousheng = "fruit" + idx;
-            GameObject fruit = GameObject.Instantiate(fruits.transform.Find(tousheng).gameObject) as GameObject;
+            GameObject fruit = GameObject.Instantiate(fruits.transform.Find(tousheng).gameObject);
             fruit.transform.localScale = Vector3.zero;
             fruit.transform.parent = fruits.transform.parent;
             fruit.transform.localPosition = Vector3.zero;
             fruit.SetActive(true);
             fruit.name = tousheng;
             _fruit = fruit;
-            (gameInstance as RainbowShortcake).fruit[(gameInstance as RainbowShortcake).cakeCounter] = idx.ToString();
+            gameInstance.fruit[gameInstance.cakeCounter] = idx.ToString();
             fruit.transform.DOScale(Vector3.one, enterTime).OnComplete(() =>
             {
                 UIManager.instance.UnlockScreen();

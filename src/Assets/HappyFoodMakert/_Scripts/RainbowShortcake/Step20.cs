@@ -85,7 +85,7 @@ namespace RainbowShortcake
 
 			for(int i=0;i<gameInstance.cakeCounter;i++)
 			{
-				gameCake = Instantiate(cake) as GameObject;
+				gameCake = Instantiate(cake);
 				gameCake.transform.parent = cake.transform.parent;
                 gameCake.transform.position = cake.transform.position + new Vector3(0, 0.7f * i * scale.y, 0);
 				gameCake.transform.localScale = Vector3.one;
@@ -232,7 +232,7 @@ namespace RainbowShortcake
                     break;
                 }
 
-                GameObject newItem = GameObject.Instantiate(scrollItem.gameObject) as GameObject;
+                GameObject newItem = GameObject.Instantiate(scrollItem.gameObject);
                 Transform newItemTransform = newItem.transform;
                 newItemTransform.SetParent(itemsParent);
                 newItemTransform.localScale = Vector3.one;
