@@ -19,7 +19,7 @@ namespace RainbowShortcake
             mix.GetComponent<DynamicAsset>().url = url + gameInstance.mixColorIndex[gameInstance.cakeCounter] + type;
 
             GameObject p = null;
-            Transform spinkle = null;
+            Transform sugarTransform = null;
             for (int i = 0; i < gameInstance.cakeCounter; i++)
             {
                 p = Instantiate(cake);
@@ -32,8 +32,8 @@ namespace RainbowShortcake
                     renderer.sortingOrder = (renderer.sortingOrder) + (6 * i);
                 }
                 p.GetComponent<DynamicAsset>().url = url + gameInstance.mixColorIndex[i] + type;
-                spinkle = p.transform.Find("SugarInBowl");
-                spinkle.GetComponent<DynamicAsset>().url = gameInstance.modulePath + "11_13/cream/cream" + gameInstance.mixColor2Index[i] + ".png";
+                sugarTransform = p.transform.Find("SugarInBowl");
+                sugarTransform.GetComponent<DynamicAsset>().url = gameInstance.modulePath + "11_13/cream/cream" + gameInstance.mixColor2Index[i] + ".png";
                 // change fruit
                 Transform fruitGrp = p.transform.Find("fruits/fruit"+gameInstance.fruit[i]);
                 tmpSpriteArray = fruitGrp.GetComponentsInChildren<SpriteRenderer>();

@@ -79,13 +79,13 @@ namespace RainbowShortcake
                 GameObject.Destroy(_fruit);
                 _fruit = null;
             }
-            string tousheng = "fruit" + idx;
-            GameObject fruit = GameObject.Instantiate(fruits.transform.Find(tousheng).gameObject);
+            string fruitName = "fruit" + idx;
+            GameObject fruit = GameObject.Instantiate(fruits.transform.Find(fruitName).gameObject);
             fruit.transform.localScale = Vector3.zero;
             fruit.transform.parent = fruits.transform.parent;
             fruit.transform.localPosition = Vector3.zero;
             fruit.SetActive(true);
-            fruit.name = tousheng;
+            fruit.name = fruitName;
             _fruit = fruit;
             gameInstance.fruit[gameInstance.cakeCounter] = idx.ToString();
             fruit.transform.DOScale(Vector3.one, enterTime).OnComplete(() =>

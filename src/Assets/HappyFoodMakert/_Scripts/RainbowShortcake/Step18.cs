@@ -33,7 +33,7 @@ namespace RainbowShortcake
             EnableDragAndCollider(bowl);
 			
 			string path = gameInstance.modulePath + "6_9/cake";
-            string url = ".png";
+            string tailUrl = ".png";
 			
 			GameObject c = null;
 			
@@ -50,7 +50,7 @@ namespace RainbowShortcake
                     sr.sortingOrder = sr.sortingOrder + j * 6;
                 }
 
-                c.GetComponent<DynamicAsset>().url = path + gameInstance.mixColorIndex[j] + url;
+                c.GetComponent<DynamicAsset>().url = path + gameInstance.mixColorIndex[j] + tailUrl;
 
                 //cream
                 ci = c.transform.Find("SugarInBowl");
