@@ -140,7 +140,7 @@ namespace RainbowShortcake
             Vector4 vec4 = new Vector4(-1.82f, -1.055f, 3.64f, (-1.055f) + 0.07033333f * times);
             Debug.Log("vec4.w: " + vec4.w);
 
-            milkInBowl.GetComponent<SpriteRenderer>().DOFade(times * 1.0f / 30, 0);
+            milkInBowl.GetComponent<SpriteRenderer>().DOFade(times * 1.0f / maxTimes, 0);
 
             if (times >= maxTimes)
             {

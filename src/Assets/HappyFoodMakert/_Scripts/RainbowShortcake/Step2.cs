@@ -153,7 +153,7 @@ namespace RainbowShortcake
                 );
             Debug.Log("vec4.w: " + vec4.w);
 
-            milkInBowl.GetComponent<SpriteRenderer>().DOFade(times * 1f / 30f,0f);
+            milkInBowl.GetComponent<SpriteRenderer>().DOFade(times * 1f / maxTimes,0f);
             if (times >= maxTimes)
             {
                 CancelInvoke("DropMilk");
