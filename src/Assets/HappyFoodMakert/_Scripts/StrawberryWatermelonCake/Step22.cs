@@ -20,17 +20,17 @@ namespace StrawberryWatermelonCake {
 				if(Microphone.IsRecording(null))
 				{
 					int sampleWindow = 128;
-					float[] levelMax = new float[sampleWindow];
+					float[] waveData = new float[sampleWindow];
 					int micPosition = Microphone.GetPosition(null) - (sampleWindow + 1 + 10); // null means the first microphone
 					if (micPosition < 0)
 					{
 						micPosition = 0;
 					}
-					aud.clip.GetData(levelMax, micPosition); 
+					aud.clip.GetData(waveData, micPosition); 
 					float levelMaxValue = 0;
 					for (int i = 0; i < sampleWindow; ++i)
 					{
-						float wavePeak = levelMax[i];
+						float wavePeak = waveData[i];
 						if (levelMaxValue < wavePeak)
 						{
 							// Get max value ; 
