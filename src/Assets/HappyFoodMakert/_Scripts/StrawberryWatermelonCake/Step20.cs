@@ -173,7 +173,7 @@ namespace StrawberryWatermelonCake
 				Sprite iconSprite = GetIconSprite(sortName, j);
 				if(iconSprite != null)
 				{
-					GameObject item = GameObject.Instantiate(scrollItem.gameObject) as GameObject;
+					GameObject item = GameObject.Instantiate(scrollItem.gameObject);
 					Transform t = item.transform;
 					t.SetParent(itemsParent);
 					t.localScale = Vector3.one;
@@ -272,7 +272,7 @@ namespace StrawberryWatermelonCake
 		void showNormalDecoration(string pSortName, int pItemIndex)
 		{
 			GameObject decorationPrefab = transform.Find("Game/Tool/Decorations/" + pSortName).gameObject;
-			GameObject effect = GameObject.Instantiate(decorationPrefab) as GameObject;
+			GameObject effect = GameObject.Instantiate(decorationPrefab);
 
 			String decorationURL = decorationPrefab.GetComponent<DynamicAsset>().url;
 			String[] grid = decorationURL.Split(new string[]{"/"}, System.StringSplitOptions.None);
@@ -344,7 +344,7 @@ namespace StrawberryWatermelonCake
 		void showCandles(string pSortName, int pItemIndex)
 		{
 			GameObject candlePrefab = transform.Find("Game/Tool/Candles/" + pSortName).gameObject;
-			GameObject candle = GameObject.Instantiate(candlePrefab) as GameObject;
+			GameObject candle = GameObject.Instantiate(candlePrefab);
 			
 			String decorationURL = candlePrefab.GetComponent<DynamicAsset>().url;
 			String[] grid = decorationURL.Split(new string[]{"/"}, System.StringSplitOptions.None);
