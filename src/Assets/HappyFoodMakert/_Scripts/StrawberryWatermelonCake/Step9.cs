@@ -248,8 +248,7 @@ namespace StrawberryWatermelonCake
 
             Vector4 vec4 = new Vector4(-1.82f, -1.055f, 3.64f, -1.055f + 0.07033333f * times);
             Debug.Log("vec4.w: " + vec4.w);
-            float percent = times * 1f / maxTimes;
-            Tween tween = milkInBowl.GetComponent<SpriteRenderer>().DOFade(percent, 0);
+            milkInBowl.GetComponent<SpriteRenderer>().DOFade(times * 1f / maxTimes, 0);
 
             if (times >= maxTimes)
             {
