@@ -54,8 +54,8 @@ namespace UnicornBirthdayCake
         private void OnIngredientsEnter(GameObject ingredients)
         {
             ingredients.GetComponent<CircleAngularAction>().enabled = true;
-            int iIndex = int.Parse(ingredients.name);
-            if (iIndex >= _ingredients.Length - 1)
+            int index = int.Parse(ingredients.name);
+            if (index >= _ingredients.Length - 1)
             {
                 ScheduleManager.Schedule(() =>
                 {
@@ -69,7 +69,7 @@ namespace UnicornBirthdayCake
             }
             else
             {
-                EnterIngredients(_ingredients[iIndex + 1]);
+                EnterIngredients(_ingredients[index + 1]);
             }
         }
         // Update is called once per frame
@@ -100,12 +100,12 @@ namespace UnicornBirthdayCake
             GameObject target = GameObject.Find("Canvas/ShopCanvas/MenuBtn").gameObject;
             float targetWidth = target.GetComponent<RectTransform>().rect.width;
             float targetHeight = target.GetComponent<RectTransform>().rect.height;
-            Vector3 precomputedTargetP = new Vector3(target.transform.position.x + targetWidth / 100 / 2,
+            Vector3 targetPos = new Vector3(target.transform.position.x + targetWidth / 100 / 2,
                 target.transform.position.y - targetHeight / 100 / 2, 0);
             for (var i = 0; i < _ingredients.Length; i++)
             {
                 _ingredients[i].transform.DOScale(0, 1);
-                _ingredients[i].transform.DOMove(precomputedTargetP, 1);
+                _ingredients[i].transform.DOMove(targetPos, 1);
                 if (i == _ingredients.Length - 1)
                 {
                     GoStep(playStep, true, false);

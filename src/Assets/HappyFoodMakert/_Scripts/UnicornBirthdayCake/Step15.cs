@@ -69,8 +69,8 @@ namespace UnicornBirthdayCake {
             } else if (drag.gameObject == corner) {
                 drag.gameObject.transform.DOMove(cake.transform.position + new Vector3(0, 4.3f * designSize.y, 0), enterTime).OnComplete(() => {
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Liquid hit.mp3"), 1, 0, true);
-                    string[] alertSoundPath = {"Great.mp3", "Good.mp3", "Kids Laughing 2.mp3"};
-                    AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(alertSoundPath), 1, 0, true);
+                    string[] voices = {"Great.mp3", "Good.mp3", "Kids Laughing 2.mp3"};
+                    AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(voices), 1, 0, true);
                     PlayOKParticles(cake.transform, new Vector3(0, 1, 0));
                     ShowNextButton();
                     SetMenuItem(MenuUI.Ingredient.confectioners_suga100g);

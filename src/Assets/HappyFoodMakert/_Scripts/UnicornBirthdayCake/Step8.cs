@@ -140,11 +140,11 @@ namespace UnicornBirthdayCake
 			UIManager.instance.LockScreen ();
 			AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Butter spray.mp3"));
 			colorInBottle.SetActive (true);
-			GameObject starObj = bowls [counter-1].transform.Find ("ButterInBowl1").gameObject;
-			starObj.SetActive (true);
-			starObj.GetComponent<DynamicAsset> ().url = gameInstance.modulePath + stepPath + "butter3.png";
-			starObj.GetComponent<SpriteRenderer> ().DOFade (0, 0);
-			starObj.GetComponent<SpriteRenderer> ().DOFade (1, 3f);
+			GameObject butterInBowl = bowls [counter-1].transform.Find ("ButterInBowl1").gameObject;
+			butterInBowl.SetActive (true);
+			butterInBowl.GetComponent<DynamicAsset> ().url = gameInstance.modulePath + stepPath + "butter3.png";
+			butterInBowl.GetComponent<SpriteRenderer> ().DOFade (0, 0);
+			butterInBowl.GetComponent<SpriteRenderer> ().DOFade (1, 3f);
 
 			Sequence action = DOTween.Sequence ();
 			action.AppendInterval (3f);
@@ -185,9 +185,9 @@ namespace UnicornBirthdayCake
 			counter ++;
 			AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Click button.mp3"));
 			butterCuts ++;
-			GameObject starObj = bowls [counter-1].transform.Find ("ButterInBowl"+butterCuts).gameObject;
-			starObj.SetActive (true);
-			starObj.GetComponent<TextureSwitch> ().Play ();
+			GameObject butterInBowl = bowls [counter-1].transform.Find ("ButterInBowl"+butterCuts).gameObject;
+			butterInBowl.SetActive (true);
+			butterInBowl.GetComponent<TextureSwitch> ().Play ();
 
 			PlayOKParticles (bowls [counter-1].transform,Vector3.zero);
 			if (counter >= 3) {
