@@ -507,9 +507,9 @@ namespace UnicornBirthdayCake
             for (int i = 0; i < candles.Count; i++) {
                 if (candles[i] != null) {
                     GameObject candlefire = candles[i].transform.Find("fire").gameObject;
-                    Transform castFire = candlefire.transform.Find("FireParticle2D");
-                    if (castFire != null) {
-                        castFire.GetComponent<Particle2DSystem>().configValues.gravityX = 500;
+                    Transform particle = candlefire.transform.Find("FireParticle2D");
+                    if (particle != null) {
+                        particle.GetComponent<Particle2DSystem>().configValues.gravityX = 500;
                         ScheduleManager.Schedule(() => {
                             candlefire.SetActive(false);
                         }, 1.5f);

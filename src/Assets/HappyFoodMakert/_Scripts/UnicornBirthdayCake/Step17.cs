@@ -51,9 +51,9 @@ namespace UnicornBirthdayCake {
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Lighter.mp3"));
             GameObject fireObj = fire.GetComponent<ColliderEvent>().colliderTarget.transform.gameObject;
             fireObj.GetComponent<SpriteRenderer>().enabled = true;
-            Transform targetTransform = fireObj.transform.Find("FireParticle2D");
-            if (targetTransform != null) {
-                targetTransform.GetComponent<Particle2DSystem>().Play();
+            Transform particle = fireObj.transform.Find("FireParticle2D");
+            if (particle != null) {
+                particle.GetComponent<Particle2DSystem>().Play();
             } else {
                 fireObj.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 1).SetLoops(-1);
                 TextureSwitch ts = fireObj.GetComponent<TextureSwitch>();

@@ -120,8 +120,8 @@ namespace UnicornBirthdayCake
 
             AudioManager.Instance.PlayBgMusic(AudioPathManager.Instance.GetBGMusicPath("Pop Folk 2.mp3"));
 
-            Step16 stepui18 = GetComponent<Step16>();
-            stepui18.OffAllCandlesFire();
+            Step16 step16 = GetComponent<Step16>();
+            step16.OffAllCandlesFire();
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Blowing candles.mp3"));
         }
 
