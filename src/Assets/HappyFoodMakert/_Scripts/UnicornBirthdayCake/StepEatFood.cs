@@ -46,9 +46,9 @@ namespace UnicornBirthdayCake{
 		//显示再吃一次提示
 		public void ShowEatAgain(){
 			AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetSoundPath ("Burp.mp3"));
-			(eatAgain as Transform).localScale = Vector3.zero;
+			eatAgain.localScale = Vector3.zero;
 			eatAgain.gameObject.SetActive (true);
-			(eatAgain as Transform).DOScale (Vector3.one, 0.5f).SetDelay(0.2f);
+			eatAgain.DOScale (Vector3.one, 0.5f).SetDelay(0.2f);
 		}
 		//关闭再吃一次提示
 		public  void HideEatAgain(){
@@ -57,10 +57,10 @@ namespace UnicornBirthdayCake{
 		//显示点击吃图标的动画
 		public void ShowTapEat(){
 			AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetSoundPath ("Claps.mp3"));
-			(tapEat as Transform).localScale = Vector3.zero;
+			tapEat.localScale = Vector3.zero;
 			tapEat.gameObject.SetActive (true);
-			(tapEat as Transform).DOScale (Vector3.one, 0.5f).SetEase(Ease.OutBack).SetDelay(0.5f).OnComplete(()=>{
-				(tapEat as Transform).DOScale (Vector3.zero, 0.5f).SetEase(Ease.InBack).SetDelay(1.0f).OnComplete(()=>{
+			tapEat.DOScale (Vector3.one, 0.5f).SetEase(Ease.OutBack).SetDelay(0.5f).OnComplete(()=>{
+				tapEat.DOScale (Vector3.zero, 0.5f).SetEase(Ease.InBack).SetDelay(1.0f).OnComplete(()=>{
 				
 					tapEat.gameObject.SetActive (false);
 					
