@@ -195,7 +195,7 @@ namespace MirrorCake
 
                 if (sp != null)
                 {
-                    GameObject clone = Instantiate(scrollItem.gameObject) as GameObject;
+                    GameObject clone = Instantiate(scrollItem.gameObject);
                     Transform cloneTr = clone.transform;
                     cloneTr.SetParent(itemsParent);
                     cloneTr.localScale = Vector3.one;
@@ -302,7 +302,7 @@ namespace MirrorCake
         private void showNormalDecoration(string pSortName, int pItemIndex)
         {
             GameObject go = transform.Find("Game/Tool/Decorations/" + pSortName).gameObject;
-            GameObject clone = Instantiate(go) as GameObject;
+            GameObject clone = Instantiate(go);
             string path = go.GetComponent<DynamicAsset>().url;
             string[] paths = path.Split(new string[] { "/" }, System.StringSplitOptions.None);
             string url = string.Empty;
@@ -346,7 +346,7 @@ namespace MirrorCake
         private void showCandles(string pSortName, int pItemIndex)
         {
             GameObject go = transform.Find("Game/Tool/Candles/" + pSortName).gameObject;
-            GameObject clone = Instantiate(go) as GameObject;
+            GameObject clone = Instantiate(go);
             string path = go.GetComponent<DynamicAsset>().url;
             string[] paths = path.Split(new string[] { "/" }, System.StringSplitOptions.None);
             string url = string.Empty;

@@ -70,7 +70,7 @@ namespace MirrorCake
                 string filePath = gameInstance.modulePath + stepPath;
                 filePath += (j + 1) + ".png";
                 Debug.Log("filePath: " + filePath);
-                var itemObj = GameObject.Instantiate(scrollItem.gameObject) as GameObject;
+                var itemObj = GameObject.Instantiate(scrollItem.gameObject);
                 var t = itemObj.transform;
                 t.SetParent(itemsParent);
                 t.localScale = Vector3.one;
