@@ -61,7 +61,8 @@ namespace UnityEngine
         readonly byte[] bytes;
         public WWW(string url)
         {
-            string path = url.StartsWith("file://") ? url.Substring(7) : url;
+            // as the Android player: jar:file://<package>!/<entry> reads <entry> inside the package, here the player's folder
+            string path = url.StartsWith("file://") ? url.Substring(7) : url.StartsWith("jar:file://") ? url.Substring(11).Replace("!/", "/") : url;
             if (File.Exists(path)) bytes = File.ReadAllBytes(path);
             else error = "Couldn't open file " + path;
         }

@@ -302,8 +302,15 @@ Button RectTransform Image @5,4 sizeDelta=2:2");
             next.StartPreLoad();
             Run(0.2f);
             Assert.True(next.loadedSprite["Image/bg"] && next.loadedSprite["Image/pack/a"] && next.loadedTexture2D["Image/tex"] && sprite.texture);
-            // its StreamingAssets loads go to the player's own place (the stand-in is an Android player)
-            Assert.Equal("jar:file://" + Application.dataPath + "!/assets/", FileUtil.streamingAssetPath);
+            // a StreamingAssets sprite comes from the player's own place (the stand-in is an Android player)
+            Directory.CreateDirectory(Path.Combine(Application.dataPath, "assets"));
+            File.WriteAllBytes(Path.Combine(Application.dataPath, "assets", "star.png"), new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            var streamed = new GameObject("Streamed").AddComponent<BaseView>();
+            streamed.preLoadTextures = new[] { new BasePageManager.Asset { folder = BasePageManager.AssetPath.StreamingAssets, path = "star.png" } };
+            streamed.StartPreLoad();
+            Run(0.2f);
+            Assert.True(streamed.isPreloaded);
+            Assert.True(streamed.loadedSprite["star.png"] && streamed.loadedTexture2D["star.png"]);
         }
 
         [Fact]
